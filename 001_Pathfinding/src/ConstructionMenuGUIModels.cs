@@ -1,0 +1,8 @@
+/// <summary>
+/// Identifiers for construction panel bindings.
+/// </summary>
+public enum ConstructionMenuGUIModels
+{
+    ConstructionBackground,
+    ConstructionProgress,
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Supplies this enum's name as the model's register name.
+/// </summary>
+public class DefenceTowerGUIModelNameProviderComponent : GUIModelNameProviderComponent
+{
+    public DefenceTowerMenuGUIModels guiModelName;
+
+    protected override string OnGetGuiModelName()
+    {
+        return guiModelName.ToString();
+    }
+}

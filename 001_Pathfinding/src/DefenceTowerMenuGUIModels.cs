@@ -1,0 +1,9 @@
+/// <summary>
+/// Identifiers for the tower upgrade buttons.
+/// </summary>
+public enum DefenceTowerMenuGUIModels
+{
+    FearTowerUpgrade,
+    SlowTowerUpgrade,
+    FlameTowerUpgrade,
+}

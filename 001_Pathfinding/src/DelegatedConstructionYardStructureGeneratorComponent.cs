@@ -1,0 +1,18 @@
+using UnityEngine;
+
+using Vector3Custom = Pathfinding.Vector3;
+using QuaternionCustom = Pathfinding.Quaternion;
+
+public class DelegatedConstructionYardStructureGeneratorComponent : StructureGeneratorComponent
+{
+	public Transform[] constructionSpots;
+	
+	protected override IStructure OnGenerateStructureData(GameObject gameObject, StructureOrientation orientation, IStructurePrebuildData prebuildData)
+	{
+		DelegatedConstructionYard structure = new DelegatedConstructionYard(gameObject,orientation,  prebuildData);
+		structure.HasFreeCellsDelegate = delegate { return true; };
+		structure.AddWorkSecondsDelegate = delegate { return true; };
+		return structure;
+	}
+
+}

@@ -1,0 +1,17 @@
+using Pathfinding.Ionic.Zip;
+using PerformanceJournal;
+using UnityEngine;
+
+/// <summary>
+/// MonoBehaviour with an empty Awake; attaching it adds no behaviour.
+/// </summary>
+public class ExporterComponent : MonoBehaviour
+{
+    void Awake()
+    {
+
+    }
+
+
+
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The house menu's only binding.
+/// </summary>
+public enum HouseMenuGUIModels
+{
+    ReleaseAll,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Returns whether the blast affected the target.
+/// </summary>
+public interface IBlastSpellTarget
+{
+    bool Blast(BlastSpellData blastData);
+}

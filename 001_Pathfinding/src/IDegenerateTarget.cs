@@ -1,0 +1,7 @@
+/// <summary>
+/// Strength scales the degeneration effect.
+/// </summary>
+public interface IDegenerateTarget
+{
+    void Degenerate(float strength);
+}

@@ -1,0 +1,7 @@
+public interface IWorkTarget
+{
+    /// <summary>
+    /// Adds work time to the target.
+    /// </summary>
+    bool AddWorkSeconds(float seconds);
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The kind of link between bodies.
+/// </summary>
+public enum LinkType
+{
+    Fixed,
+    Hanging
+}

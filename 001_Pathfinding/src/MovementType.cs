@@ -1,0 +1,9 @@
+/// <summary>
+/// How a character moves.
+/// </summary>
+public enum MovementType
+{
+    Walking,
+    Running,
+    Crawling
+}

@@ -1,0 +1,7 @@
+using Pathfinding;
+using Pathfinding.Serialization;
+
+/// <summary>
+/// Callback that receives a finished path.
+/// </summary>
+public delegate void OnPathDelegate(Path p);

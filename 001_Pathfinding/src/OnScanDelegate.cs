@@ -1,0 +1,7 @@
+using Pathfinding;
+using Pathfinding.Serialization;
+
+/// <summary>
+/// Callback that receives the AstarPath component during a scan.
+/// </summary>
+public delegate void OnScanDelegate(AstarPath script);

@@ -1,0 +1,13 @@
+using Pathfinding;
+using Pathfinding.Serialization;
+
+/// <summary>
+/// NotCalculated is 0, so it is the default.
+/// </summary>
+public enum PathCompleteState
+{
+	NotCalculated,
+	Error,
+	Complete,
+	Partial
+}

@@ -1,0 +1,14 @@
+using Pathfinding;
+using Pathfinding.Serialization;
+
+/// <summary>
+/// How much pathfinding logging to produce.
+/// </summary>
+public enum PathLog
+{
+	None,
+	Normal,
+	Heavy,
+	InGame,
+	OnlyErrors
+}

@@ -1,0 +1,14 @@
+using Pathfinding;
+using Pathfinding.Serialization;
+
+/// <summary>
+/// Path states in the order a path moves through them.
+/// </summary>
+public enum PathState
+{
+	Created,
+	PathQueue,
+	Processing,
+	ReturnQueue,
+	Returned
+}

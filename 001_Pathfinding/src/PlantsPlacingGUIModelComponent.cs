@@ -1,0 +1,25 @@
+using UnityEngine;
+using System;
+
+public class PlantsPlacingGUIModelComponent : GUIModelComponent 
+{
+	public SeedsGUIModels registerSeedGUIModel = SeedsGUIModels.ModelUndefinded;
+	public GameObject plantPrefab;
+	
+    /// <summary>
+    /// The model is created before the base call, which rejects a null GUIModel.
+    /// </summary>
+    protected override void OnAwake()
+	{
+	    if(plantPrefab == null)
+	        throw new ArgumentNullException("plantPrefab");
+		
+		GUIModel = new PlantPlacingGUIModel(plantPrefab);
+		
+		// The seed enum name is used only when no explicit registerName is set.
+		if(string.IsNullOrEmpty(registerName) && registerSeedGUIModel != SeedsGUIModels.ModelUndefinded)
+			registerName = registerSeedGUIModel.ToString();
+
+		base.OnAwake();
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// ModelUndefinded is a valid name here, since its text is not empty.
+/// </summary>
+public class SeedsGUIModelNameProviderComponent : GUIModelNameProviderComponent 
+{
+    public SeedsGUIModels guiModelName = SeedsGUIModels.ModelUndefinded;
+
+    protected override string OnGetGuiModelName()
+    {
+        return guiModelName.ToString();
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using System;
+
+public class ShowObjectivesInfoWindowComponent : MonoBehaviour
+{
+    /// <summary>
+    /// Opens the objectives info window at Start by triggering its GUI model action.
+    /// </summary>
+    void Start()
+    {
+        GUIModel guiModel;
+
+        // Lookup key is the enum member's name, so renaming the member breaks the lookup.
+        if (!GameRoot.Instance.GUIModelsManager.TryGetModel(System.Enum.GetName(typeof(GameGUIModels), GameGUIModels.ObjectivesInfoWindowOpen), out guiModel))
+        {
+			throw new GameException("missing GUIModel for " + GameGUIModels.ObjectivesInfoWindowOpen);
+        }
+        IActionBinding actionBinding = guiModel.GetBinding<IActionBinding>();
+        if (actionBinding == null)
+        {
+            throw new NullReferenceException("IActionBinding");
+        }
+        actionBinding.DoAction();
+
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// ModelUndefinded is a valid name here, since its text is not empty.
+/// </summary>
+public class SpellsGUIModelNameProviderComponent : GUIModelNameProviderComponent
+{
+    public SpellsGUIModels guiModelName = SpellsGUIModels.ModelUndefinded;
+
+    protected override string OnGetGuiModelName()
+    {
+        return guiModelName.ToString();
+    }
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// Keeps a plant button's enabled state in step with its technology prerequisites.
+/// </summary>
+public class TechnologyManagerBasedPlantGUIModelEnablerComponent : MonoBehaviour
+{
+    public TechnologyName technologyName;
+    public SeedsGUIModels plantsGUIModelToControl;
+
+    private BaseControlGUIModel PlantGUIModel { get; set; }
+    private IValueObject<bool> IsEnabled { get; set; }
+
+    void Start()
+    {
+        // The model is looked up by the enum name, so the enum value must match a registered model
+        // name.
+        PlantGUIModel = GameRoot.Instance.GUIModelsManager.GetModel(plantsGUIModelToControl.ToString()) as BaseControlGUIModel;
+        if (PlantGUIModel == null)
+        {
+            throw new GameException("PlantGUIModel is not of BaseControlGUIModel type");
+        }
+
+        var prerequisites = GameRoot.Instance.TechnologyPrerequisitesManager.GetPrerequisites(technologyName);
+        // No prerequisites for this technology means the plant is always enabled.
+        if (prerequisites != null)
+        {
+            IsEnabled = prerequisites.IsFulfilled;
+        }
+        else
+        {
+            var booleanValueObject = new ValueObject<bool>(this, true);
+            booleanValueObject.SetByPassReadOnly(true);
+            IsEnabled = booleanValueObject;
+        }
+
+        IsEnabled.ValueChanged += IsEnabled_ValueChanged;
+        // Applies the current value at once, because ValueChanged only reports later changes.
+        UpdateEnabled();
+    }
+
+    private void IsEnabled_ValueChanged(object sender, ValueChangedEventArgs<bool> args)
+    {
+        UpdateEnabled();
+    }
+
+    private void UpdateEnabled()
+    {
+        PlantGUIModel.EnabledBinding.Enabled = IsEnabled.Value;
+    }
+}

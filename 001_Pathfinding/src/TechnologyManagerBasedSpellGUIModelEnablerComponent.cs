@@ -1,0 +1,52 @@
+using UnityEngine;
+
+/// <summary>
+/// Keeps a spell button's enabled state in step with its technology prerequisites.
+/// </summary>
+public class TechnologyManagerBasedSpellGUIModelEnablerComponent : MonoBehaviour
+{
+    public TechnologyName technologyName;
+    public SpellsGUIModels spellsGUIModelToControl;
+
+    private BaseControlGUIModel SpellGUIModel { get; set; }
+
+    private IValueObject<bool> IsEnabled { get; set; }
+
+    void Start()
+    {
+        // The model is looked up by the enum name, so the enum value must match a registered model
+        // name.
+        SpellGUIModel = GameRoot.Instance.GUIModelsManager.GetModel(spellsGUIModelToControl.ToString()) as BaseControlGUIModel;
+        if (SpellGUIModel == null)
+        {
+            throw new GameException("SpellGUIModel is not of BaseControlGUIModel type");
+        }
+
+        var prerequisites = GameRoot.Instance.TechnologyPrerequisitesManager.GetPrerequisites(technologyName);
+        // No prerequisites for this technology means the spell is always enabled.
+        if (prerequisites != null)
+        {
+            IsEnabled = prerequisites.IsFulfilled;
+        }
+        else
+        {
+            var booleanValueObject = new ValueObject<bool>(this, true);
+            booleanValueObject.SetByPassReadOnly(true);
+            IsEnabled = booleanValueObject;
+        }
+
+        IsEnabled.ValueChanged += IsEnabled_ValueChanged;
+        // Applies the current value at once, because ValueChanged only reports later changes.
+        UpdateEnabled();
+    }
+
+    private void IsEnabled_ValueChanged(object sender, ValueChangedEventArgs<bool> args)
+    {
+        UpdateEnabled();
+    }
+
+    private void UpdateEnabled()
+    {
+        SpellGUIModel.EnabledBinding.Enabled = IsEnabled.Value;
+    }
+}

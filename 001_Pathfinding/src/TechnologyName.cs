@@ -1,0 +1,125 @@
+/// <summary>
+/// undefined is 0 and is the default. Each group starts at a hundred, and its entries count up from
+/// there: Tower is 101 and DefenceTowerSlow is 122.
+/// </summary>
+public enum TechnologyName
+{
+    undefined,
+    
+    _structures = 100,
+    Tower,
+    TowerL2,
+    TowerL3,
+    TowerL4,
+    BioLab,
+    Extractor,
+    ExtractorL2,
+    Garrison,
+    Generator,
+    GeneratorL2,
+    House,
+    Silos,
+    SilosL2,
+    SilosL3,
+    Spaceport,
+    TechLab,
+    WindTurbine,
+    Accumulator,
+    DefenceTower,
+    DefenceTowerFear,
+    DefenceTowerFlame,
+    DefenceTowerSlow,
+
+    _plants = 200,
+    BioTree,
+    BioThrowing,
+    BioPlant,
+    BlackExploding,
+    BlackThrowing,
+    VioletThrowing,
+    VioletTree,
+    RedTree,
+    RedExploding,
+
+    _bioLab = 300,
+    ChickenInvent,
+    JelozaurInvent,
+    RabbitInvent,
+    SheepInvent,
+    BioFruit1Invent,
+    BioFruit2Invent,
+    BioFruit3Invent,
+    FruitRed1Invent,
+    FruitRed2Invent,
+    FruitBlack1Invent,
+    FruitBlack2Invent,
+    FruitViolet1Invent,
+    FruitViolet2Invent,
+    ChickenCreate,
+    JelozaurCreate,
+    RabbitCreate,
+    SheepCreate,
+
+    _spaceport = 400,
+    TransporterCapacityL2,
+    TransporterCapacityL3,
+    TransporterCapacityL4,
+    TransporterSpeedL2,
+    TransporterSpeedL3,
+    RefuelTransporter,
+    TransporterRefuelSpeedUp,
+
+    _tower = 500,
+    CreateMims,
+
+    _garrison = 600,
+    WorkerToGuardian,
+    CheapShot,
+    MultiShot,
+    StrongShot,
+    GuardianToWorker,
+
+    /// <summary>
+    /// SkillFruitFreeze is 701 here but 1 in TechLabMenuGUIModels, so casting between the two enums
+    /// does not match names.
+    /// </summary>
+    _techlab = 700,
+    SkillFruitFreeze,
+    SkillPositiveHumor,
+    SkillSixthSense,
+    SkillSuperThrow,
+    SkillTelephaty,
+    TechnologyEconomic,
+    TechnologyElectricity,
+    TechnologyFarm,
+    TechnologyFuturePredictL1,
+    TechnologyFuturePredictL2,
+    TechnologyFuturePredictL3,
+    TechnologyVitality,
+
+    /// <summary>
+    /// Haste is 801 here but 4 in SpellsGUIModels, and the order also differs, so map spells by
+    /// name rather than by number.
+    /// </summary>
+    _spells = 800,
+    Haste,
+    Replenish,
+    FruitBurn,
+    Degenerate,
+    Growth,
+    Slow,
+    Teleport,
+    Blast,
+    Dezintegrate,
+    Fantom,
+    GlobalHaste,
+    GemsSummon,
+    GlobalBlind,
+    GlobalRain,
+    GlobalReplenish,
+    GlobalIncinerate,
+    GlobalPlanting,
+    FruitSpawn,
+    Cage,
+    Tornado
+}
