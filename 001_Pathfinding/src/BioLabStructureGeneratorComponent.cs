@@ -1,8 +1,5 @@
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
-using GameManagment;
-using SoundManagment;
 
 /// <summary>
 /// Turns a placed lab into a BioLab structure and drives its door. The door opens and closes

@@ -119,4 +119,24 @@ public class CameraManager : ICameraManager
 
         return false;
     }
+
+    /// <summary>
+    /// Gets the ray from the main camera through the cursor.
+    /// </summary>
+    /// <param name="ray">Ray from the main camera through the cursor.</param>
+    /// <returns>A value indicating if such ray may be calculated.</returns>
+    public bool GetMainCameraRayUnderCursor(out Ray ray)
+    {
+        var camera = mainCamera.Value;
+
+        ray = new Ray();
+
+        if (camera == null)
+        {
+            return false;
+        }
+
+        ray = camera.ScreenPointToRay(Input.mousePosition);
+        return true;
+    }
 }

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Game;
 
-using DMath;
 
 /// <summary>
 /// Carries one collectible to the nearest valid extractor and throws it there. The order is: wait

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Game;
 
-using DMath;
 
 /// <summary>
 /// Same flow as the extractor behavior, but for gems and towers. There is no capacity check on the

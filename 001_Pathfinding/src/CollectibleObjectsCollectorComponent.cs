@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
 
 /// <summary>
 /// Feeds objects that stay inside the collecting trigger to the owning structure, as long as it is

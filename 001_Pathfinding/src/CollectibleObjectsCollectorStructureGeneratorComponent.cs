@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
-using GameManagment;
 
 /// <summary>
 /// Builds a collector that throws out items at a point within the given radius and only accepts the

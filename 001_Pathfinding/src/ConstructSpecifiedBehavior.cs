@@ -5,9 +5,7 @@ using UnityEngine;
 
 using Pathfinding;
 
-using Game;
 
-using DMath;
 
 /// <summary>
 /// Sends the worker to the nearest reachable free cell of one given construction site, turns it to

@@ -1,9 +1,5 @@
-using SoundManagment;
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
-using QuaternionCustom = Pathfinding.Quaternion;
-using GameManagment;
 
 /// <summary>
 /// Ghost of a building under construction. Progress from 0 to 1 scrubs a paused animation. At 1 it

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
-using QuaternionCustom = Pathfinding.Quaternion;
 using Pathfinding;
-using GameManagment;
 
 /// <summary>
 /// Builds a yard that constructs the prefab's building, using the prefab's own prebuild data for

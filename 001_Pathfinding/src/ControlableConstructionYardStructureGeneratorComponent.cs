@@ -2,8 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
-using QuaternionCustom = Pathfinding.Quaternion;
 
 /// <summary>
 /// A yard whose work is handled here through delegates. Construction cells come from spot

@@ -1,4 +1,3 @@
-using RTSC.Pathfinding;
 using UnityEngine;
 
 /// <summary>

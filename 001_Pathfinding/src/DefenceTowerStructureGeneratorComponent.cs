@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
 
 public class DefenceTowerStructureGeneratorComponent : StructureGeneratorComponent
 {

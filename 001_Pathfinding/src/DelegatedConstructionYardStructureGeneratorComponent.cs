@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
-using QuaternionCustom = Pathfinding.Quaternion;
 
 public class DelegatedConstructionYardStructureGeneratorComponent : StructureGeneratorComponent
 {

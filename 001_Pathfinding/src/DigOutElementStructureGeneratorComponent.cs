@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using GameManagment;
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
-using QuaternionCustom = Pathfinding.Quaternion;
 
 /// <summary>
 /// A dig-out site where builder work raises an element from lowPosition toward highPosition.

@@ -1,5 +1,3 @@
-using Pathfinding.Ionic.Zip;
-using PerformanceJournal;
 using UnityEngine;
 
 /// <summary>

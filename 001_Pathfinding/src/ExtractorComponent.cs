@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Vector3Custom = Pathfinding.Vector3;
 
 /// <summary>
 /// Drives a harvester's blades. Blade speed ramps with the working state. While working, fruit in

@@ -1,5 +1,4 @@
 using System;
-using RTSC.Pathfinding;
 using UnityEngine;
 
 /// <summary>

@@ -9,7 +9,3 @@ public enum Heuristic
     Euclidean,
     None,
 }
-/// <summary>
-/// Comparison modes.
-/// </summary>
-public enum EqualityType { Less, LessOrEqual, Equal, GreaterOrEqual, Greater, NotEqual }

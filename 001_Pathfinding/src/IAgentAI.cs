@@ -1,9 +1,5 @@
 using System;
 /// <summary>
-/// The result of one behavior update step: completed, still running, or failed.
-/// </summary>
-public enum BehaviorResult { completed, running, failed, }
-/// <summary>
 /// Drives one character's behavior; it can be destroyed and observed for destruction.
 /// </summary>
 public interface IAgentAI : IDestroyable, IDestroyed

@@ -3,6 +3,7 @@ using UnityEngine;
 
 public interface IConstructionYard : IWorkTarget, IStructure
 {
+    bool IsAvailableForConstruction { get; }
     /// <summary>
     /// This value used for engaging only. Cell CAN be registered and NOT engaged
     /// </summary>

@@ -1,5 +1,4 @@
 using Pathfinding;
-using Pathfinding.Serialization;
 
 /// <summary>
 /// Callback that receives a finished path.

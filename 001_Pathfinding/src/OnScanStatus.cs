@@ -1,6 +1,5 @@
 using System;
 using Pathfinding;
-using Pathfinding.Serialization;
 
 /// <summary>
 /// Reports scan progress.

@@ -1,5 +1,4 @@
 using Pathfinding;
-using Pathfinding.Serialization;
 
 /// <summary>
 /// NotCalculated is 0, so it is the default.

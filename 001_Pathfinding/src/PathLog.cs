@@ -1,5 +1,4 @@
 using Pathfinding;
-using Pathfinding.Serialization;
 
 /// <summary>
 /// How much pathfinding logging to produce.

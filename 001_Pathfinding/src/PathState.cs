@@ -1,5 +1,4 @@
 using Pathfinding;
-using Pathfinding.Serialization;
 
 /// <summary>
 /// Path states in the order a path moves through them.

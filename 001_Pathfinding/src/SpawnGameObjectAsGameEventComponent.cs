@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Assets.Scripts.Common.Comparers;
 
 /// <summary>
 /// Schedules one timed spawn of the prefab through the game events manager, then destroys its own

@@ -1,13 +1,7 @@
 using UnityEngine;
-using com.knight.core;
 using System;
 using Pathfinding;
-using com.game.module.map;
-using com.game.module.boss;
-using com.game.module.core;
 using Random = UnityEngine.Random;
-using com.game.scene;
-using com.game;
 
 /// <summary>
 /// 切换激活物体的组件,两组物体中只有一组是激活状态，另一组非激活,对应toggleState的开关，只有一组激活状态的物体有相机时才设为主相机

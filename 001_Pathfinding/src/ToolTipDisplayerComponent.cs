@@ -1,4 +1,3 @@
-using Assets.Scripts.PE.GUI;
 using System;
 using UnityEngine;
 

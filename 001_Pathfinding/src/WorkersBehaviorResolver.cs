@@ -1,18 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Phoenix;
-using Phoenix.Map;
-using Phoenix.Mathematics;
-using Phoenix.Objects;
-using Phoenix.Objects.Mims;
-using Phoenix.Objects.Structures;
-using Phoenix.Objects.Structures.Collectibles.Collectors;
-using Phoenix.Objects.Structures.Constructions;
-using Phoenix.Objects.Structures.Manufacturing;
-using Phoenix.Objects.Structures.Psi;
-using Phoenix.Objects.Structures.Storage;
-using Phoenix.Supplying;
-using Phoenix.Supplying.Path;
 using UnityEngine;
 
 /// <summary>
