@@ -4,6 +4,7 @@
 public enum AIType
 {
 	Predator = 1 << 0,
+	CreepsObjectsCarrier = 1 << 1,
 	Pest = 1 << 2,
 	Worker = 1 << 3,
 	Guardian = 1 << 4,

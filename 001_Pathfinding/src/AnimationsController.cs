@@ -117,7 +117,7 @@ public static class AnimationUtils
         return false;
     }
 
-    public static bool AddAnimationClipWhenDifferentOrMissing(UnityEngine.Animation animation, AnimationClip clip)
+    public static bool AddAnimationClipWhenDifferentOrMissing(this UnityEngine.Animation animation, AnimationClip clip)
     {
         if (animation == null)
         {

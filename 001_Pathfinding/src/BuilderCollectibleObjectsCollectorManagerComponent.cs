@@ -190,7 +190,7 @@ public class BuilderCollectibleObjectsCollectorManagerComponent : MonoBehaviour
 			if (droppingProgress.keys.Last().time <= completed_data.time)
 			{
 				GameRoot.Instance.MovementGrid.SetNodePositionY(completed_data.cell, completed_data.destinationPosition.y);
-				GameRoot.Instance.MovementGrid.SetWalkability(completed_data.cell, true);
+				GameRoot.Instance.MovementGrid.SetWalkability(completed_data.cell, true, true, true);
 				GameRoot.Instance.PlacementGrid.SetPlacementValidityForCell(completed_data.cell, false);
 
 				CompletedPartsData.RemoveAt(completed_part_data_index);

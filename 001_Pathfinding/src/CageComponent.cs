@@ -117,7 +117,7 @@ public class CageComponent : MonoBehaviour {
             rigidbody.useGravity = true;
         }
 
-        if (appearSound != null && appearSound.soundName != SoundName.Unknown) {
+        if (appearSound != null && appearSound.soundName != SoundName._none) {
             SoundInfo appearSoundInfo = new SoundInfo(appearSound, true);
             GameRoot.Instance.SoundManager.PlaySound(appearSoundInfo);
         }

@@ -25,7 +25,7 @@ public class CharacterCaller : Destroyable
         this.IsCallInterruptable = isCallInterruptable;
         this.IsCallInterruptableByPlayer = isCallInterruptableByPlayer;
         // Characters found unreachable are skipped for 5 seconds, advanced by Update.
-        this.UnreachableCharactersMemory = new LifetimeListBlackBoxMemoryUnit<ICharacter>( unitLifetime: 5f, reducedUnitLifetime: false );
+        this.UnreachableCharactersMemory = new LifetimeListBlackBoxMemoryUnit<ICharacter>( lifetime: 5f, destroyWhenEmpty: false );
 
         // StartEndModifier and then ValidCellsOnlyModifier trim the checked path at its first
         // blocked cell, so reachability reflects walkable cells only.

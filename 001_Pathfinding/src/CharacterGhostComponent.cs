@@ -112,7 +112,7 @@ public class CharacterGhostComponent : MonoBehaviour {
 
     private void PlayGhostSound() {
         // A sound name of None means no ghost sound is played.
-        if(ghostSound.soundName != SoundGameData.SoundName.None) {
+        if(ghostSound.soundName != SoundName._none) {
             var soundWrapper = new SoundInfo(ghostSound, true);
             soundWrapper.Position = new Vector3Transform(this.transform);
             GameRoot.Instance.SoundManager.PlaySound(soundWrapper);

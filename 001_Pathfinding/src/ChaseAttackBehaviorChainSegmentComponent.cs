@@ -17,7 +17,7 @@ public class ChaseAttackBehaviorChainSegmentComponent : IBehaviorChainSegmentCom
         if(attackTarget == null)
             throw new System.NullReferenceException("attackTarget");
 
-        var behavior = new ChaseAttackBehavior(Character.AgentAI, attackTarget.AttackTarget);
+        var behavior = new ChaseAttackBehavior(Character.AgentAI, attackTarget.AttackTarget, false, false, true);
 
         return behavior;
     }

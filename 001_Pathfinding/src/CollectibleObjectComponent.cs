@@ -23,7 +23,7 @@ public class CollectibleObjectComponent: MonoBehaviour {
     }
 
     void Awake() {
-        if (this.collectibleType > CollectibleType.Unknown && this.collectibleType < CollectibleType.Bomb) {
+        if (this.collectibleType > CollectibleType._FruitsBegin && this.collectibleType < CollectibleType._FruitsEnd) {
             Fruit fruit = new Fruit(collectibleType, rigidbody, MathUtils.RandomDeviation(lifespan, lifespanDeviation), fruitValue, fruitSmell, burnable);
             this.CollectibleObject = fruit;
             fruit.Exploded += CollectibleObject_Exploaded;

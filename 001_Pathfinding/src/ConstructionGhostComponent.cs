@@ -50,7 +50,7 @@ public class ConstructionGhostComponent : MonoBehaviour {
 		
 		SoundSourcePosition = new Vector3Transform(soundSource);
 
-		Progress = new ValueObject<float>(this);
+		Progress = new ValueObject<float>(this, false);
 		Progress.ValueChanged += Progress_ValueChanged;
 
 		if (constructionState == null) throw new System.NullReferenceException("constructionState");
@@ -77,7 +77,7 @@ public class ConstructionGhostComponent : MonoBehaviour {
 	{
 		// SoundName.none turns off the looping construction sound. OnDestroy stops the sound if it
 		// was started.
-		if(constructionSoundInfoData.soundName != SoundName.none)
+		if(constructionSoundInfoData.soundName != SoundName._none)
 		{
 			SoundInfo constructionSoundInfo = new SoundInfo(constructionSoundInfoData, false);
 			constructionSoundInfo.Loop = true;
@@ -122,7 +122,7 @@ public class ConstructionGhostComponent : MonoBehaviour {
 
 	private void PlayConstructionFinishedSound()
 	{
-		if(constructionFinishedSoundInfoData.soundName != SoundName.none)
+		if(constructionFinishedSoundInfoData.soundName != SoundName._none)
 		{
 			SoundInfo constructionFinishedSoundInfo = new SoundInfo(constructionFinishedSoundInfoData, true);
 			constructionFinishedSoundInfo.Position = SoundSourcePosition;

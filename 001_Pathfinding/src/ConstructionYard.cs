@@ -194,7 +194,7 @@ public class ConstructionYard : Structure, IWorkTarget, IConstructionYard
             ConstructionSpotsCells = this.CellsAroundPlacementMask;
         }
 
-        ConstructionCellsGraphs = new CellsGraphs(ConstructionSpotsCells);
+        ConstructionCellsGraphs = new CellsGraphs(ConstructionSpotsCells, true);
     }
 
     private void GetherDataForNewStructure()

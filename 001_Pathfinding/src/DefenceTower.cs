@@ -300,7 +300,7 @@ public class DefenceTower : Structure
         IsFlamerFiring = new ValueObject<bool>(this, false);
         IsFlamerFiring.ValueChanged += new EventHandler<ValueChangedEventArgs<bool>>(IsFlamerFiring_ValueChanged);
 
-        DefenceTowerType = new ValueObject<DefenceTowerMode>(this, DefenceTowerMode._none);
+        DefenceTowerType = new ValueObject<DefenceTowerMode>(this, false);
         DefenceTowerType.ValueChanged += new EventHandler<ValueChangedEventArgs<DefenceTowerMode>>(DefenceTowerType_ValueChanged);
 
         // Validation
@@ -651,7 +651,7 @@ public class DefenceTower : Structure
                 FlameThrowerDataObject.flameThrower.gameObject.SetActive(true);
                 StructureNameTextGUIModel.Text = FlameThrowerDataObject.displayName;
                 // If there is a flamethrower sound, save its infoInfoData to create a new one when flame thrower activats
-                if (FlameThrowerDataObject.flameSound != null && FlameThrowerDataObject.flameSound.soundName != SoundName._NONE_)
+                if (FlameThrowerDataObject.flameSound != null && FlameThrowerDataObject.flameSound.soundName != SoundName._none)
                 {
                     // Stored as info and not played here; IsFlamerFiring_ValueChanged plays it
                     // each time firing starts.
@@ -668,7 +668,7 @@ public class DefenceTower : Structure
                 StructureNameTextGUIModel.Text = FearTowerDataObject.displayName;
 
                 if (FearTowerDataObject.activationSound != null &&
-                    FearTowerDataObject.activationSound.soundName != SoundName._NONE_)
+                    FearTowerDataObject.activationSound.soundName != SoundName._none)
                 {
                     FearTowerActivationSoundInfo = new SoundInfo(FearTowerDataObject.activationSound, true);
                     FearTowerActivationSoundInfo.Position = SoundPosition;
@@ -680,7 +680,7 @@ public class DefenceTower : Structure
                 StructureNameTextGUIModel.Text = SlowTowerDataObject.displayName;
 
                 if (SlowTowerDataObject.shotSound != null &&
-                    SlowTowerDataObject.shotSound.soundName != SoundName._NONE_)
+                    SlowTowerDataObject.shotSound.soundName != SoundName._none)
                 {
                     SlowTowerShotSoundInfo = new SoundInfo(SlowTowerDataObject.shotSound, true);
                     SlowTowerShotSoundInfo.Position = SoundPosition;

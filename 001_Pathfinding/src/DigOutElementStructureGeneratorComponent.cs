@@ -56,7 +56,7 @@ public class DigOutElementStructureGeneratorComponent : ControlableConstructionY
 		if (lowPosition == null)
 			throw new NullReferenceException("lowPosition");
 
-		GroundEffectEnabled = new ValueObject<bool>();
+		GroundEffectEnabled = new ValueObject<bool>(this, false);
 		GroundEffectEnabled.ValueChanged += GroundEffect_ValueChanged;
 		UpdateGroundParticleEffectState();
 

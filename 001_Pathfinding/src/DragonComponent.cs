@@ -699,19 +699,19 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
         transform.position = tempPosition;
         transform.rotation = tempRotation;
 
-        if (attackMusic.soundName != SoundName.None)
+        if (attackMusic.soundName != SoundName._none)
         {
             AttackMusicSoundInfo = new SoundInfo(attackMusic, true);
         }
 
-        if (wingsFlappingSound.soundName != SoundName.None)
+        if (wingsFlappingSound.soundName != SoundName._none)
         {
             WingsFlappingSoundInfo = new SoundInfo(wingsFlappingSound, false);
             WingsFlappingSoundInfo.Loop = true;
             WingsFlappingSoundInfo.Position = SoundPosition;
         }
 
-        if (dragonTornadingSound.soundName != SoundName.None)
+        if (dragonTornadingSound.soundName != SoundName._none)
         {
             DragonTornadingSoundInfo = new SoundInfo(dragonTornadingSound, false);
             DragonTornadingSoundInfo.Loop = true;
@@ -812,7 +812,7 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
 
         if (IsBreathing.Value)
         {
-            if (breathSound.soundName != SoundName.None && BreathingSoundData == null)
+            if (breathSound.soundName != SoundName._none && BreathingSoundData == null)
             {
                 SoundInfo breathSoundInfo = new SoundInfo(breathSound);
                 breathSoundInfo.Loop = true;
@@ -1249,7 +1249,7 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
                 DragonAnimation.CrossFade(DestroyStructureAnimState.name, 0.5f);
                 DragonAnimation.Sample();
 
-                if (destroyStructureSound.soundName != SoundName.None)
+                if (destroyStructureSound.soundName != SoundName._none)
                 {
                     SoundInfo destAnimSoundInfo = new SoundInfo(destroyStructureSound, true);
                     destAnimSoundInfo.Position = SoundPosition;
@@ -1366,7 +1366,7 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
         if (IdleSoundInterval.Update(dTime) > 0)
         {
             var soundInfo = idleSounds.GetRandomSoundInfo(SoundPosition, true);
-            if (soundInfo != null && soundInfo.SoundName != SoundName.None)
+            if (soundInfo != null && soundInfo.SoundName != SoundName._none)
             {
                 var soundData = GameRoot.Instance.SoundManager.PlaySound(soundInfo);
                 AddSoundToControlled(soundData);
@@ -1648,7 +1648,7 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
                 DragonAnimation.CrossFade(FireballStrikeAnimState.name, 0.5f);
                 DragonAnimation.Sample();
 
-                if (fireballingSound.soundName != SoundName.None)
+                if (fireballingSound.soundName != SoundName._none)
                 {
                     SoundInfo fireballingSoundInfo = new SoundInfo(fireballingSound, true);
                     fireballingSoundInfo.Position = SoundPosition;
@@ -2012,7 +2012,7 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
 
         // The roar sound starts once, at its set point in the clip; RoarSoundData is cleared when
         // the roar ends so the next roar can play it again.
-        if (roarSound.soundName != SoundName.None && RoarSoundData == null && RoarTowerAnimState.normalizedTime >= roarSoundStartPositionInAnimation)
+        if (roarSound.soundName != SoundName._none && RoarSoundData == null && RoarTowerAnimState.normalizedTime >= roarSoundStartPositionInAnimation)
         {
             SoundInfo roarSoundInfo = new SoundInfo(roarSound, true);
             roarSoundInfo.Position = SoundPosition;
@@ -2209,7 +2209,7 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
         {
             DragonAnimation.Play(DrinkAnimState.name);
 
-            if (drinkingSound.soundName != SoundName.None)
+            if (drinkingSound.soundName != SoundName._none)
             {
                 SoundInfo drinkingSoundInfo = new SoundInfo(drinkingSound, true);
                 drinkingSoundInfo.Position = SoundPosition;
@@ -2262,7 +2262,7 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
                     DragonAnimation.Stop();
                     DragonAnimation.Play(DrinkAnimState.name);
 
-                    if (drinkingSound.soundName != SoundName.None)
+                    if (drinkingSound.soundName != SoundName._none)
                     {
                         SoundInfo drinkingSoundInfo = new SoundInfo(drinkingSound, true);
                         drinkingSoundInfo.Position = SoundPosition;
@@ -2352,7 +2352,7 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
 
             SoundInfoData currentLandingSound = IsOnTower ? landingOnTowerSound : landingSound;
 
-            if (currentLandingSound.soundName != SoundName.None)
+            if (currentLandingSound.soundName != SoundName._none)
             {
                 SoundInfo leaningSoundInfo = new SoundInfo(currentLandingSound, true);
                 leaningSoundInfo.Position = SoundPosition;
@@ -2468,7 +2468,7 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
             Vector3 destinationCircleCenter3D = new Vector3(destinationCircleCenter.x, destinationPosition.y, destinationCircleCenter.y);
 
             MathUtils.CircleCircleTangentsResult tangents = MathUtils.CircleCircleTangent2(startCircleCenter, startRadius, destinationCircleCenter, destinationRadius);
-            int tangentsCount = tangents.tangentsCount;
+            int tangentsCount = (int)tangents.tangentsCount;
 
             Vector2 exteriorTangentLeftP1 = tangents.exteriorTangentLeftP1;
             Vector2 exteriorTangentLeftP2 = tangents.exteriorTangentLeftP2;

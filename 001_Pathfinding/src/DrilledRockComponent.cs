@@ -100,7 +100,7 @@ public class DrilledRockComponent : MonoBehaviour {
 			deactivateOnCompleted.Deactivate();
 		}
 
-		if(soundInfoData.soundName != SoundName.None) {
+		if(soundInfoData.soundName != SoundName._none) {
 			SoundInfo info = new SoundInfo(soundInfoData);
 			info.AutoDestroy = true;
 			info.Position = new Vector3Wrapper(soundSource.position);

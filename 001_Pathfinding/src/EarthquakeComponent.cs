@@ -49,7 +49,7 @@ public class EarthquakeComponent : MonoBehaviour
         this.CurrentCamera = GameRoot.Instance.CameraManager.MainCamera.Value;
         this.FearInterval = new Interval(this.fearRefreshInterval);
         
-        if (this.effectSound.soundName != SoundName.None)
+        if (this.effectSound.soundName != SoundName._none)
         {
             SoundInfo soundInfo = new SoundInfo(this.effectSound);
             soundInfo.Loop = true;
@@ -197,7 +197,7 @@ public class EarthquakeComponent : MonoBehaviour
                 structures[i] = null;
             }
         }
-        structures = structures.RemoveAll(null);
+        structures = structures.RemoveAll(x => x == null);
         if (structures.Length == 0)
         {
             return;
@@ -242,7 +242,7 @@ public class EarthquakeComponent : MonoBehaviour
                 structures[i] = null;
             }
         }
-        structures = structures.RemoveAll(null);
+        structures = structures.RemoveAll(x => x == null);
         if (structures.Length == 0)
         {
             return;

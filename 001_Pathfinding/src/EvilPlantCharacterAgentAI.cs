@@ -26,18 +26,18 @@ public class EvilPlantCharacterAgentAI : Destroyable, IAgentAI, IStatusAI
         Memory = new BlackBoxMemory();
         // Each spell target component added to the agent root routes that spell to the matching
         // handler here.
-        BlastSpellTargetDelegated blastDelegate = OnBlast;
+        BlastSpellTargetDelegated blastDelegate = new BlastSpellTargetDelegated(OnBlast);
         Character.AgentRoot.AddComponent<BlastSpellTargetComponent>().BlastSpellTarget = blastDelegate;
         
-        HasteSpellTargetDelegated hasteDelegate = OnHaste;
+        HasteSpellTargetDelegated hasteDelegate = new HasteSpellTargetDelegated(OnHaste);
         Character.AgentRoot.AddComponent<HasteSpellTargetComponent>().HasteSpellTarget = hasteDelegate;
-        SlowSpellTargetDelegated slowDelegate = OnSlow;
+        SlowSpellTargetDelegated slowDelegate = new SlowSpellTargetDelegated(OnSlow);
         Character.AgentRoot.AddComponent<SlowSpellTargetComponent>().SlowSpellTarget = slowDelegate;
-        ReplenishSpellTargetDelegated replenishDelegate = OnReplenish;
+        ReplenishSpellTargetDelegated replenishDelegate = new ReplenishSpellTargetDelegated(OnReplenish);
         Character.AgentRoot.AddComponent<ReplenishSpellTargetComponent>().ReplenishSpellTarget = replenishDelegate;
-        BurnSpellTargetDelegated burnDelegate = OnBurn;
+        BurnSpellTargetDelegated burnDelegate = new BurnSpellTargetDelegated(OnBurn);
         Character.AgentRoot.AddComponent<BurnSpellTargetComponent>().BurnSpellTarget = burnDelegate;
-        GrowthSpellTargetDelegated growthDelegate = OnGrowth;
+        GrowthSpellTargetDelegated growthDelegate = new GrowthSpellTargetDelegated(OnGrowth);
         Character.AgentRoot.AddComponent<GrowthSpellTargetComponent>().GrowthSpellTarget = growthDelegate;
     }
     

@@ -84,7 +84,7 @@ public class ExtractorComponent : MonoBehaviour
 		if (deltaTime == 0)
 			return;
 
-		SmoothSpeed.UpdateMode updateMode = extractor.IsWorking ? SmoothSpeed.UpdateMode.Up : SmoothSpeed.UpdateMode.Down;
+		SmoothSpeed.UpdateMode updateMode = extractor.IsWorking ? SmoothSpeed.UpdateMode.Acceleration : SmoothSpeed.UpdateMode.Deacceleration;
 		SmoothSpeed.Update(deltaTime, updateMode);
 		if (knivesAnim != null)
 		{

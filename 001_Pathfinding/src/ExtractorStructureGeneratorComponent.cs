@@ -89,7 +89,7 @@ public class ExtractorStructureGeneratorComponent : StructureGeneratorComponent
 			return;
 		}
 		
-		SmoothSpeed.UpdateMode soundVolumeMode = (Extractor.IsWorking) ? SmoothSpeed.UpdateMode.Forward : SmoothSpeed.UpdateMode.Backward;
+		SmoothSpeed.UpdateMode soundVolumeMode = (Extractor.IsWorking) ? SmoothSpeed.UpdateMode.Acceleration : SmoothSpeed.UpdateMode.Deacceleration;
 		SoundVolume.Update(deltaTime, soundVolumeMode);
 		
 		ExtractorWorkSoundData.Volume = SoundVolume.CurrentSpeed;

@@ -48,7 +48,7 @@ public class FlyForHugeSpiderComponent : MonoBehaviour
 
         // The looping fly sound is created once and stopped straight away, so later flights only
         // need Play and Stop.
-        if (flySoundInfoData.soundName != SoundNames.None)
+        if (flySoundInfoData.soundName != SoundName._none)
         {
             SoundInfo flySoundInfo = new SoundInfo(flySoundInfoData, false);
             flySoundInfo.Loop = true;

@@ -81,7 +81,7 @@ public class FruitCollectorStructureGeneratorComponent : StructureGeneratorCompo
 			return;
 		}
 		
-		SmoothSpeed.UpdateMode soundVolumeMode = (FruitCollector.IsWorking) ? SmoothSpeed.UpdateMode.Forward : SmoothSpeed.UpdateMode.Backward;
+		SmoothSpeed.UpdateMode soundVolumeMode = (FruitCollector.IsWorking) ? SmoothSpeed.UpdateMode.Acceleration : SmoothSpeed.UpdateMode.Deacceleration;
 		SoundVolume.Update(deltaTime, soundVolumeMode);
 		
 		FruitCollectorWorkSoundData.Volume = SoundVolume.CurrentSpeed;

@@ -218,7 +218,7 @@ public class FruitPlantComponent : BaseDestroyableMonoBehaviour, IBurnSpellTarge
 
 	private void InitializeSound()
 	{
-		if (releaseSoundInfoData.soundName != Sound.None)
+		if (releaseSoundInfoData.soundName != SoundName._none)
 		{
 			ReleaseSoundInfo = new SoundInfo(releaseSoundInfoData, true);
 			ReleaseSoundInfo.Position = SoundSourcePosition;

@@ -129,7 +129,7 @@ public class GateStructureGeneratorComponent : StructureGeneratorComponent
 		SetWalkableCells(true);
 		
 		// Play gate opening sound
-		if (openingSound != null && openingSound.soundName != SoundName.None)
+		if (openingSound != null && openingSound.soundName != SoundName._none)
 		{
 			SoundInfo openGateSound = new SoundInfo(openingSound, true);
 			openGateSound.Position = new Vector3Transform(this.Structure.Transform);
@@ -154,7 +154,7 @@ public class GateStructureGeneratorComponent : StructureGeneratorComponent
 		SetWalkableCells(false);
 		
 		// Play gate closing sound
-		if (closingSound != null && closingSound.soundName != SoundName.None)
+		if (closingSound != null && closingSound.soundName != SoundName._none)
 		{
 			SoundInfo closeGateSound = new SoundInfo(closingSound, true);
 			closeGateSound.Position = new Vector3Transform(this.Structure.Transform);

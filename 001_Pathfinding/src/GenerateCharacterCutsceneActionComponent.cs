@@ -27,7 +27,7 @@ public class GenerateCharacterCutsceneActionComponent : ICutsceneActionComponent
         base.OnDoAction(controller);
 
         // At least one of characterType or characterPrefab is required.
-        if(characterType == CharacterType.Undefined && characterPrefab == null)
+        if(characterType == CharacterType.undefined && characterPrefab == null)
         {
             throw new GameException("characterType must be diffeent than CharacterType.undefined or characterPrefab must not be null.");
         }

@@ -21,7 +21,7 @@ public class GoToBehaviorChainSegmentComponent : IBehaviorChainSegmentComponent
             target = transform;
 
 		IVector3 destination = new Vector3Transform(target);
-        var behavior = new GoToBehavior(character.AgentAI, destination);
+        var behavior = new GoToBehavior(character.AgentAI, destination, false, false);
 
         behavior.MovementType = movementType;
 		behavior.SuccessfulDistanceFromTarget = successfulDistanceFromTarget;
@@ -39,7 +39,7 @@ public class GoToBehaviorChainSegmentComponent : IBehaviorChainSegmentComponent
 				Vector3 positionInFormation;
 				charactersGroup.CalculatePositionInFormationWorld(destination.Vector3, obj, out positionInFormation);
 
-				var movement = new GoToBehavior(obj.AgentAI, new Vector3Wrapper(positionInFormation));
+				var movement = new GoToBehavior(obj.AgentAI, new Vector3Wrapper(positionInFormation), false, false);
                 movement.MovementType = movementType;
 				movement.SuccessfulDistanceFromTarget = successfulDistanceFromTarget;
                 obj.AgentAI.Behavior = movement;

@@ -649,7 +649,7 @@ public class GoodBadStatueComponent : BaseDestroyableMonoBehaviour, IWorkTarget
             return new Tuple<Vector3, Quaternion>(character.Position, character.Orientation);
         }
 
-        SOLRENEXTower[] possibleNestsPlaces = GameRoot.Instance.StructuresCollection.GetSOLRENEXTowers();
+        PSITower[] possibleNestsPlaces = GameRoot.Instance.StructuresCollection.GetPSITowers();
         if (possibleNestsPlaces.Length > 0)
         {
             return new Tuple<Vector3, Quaternion>(possibleNestsPlaces[UnityEngine.Random.Range(0, possibleNestsPlaces.Length)].Position, Quaternion.identity);

@@ -434,7 +434,7 @@ public class Guardians : Structure, IStructure, IGuardians
 
         // The new character is created through a broadcast at the inside area before the held one
         // is destroyed.
-        Messenger.Broadcast(MessangerMessage.CreateCharacter, new CreateCharecterMessage(charecterCreationData, convertPosition, convertRotation));
+        Messenger.Broadcast(MessangerMessage.CreateCharacter, new CreateCharecterMessage(charecterCreationData, convertPosition, convertRotation, null));
 
         MimsWorkerCurrentlyConverting.Object.Destroy();
     }
@@ -447,7 +447,7 @@ public class Guardians : Structure, IStructure, IGuardians
         CharacterCreationData charecterCreationData = new CharacterCreationData();
         charecterCreationData.CharacterType = CharacterType.MimsWorker;
 
-        Messenger.Broadcast(MessangerMessage.CreateCharacter, new CreateCharecterMessage(charecterCreationData, convertPosition, convertRotation));
+        Messenger.Broadcast(MessangerMessage.CreateCharacter, new CreateCharecterMessage(charecterCreationData, convertPosition, convertRotation, null));
 
         MimsGuardianCurrentlyConverting.Object.Destroy();
     }

@@ -100,8 +100,8 @@ public class HouseStructureGeneratorComponent : StructureGeneratorComponent
 
 		// A door sound is required: with _none the house would fail here during Awake rather than
 		// silently staying mute.
-		if(doorSound.soundName == GameConfig.SoundName._none)
-			throw new GameException("doorSound.soundName cannot be " + GameConfig.SoundName._none);
+		if(doorSound.soundName == SoundName._none)
+			throw new GameException("doorSound.soundName cannot be " + SoundName._none);
 
 		DoorSoundInfo = new SoundInfo(doorSound, true);
 		DoorSoundInfo.Position = DoorSoundSourcePosition;

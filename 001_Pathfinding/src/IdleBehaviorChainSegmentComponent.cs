@@ -19,7 +19,7 @@ public class IdleBehaviorChainSegmentComponent : IBehaviorChainSegmentComponent
         // second of scaled time.
         CurrentTime = duration;
 
-        var behavior = new IdleBehavior(character.AgentAI);
+        var behavior = new IdleBehavior(character.AgentAI, false, false);
 
         return behavior;
     }

@@ -21,7 +21,7 @@ public class LookAtBehaviorChainSegmentComponent : IBehaviorChainSegmentComponen
 
         IVector3 targetPosition = new Vector3Transform(target);
 
-        var behavior = new LookAtBehavior(Character.AgentAI, targetPosition);
+        var behavior = new LookAtBehavior(Character.AgentAI, targetPosition, false, false);
 
         return behavior;
     }

@@ -70,7 +70,7 @@ public class MachineWithMetalEyeStructureGeneratorComponent : StructureGenerator
 		if (soundPosition == null)
 			soundPosition = transform;
 
-		if (workSound.soundName != GameConfig.SoundName._none)
+		if (workSound.soundName != SoundName._none)
 		{
 			SoundInfo soundInfo = new SoundInfo(workSound, false);
 			soundInfo.Loop = true;
@@ -172,7 +172,7 @@ public class MachineWithMetalEyeStructureGeneratorComponent : StructureGenerator
 	{
 		if (hasteTargets)
 		{
-			TechnologyData hasteTechnologyData = GameRoot.Instance.TechnologyDataManager.GetTechnologyData(GameConfig.TechnologyName.Haste);
+			TechnologyData hasteTechnologyData = GameRoot.Instance.TechnologyDataManager.GetTechnologyData(TechnologyName.Haste);
 			HasteSpellData hasteData = new HasteSpellData(hasteTechnologyData);
 
 			character.CharacterModel.AddHaste(hasteDuration, hasteData.HasteValue);

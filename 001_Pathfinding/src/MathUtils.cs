@@ -482,7 +482,7 @@ public static class MathUtils
 	/// <param name="upVector">
 	/// Вектор оси вращения
 	/// </param>
-	public static Vector3 RotateVector(Vector3 vector, float angle, Vector3 upVector)
+	public static Vector3 RotateVector(this Vector3 vector, float angle, Vector3 upVector)
 	{
 		return Quaternion.AngleAxis(angle, upVector) * vector;
 	}

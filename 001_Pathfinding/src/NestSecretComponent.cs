@@ -60,9 +60,9 @@ public class NestSecretComponent : MonoBehaviour {
 
     private IEnumerable UpdateSequence() {
 
-        if(music.soundName != SoundName.None) {
+        if(music.soundName != SoundName._none) {
 
-            var soundInfo = new SoundInfo(music, loop: true);
+            var soundInfo = new SoundInfo(music) { Loop = true };
 
             if(musicController != null) {
                 musicController.PlaySoundNow(soundInfo, 1.0f);

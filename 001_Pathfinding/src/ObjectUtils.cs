@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 
-public partial class ObjectUtils
+public static partial class ObjectUtils
 {
     /// <summary>
     /// Returns whether any bounds were found; finalBounds covers every collected renderer bounds.
@@ -11,7 +11,16 @@ public partial class ObjectUtils
         return CalculateBounds( gameObject, out finalBounds, activeOnly, null );
     }
 
-    public static bool CalculateBounds( Transform gameObject, out Bounds finalBounds ) {		
+    public static bool CalculateBounds( Transform gameObject, out Bounds finalBounds, bool activeOnly, Predicate<Renderer> predicate ) {
+        var boundsList = GetherAllRenderersBounds( gameObject, activeOnly, predicate );
+        finalBounds = boundsList.Count > 0 ? boundsList[0] : new Bounds();
+        for( int i = 1 ; i < boundsList.Count ; i++ ) {
+            finalBounds.Encapsulate( boundsList[i] );
+        }
+        return boundsList.Count > 0;
+    }
+
+    public static bool CalculateBounds( this Transform gameObject, out Bounds finalBounds ) {		
         return CalculateBounds( gameObject, out finalBounds, false );
 	}
 	
@@ -60,7 +69,7 @@ public partial class ObjectUtils
         return boundsList;
     }
 
-    public static void Destroy( GameObject gameObject ) {
+    public static void Destroy( this GameObject gameObject ) {
         if( gameObject == null ) {
             return;
         } 
@@ -75,7 +84,7 @@ public partial class ObjectUtils
         }               
     }
 
-    public static void Destroy( Transform transform ) {
+    public static void Destroy( this Transform transform ) {
         if( transform == null ) {
             return;
         }
@@ -88,7 +97,7 @@ public partial class ObjectUtils
     /// can tear down the owner found above it. Unlike Destroy, a null gameObject is not guarded
     /// here.
     /// </summary>
-    public static void DestroyFindDestroyableUp( GameObject gameObject ) {
+    public static void DestroyFindDestroyableUp( this GameObject gameObject ) {
         var destroyableObjectComp = ObjectUtils.FindComponentUp<DestroyableObjectComponent>( gameObject.transform );
         if( destroyableObjectComp != null ) {
             destroyableObjectComp.Destroy();
@@ -129,7 +138,7 @@ public partial class ObjectUtils
     /// Checks this transform first, then each parent; returns null when the root is passed without
     /// a match. A null start transform returns null.
     /// </summary>
-    public static T FindComponentUp<T>( Transform transform ) where T : Component {
+    public static T FindComponentUp<T>( this Transform transform ) where T : Component {
         T comp = null;       
         while( comp == null && transform != null) {
             comp = transform.GetComponent<T>();
@@ -143,7 +152,7 @@ public partial class ObjectUtils
     /// Depth-first search that returns the first match, checking the node itself before its
     /// children.
     /// </summary>
-    public static T FindComponentDown<T>( Transform transform ) where T : Component {
+    public static T FindComponentDown<T>( this Transform transform ) where T : Component {
         if (transform == null) {
             throw new ArgumentNullException("transform");
         }
@@ -166,7 +175,7 @@ public partial class ObjectUtils
     /// <summary>
     /// Same search, but throws MissingComponentException instead of returning null.
     /// </summary>
-    public static T FindComponentDownSafe<T>( Transform transform ) where T : Component {
+    public static T FindComponentDownSafe<T>( this Transform transform ) where T : Component {
         T comp = FindComponentDown<T>( transform );
         if( comp == null ) {
             throw new MissingComponentException( typeof(T).Name );
@@ -175,7 +184,7 @@ public partial class ObjectUtils
         return comp;
     }
 
-    public static List<T> FindComponentsDown<T>( Transform transform ) where T : Component {
+    public static List<T> FindComponentsDown<T>( this Transform transform ) where T : Component {
         var gethered = new List<T>();
         ObjectUtils.FindComponentsDown<T>( transform, gethered );
         return gethered;
@@ -204,7 +213,7 @@ public partial class ObjectUtils
         }
     }
 
-    public static T AddOrRetriveComponent<T>( GameObject gameObject ) where T : Component {
+    public static T AddOrRetriveComponent<T>( this GameObject gameObject ) where T : Component {
         if( gameObject == null ) {
             throw new System.ArgumentNullException("gameObject");
         }
@@ -221,7 +230,7 @@ public partial class ObjectUtils
     /// The exception message lists the names from this object up to the root, e.g.
     /// "Hand&lt;-Arm&lt;-Body".
     /// </summary>
-    public static T SafeGetComponent<T>( GameObject gameObject ) where T : Component {
+    public static T SafeGetComponent<T>( this GameObject gameObject ) where T : Component {
         if( gameObject == null ) {
             throw new System.ArgumentNullException( "gameObject" );
         } 

@@ -8,7 +8,7 @@ public class OnClickPlaySoundComponent : MonoBehaviour {
 	
 	void Awake() {
 		// With Sound.None no SoundInfo is built, so a click stays silent.
-		if(actionSound.soundName != Sound.None) {
+		if(actionSound.soundName != SoundName._none) {
 			this.ActionSoundInfo = new SoundInfo(actionSound, true);
 		}
 	}

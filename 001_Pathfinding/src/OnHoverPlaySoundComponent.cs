@@ -9,7 +9,7 @@ public class OnHoverPlaySoundComponent : MonoBehaviour {
 	public ISoundData HoverSoundData { get; set; }
 	
 	void Awake() {
-		if(hoverSound.soundName != Sound.None) {
+		if(hoverSound.soundName != SoundName._none) {
 			this.HoverSoundInfo = new SoundInfo(hoverSound, true);
 		}
 	}

@@ -8,7 +8,7 @@ public class PlantsButtonControlComponent : BaseGUIModelBasedControlComponent {
 	public SeedsGUIModels registeredSeedModel;
 
 	protected override void OnAwake() {
-		if( registeredSeedModel != SeedsGUIModels.None ) {
+		if( registeredSeedModel != SeedsGUIModels.undefined ) {
 			this.registeredGUIModelName = registeredSeedModel.ToString();
 		}
 		

@@ -3,7 +3,7 @@ using System;
 
 public class PlantsPlacingGUIModelComponent : GUIModelComponent 
 {
-	public SeedsGUIModels registerSeedGUIModel = SeedsGUIModels.ModelUndefinded;
+	public SeedsGUIModels registerSeedGUIModel = SeedsGUIModels.undefined;
 	public GameObject plantPrefab;
 	
     /// <summary>
@@ -17,7 +17,7 @@ public class PlantsPlacingGUIModelComponent : GUIModelComponent
 		GUIModel = new PlantPlacingGUIModel(plantPrefab);
 		
 		// The seed enum name is used only when no explicit registerName is set.
-		if(string.IsNullOrEmpty(registerName) && registerSeedGUIModel != SeedsGUIModels.ModelUndefinded)
+		if(string.IsNullOrEmpty(registerName) && registerSeedGUIModel != SeedsGUIModels.undefined)
 			registerName = registerSeedGUIModel.ToString();
 
 		base.OnAwake();

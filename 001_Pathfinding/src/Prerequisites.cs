@@ -44,6 +44,24 @@ public class Prerequisites : IPrerequisites
     public ConsciousCollection<ICondition> Conditions { get; protected set; }
 
     /// <summary>
+    /// The conditions that are costs, in their order; empty when there are none.
+    /// </summary>
+    public ICost[] FindCosts()
+    {
+        var costs = new System.Collections.Generic.List<ICost>();
+        foreach (ICondition condition in Conditions)
+        {
+            ICost cost = condition as ICost;
+            if (cost != null)
+            {
+                costs.Add(cost);
+            }
+        }
+
+        return costs.ToArray();
+    }
+
+    /// <summary>
     /// Every add or remove recomputes the state, so it matches the current set of conditions.
     /// </summary>
     private void Conditions_CollectionChanged(

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class SeedsGUIModelNameProviderComponent : GUIModelNameProviderComponent 
 {
-    public SeedsGUIModels guiModelName = SeedsGUIModels.ModelUndefinded;
+    public SeedsGUIModels guiModelName = SeedsGUIModels.undefined;
 
     protected override string OnGetGuiModelName()
     {

@@ -30,7 +30,7 @@ public class ShowInfoWindowsSequenceComponent : MonoBehaviour
         {
             return;
         }
-        InfoWindowData data = infoWindowDataSequence[CurrentIndex].ConvertToInfoWindowData();
+        IInfoWindowData data = infoWindowDataSequence[CurrentIndex].ConvertToInfoWindowData();
         GameRoot.Instance.InfoWindowManager.Show(data, InfoWindow_Closed);
     }
 

@@ -16,7 +16,7 @@ public class SoundInfo : ISoundInfo
 	public SoundInfo (SoundName soundName, AudioSourceType audioSourceType) : this()
 	{
 		// _unknown is rejected so every public path yields a named sound.
-		if (soundName == SoundName._unknown)
+		if (soundName == SoundName._none)
 		{
 			throw new GameException("SoundName cannot be: " + soundName);
 		}

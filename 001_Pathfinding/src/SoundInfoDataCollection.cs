@@ -8,7 +8,7 @@ public class SoundInfoDataCollection {
     /// <summary>
     /// Returns null when there are no sounds, so callers must check before playing.
     /// </summary>
-    public ISoundInfo GetRandomSoundInfo(IVector3 soundSource, bool autoDestroy) {
+    public ISoundInfo GetRandomSoundInfo(IVector3 soundSource, bool autoDestroy = true) {
         if (sounds == null || sounds.Length == 0) {
             return null;
         }

@@ -35,7 +35,7 @@ public class SoundManager : ISoundManager {
     /// replaced silently.
     /// </summary>
     public  void                                    RegisterSound(SoundName soundName, AudioClip audioClip) {
-        if (soundName == SoundName.None) {
+        if (soundName == SoundName._none) {
             throw new GameException("SoundName to register cannot be: " + soundName);
         }
         if (AudioClips.ContainsKey(soundName)) {

@@ -53,7 +53,7 @@ public class SpawnGameObjectByCurvesAsGameEventComponent: MonoBehaviour {
             spawnTransform = transform;
         }
 
-        if (spawnAsGameEventType == GameEventType.Unknown) {
+        if (spawnAsGameEventType == GameEventType._unknown) {
             // Unknown is rejected here so a misconfigured spawner fails on load rather than
             // creating untyped events.
             throw new GameException("spawnAsGameEventType cannot be _unknown");

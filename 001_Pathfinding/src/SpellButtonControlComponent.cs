@@ -12,7 +12,7 @@ public class SpellButtonControlComponent : BaseGUIModelBasedControlComponent {
 	protected override void OnAwake() {
 		// A chosen enum overrides registeredGUIModelName, and it is set before base.OnAwake
 		// resolves the model.
-		if( registeredSpellModel != SpellsGUIModels.None ) {
+		if( registeredSpellModel != SpellsGUIModels.undefined ) {
 			this.registeredGUIModelName = registeredSpellModel.ToString();
 		}
 		

@@ -17,7 +17,7 @@ public class SpellGUIModelComponent : GUIModelComponent
 
     public float spellCooldown = 2.0f;
     public TechnologyName technologyName;
-    public SpellsGUIModels registerSpellGUIModel = SpellsGUIModels.ModelUndefinded;
+    public SpellsGUIModels registerSpellGUIModel = SpellsGUIModels.undefined;
     public SpellRangeType spellRangeType;
     public SpellType spellType;
     public GameObject spellePrefab;
@@ -41,7 +41,7 @@ public class SpellGUIModelComponent : GUIModelComponent
         CooldownState.Action += SpellState_Action;
         GUIModel = CooldownState.GetGUIModel();
 
-        if (string.IsNullOrEmpty(registerName) && registerSpellGUIModel != SpellsGUIModels.ModelUndefinded)
+        if (string.IsNullOrEmpty(registerName) && registerSpellGUIModel != SpellsGUIModels.undefined)
             registerName = registerSpellGUIModel.ToString();
 
         base.OnAwake();

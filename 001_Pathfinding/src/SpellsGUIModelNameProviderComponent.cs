@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class SpellsGUIModelNameProviderComponent : GUIModelNameProviderComponent
 {
-    public SpellsGUIModels guiModelName = SpellsGUIModels.ModelUndefinded;
+    public SpellsGUIModels guiModelName = SpellsGUIModels.undefined;
 
     protected override string OnGetGuiModelName()
     {

@@ -9,7 +9,7 @@ public class StructureButtonControlComponent : BaseGUIModelBasedControlComponent
 	
     protected override void OnAwake()
     {
-		if( registeredStructureModel != StructuresGUIModels.None ) {
+		if( registeredStructureModel != StructuresGUIModels.undefined ) {
 			this.registeredGUIModelName = registeredStructureModel.ToString();
 		}
 

@@ -6,7 +6,7 @@ using System;
 /// </summary>
 public class StructurePlacingGUIModelComponent : GUIModelComponent 
 {
-	public StructuresGUIModels registerStructureGUIModel = StructuresGUIModels.ModelUndefinded;
+	public StructuresGUIModels registerStructureGUIModel = StructuresGUIModels.undefined;
 	public GameObject structurePrefab;
 
     protected override void OnAwake()
@@ -16,7 +16,7 @@ public class StructurePlacingGUIModelComponent : GUIModelComponent
 
 		GUIModel = new StructurePlacingGUIModel(structurePrefab);
 		
-		if(string.IsNullOrEmpty(registerName) && registerStructureGUIModel != StructuresGUIModels.ModelUndefinded)
+		if(string.IsNullOrEmpty(registerName) && registerStructureGUIModel != StructuresGUIModels.undefined)
 			registerName = registerStructureGUIModel.ToString();
 
 		base.OnAwake();

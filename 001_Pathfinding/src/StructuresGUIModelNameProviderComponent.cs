@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class StructuresGUIModelNameProviderComponent : GUIModelNameProviderComponent 
 {
-    public StructuresGUIModels guiModelName = StructuresGUIModels.ModelUndefinded;
+    public StructuresGUIModels guiModelName = StructuresGUIModels.undefined;
 
     protected override string OnGetGuiModelName()
     {

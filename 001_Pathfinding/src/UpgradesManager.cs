@@ -125,39 +125,39 @@ public class UpgradesManager
         {
             // Adding an upgrade needs an entry here, a property, and a call in the matching Update
             // group. An upgrade missing from Update never advances.
-            upgrades.Add(TechnologyName.AnimalsInvent0, ChickenInvent = new UpgradeTimeBasedProgressState(5) { Progress = -1 });
-            upgrades.Add(TechnologyName.AnimalsInvent1, JelozaurInvent = new UpgradeTimeBasedProgressState(5) { Progress = -1 });
-            upgrades.Add(TechnologyName.AnimalsInvent2, RabbitInvent = new UpgradeTimeBasedProgressState(5) { Progress = -1 });
-            upgrades.Add(TechnologyName.AnimalsInvent3, SheepInvent = new UpgradeTimeBasedProgressState(5) { Progress = -1 });
-            upgrades.Add(TechnologyName.FruitsInvent0, BioFruit1Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.FruitsInvent1, BioFruit2Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.FruitsInvent2, BioFruit3Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.FruitsInvent3, FruitRed1Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.FruitsInvent4, FruitRed2Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.FruitsInvent5, FruitBlack1Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.FruitsInvent6, FruitBlack2Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.FruitsInvent7, FruitViolet1Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.FruitsInvent8, FruitViolet2Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.ChickenInvent, ChickenInvent = new UpgradeTimeBasedProgressState(5) { Progress = -1 });
+            upgrades.Add(TechnologyName.JelozaurInvent, JelozaurInvent = new UpgradeTimeBasedProgressState(5) { Progress = -1 });
+            upgrades.Add(TechnologyName.RabbitInvent, RabbitInvent = new UpgradeTimeBasedProgressState(5) { Progress = -1 });
+            upgrades.Add(TechnologyName.SheepInvent, SheepInvent = new UpgradeTimeBasedProgressState(5) { Progress = -1 });
+            upgrades.Add(TechnologyName.BioFruit1Invent, BioFruit1Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.BioFruit2Invent, BioFruit2Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.BioFruit3Invent, BioFruit3Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.FruitRed1Invent, FruitRed1Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.FruitRed2Invent, FruitRed2Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.FruitBlack1Invent, FruitBlack1Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.FruitBlack2Invent, FruitBlack2Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.FruitViolet1Invent, FruitViolet1Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.FruitViolet2Invent, FruitViolet2Invent = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
             upgrades.Add(TechnologyName.TransporterCapacityL2, TransporterCapacityL2 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
             upgrades.Add(TechnologyName.TransporterCapacityL3, TransporterCapacityL3 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
             upgrades.Add(TechnologyName.TransporterCapacityL4, TransporterCapacityL4 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
             upgrades.Add(TechnologyName.TransporterSpeedL2, TransporterSpeedL2 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
             upgrades.Add(TechnologyName.TransporterSpeedL3, TransporterSpeedL3 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
             upgrades.Add(TechnologyName.TransporterRefuelSpeedUp, TransporterRefuelSpeedUp = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.StateBasicIncreaseDamage1, CheapShot = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.StateBasicIncreaseDamage2, MultiShot = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.StateBasicIncreaseDamage3, StrongShot = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.StateSkillReverseEvolution, SkillFruitFreeze = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.StateSkillPositiveHumor, SkillPositiveHumor = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.StateSkillSixthSense, SkillSixthSense = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.StateSkillSuperThrow, SkillSuperThrow = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.StateSkillTelephaty, SkillTelephaty = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.TechnologyEconomy, TechnologyEconomic = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.CheapShot, CheapShot = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.MultiShot, MultiShot = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.StrongShot, StrongShot = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.SkillFruitFreeze, SkillFruitFreeze = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.SkillPositiveHumor, SkillPositiveHumor = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.SkillSixthSense, SkillSixthSense = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.SkillSuperThrow, SkillSuperThrow = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.SkillTelephaty, SkillTelephaty = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.TechnologyEconomic, TechnologyEconomic = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
             upgrades.Add(TechnologyName.TechnologyElectricity, TechnologyElectricity = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
             upgrades.Add(TechnologyName.TechnologyFarm, TechnologyFarm = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.TechnologyFuturePredictionL1, TechnologyFuturePredictionL1 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.TechnologyFuturePredictionL2, TechnologyFuturePredictionL2 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
-            upgrades.Add(TechnologyName.TechnologyFuturePredictionL3, TechnologyFuturePredictionL3 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.TechnologyFuturePredictL1, TechnologyFuturePredictionL1 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.TechnologyFuturePredictL2, TechnologyFuturePredictionL2 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
+            upgrades.Add(TechnologyName.TechnologyFuturePredictL3, TechnologyFuturePredictionL3 = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
             upgrades.Add(TechnologyName.TechnologyVitality, TechnologyVitality = new UpgradeTimeBasedProgressState(10) { Progress = -1 });
         }
 

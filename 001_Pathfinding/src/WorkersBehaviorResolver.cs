@@ -338,8 +338,8 @@ public class WorkersBehaviorResolver : DefaultBehaviorResolver
                 collectBehavior,
                 (prev, collect) => 
                     collect.PathToItemAndDestinationFound 
-                        ? BehaviorChangerResult.Success 
-                        : BehaviorChangerResult.Fail,
+                        ? BehaviorChangerResult.BehaviorB 
+                        : BehaviorChangerResult.BehaviorA,
                 false,
                 true);
 
@@ -526,8 +526,8 @@ public class WorkersBehaviorResolver : DefaultBehaviorResolver
                 reclaimBehavior, 
                 collectBehavior,
                 (prev, collect) => collect.PathToItemAndDestinationFound 
-                    ? BehaviorChangerResult.Success 
-                    : BehaviorChangerResult.Fail,
+                    ? BehaviorChangerResult.BehaviorB 
+                    : BehaviorChangerResult.BehaviorA,
                 false,
                 true);
 
@@ -705,8 +705,8 @@ public class WorkersBehaviorResolver : DefaultBehaviorResolver
                 behavior,
                 (prev, collect) =>
                     collect.PathToItemAndDestinationFound
-                        ? BehaviorChangerResult.Success
-                        : BehaviorChangerResult.Fail,
+                        ? BehaviorChangerResult.BehaviorB
+                        : BehaviorChangerResult.BehaviorA,
                 false,
                 true);
 

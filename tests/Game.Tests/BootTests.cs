@@ -1,0 +1,2 @@
+using Xunit;
+public class BootTests { [Fact] public void Placeholder() { } }
