@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
-        internal static readonly string[] names = new string[32];
-
         public int value { get; set; }
 
         public static implicit operator int(LayerMask mask)
@@ -19,30 +17,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int value)
         {
             return new LayerMask { value = value };
-        }
-
-        public static int NameToLayer(string layerName)
-        {
-            return Array.IndexOf(names, layerName);
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return names[layer] ?? "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-                if (layer >= 0)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
         }
     }
 

@@ -510,13 +510,14 @@ namespace UnityEngine
         public static void LoadLevel(string name, bool additive)
         {
             Action build;
-            if (!levels.TryGetValue(name, out build))
+            if (name == null || !levels.TryGetValue(name, out build))
             {
-                throw new ArgumentException("Level '" + name + "' couldn't be loaded because it has not been registered with the host.");
+                Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been registered with the host.");
+                return;
             }
             if (!additive)
             {
-                foreach (var go in GameObjects().Where(g => g.transform.parent == null && !g.keptOnLoad).ToList())
+                foreach (var go in GameObjects().Where(g => g.transform.parent == null && !g.keptOnLoad && !g.isAsset).ToList())
                 {
                     DestroyNow(go);
                 }

@@ -61,6 +61,15 @@ namespace UnityEngine
             Engine.LoadLevel(name, false);
         }
 
+        /// <summary>
+        /// Makes a prefab: an object outside the scene (never awake, updated or found) that Instantiate
+        /// copies into the scene; objects parented under it belong to it.
+        /// </summary>
+        public static GameObject CreatePrefab(string name)
+        {
+            return new GameObject(name) { isAsset = true };
+        }
+
         public static void Step(float deltaTime)
         {
             Engine.Frame(deltaTime);

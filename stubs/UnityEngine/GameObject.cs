@@ -12,6 +12,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
         internal bool keptOnLoad;
+        internal bool isAsset;
         private string tagValue = "Untagged";
 
         public GameObject() : this("New Game Object")
@@ -66,7 +67,7 @@ namespace UnityEngine
                 }
                 for (var t = transform; t != null; t = t.parent)
                 {
-                    if (!t.gameObject.activeSelfValue)
+                    if (!t.gameObject.activeSelfValue || t.gameObject.isAsset)
                     {
                         return false;
                     }
@@ -130,6 +131,7 @@ namespace UnityEngine
                 }
             }
             var component = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.InitializeSerializedFields(component, 0);
             AttachRaw(component);
             Engine.ComponentAdded(component);
             return component;

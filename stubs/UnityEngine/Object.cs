@@ -325,6 +325,48 @@ namespace UnityEngine
             return engineField ? value : null;
         }
 
+        /// <summary>
+        /// Fills the serialized fields left null the way Unity's serializer does for an object placed in a
+        /// scene: empty strings, arrays and lists, and new instances of [Serializable] classes.
+        /// </summary>
+        public static void InitializeSerializedFields(object target, int depth)
+        {
+            if (depth > 7)
+            {
+                return;
+            }
+            foreach (var field in SerializedFields(target.GetType()))
+            {
+                var type = field.FieldType;
+                if (IsEngineField(field) || field.GetValue(target) != null || typeof(Object).IsAssignableFrom(type))
+                {
+                    continue;
+                }
+                object value = null;
+                if (type == typeof(string))
+                {
+                    value = "";
+                }
+                else if (type.IsArray)
+                {
+                    value = Array.CreateInstance(type.GetElementType(), 0);
+                }
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    value = Activator.CreateInstance(type);
+                }
+                else if (type.IsClass && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    value = Activator.CreateInstance(type);
+                    InitializeSerializedFields(value, depth + 1);
+                }
+                if (value != null)
+                {
+                    field.SetValue(target, value);
+                }
+            }
+        }
+
         private static object New(Type type)
         {
             if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)

@@ -1,2 +1,0 @@
-using Xunit;
-public class BootTests { [Fact] public void Placeholder() { } }
