@@ -12,7 +12,7 @@ using Pathfinding;
 /// AI :
 /// - Implements both IAttackAI and ISensesAI
 /// </summary>
-public class GenericCharacterAgentAI : Destroyable, IAgentAI
+public class GenericCharacterAgentAI : Destroyable, IAgentAI, IMovementAI, ISensesAI, IStatusAI, IAttackAI, IWebSkillAI, IWorkAI, IEatAI, ICollectObjectAI, ISpecialAI
 {
    public GenericCharacterAgentAI(ICharacter character, AIType aIType, bool isAutonomous)
    {

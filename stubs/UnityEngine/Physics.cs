@@ -344,6 +344,7 @@ namespace UnityEngine
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
+        public float maxAngularVelocity { get; set; } = 7f;
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public bool detectCollisions { get; set; } = true;
@@ -479,7 +480,7 @@ namespace UnityEngine
             {
                 w = Vector3.zero;
             }
-            w *= 1f / (1f + angularDrag * dt);
+            w = Vector3.ClampMagnitude(w * (1f / (1f + angularDrag * dt)), maxAngularVelocity);
             angularVelocity = w;
             if (w.sqrMagnitude > 1e-12f)
             {
