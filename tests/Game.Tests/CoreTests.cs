@@ -30,7 +30,7 @@ public class CoreTests : GameTest
         Assert.Same(root.TerrainGrid, Object.FindObjectOfType<GridGeneratorComponent>().GetGrid());
         Assert.Equal(ExampleLevel.GridSize, root.MovementGrid.Width);
         Assert.All(new object[] { root.PlacementGrid, root.GridSystem, root.CursorsManager, root.NotificationCenter, root.DialogBoxManager,
-            root.InfoWindowManager, root.ObjectivesWindowManager, root.IslandWindowManager, root.TerrainCursorObserver,
+            root.InfoWindowManager, root.ObjectivesWindowManager, root.IslandWindowManager, root.TerrainCursorObserver, root.StructureSelector,
             root.CharactersDropObjectManager }, Assert.NotNull);
         Assert.Equal("Restart the level?", root.TextManager.GetText("restartquestion"));
     }
