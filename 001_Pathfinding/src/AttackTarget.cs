@@ -97,14 +97,13 @@ public class CharacterAttackTarget : IAttackTarget
             throw new ArgumentNullException("character");
         }
         Character = character;
-        this.StatusAI = character.AgentAI as IStatusAI;
         this.CharacterBodyCenter = new Vector3Character(character, true);
     }
 
     public ICharacter Character { get; protected set; }
 
     public object Object { get { return this.Character; } }
-    private IStatusAI StatusAI { get; set; }
+    private IStatusAI StatusAI { get { return Character.AgentAI as IStatusAI; } }
     private IVector3 CharacterBodyCenter { get; set; }
 
     /// <summary>

@@ -40,8 +40,8 @@ public class BehaviorManager : IBehaviorManager
 		}
 		else if (currentTime - lastUpdate.lastUpdateTime >= TIME_TO_UPDATE_INTERVAL)
 		{
-			// Pushes the next time forward by the overshoot, e.g. last 1.0 and now 1.4 give 1.8.
-			lastUpdate.lastUpdateTime = currentTime + (currentTime - lastUpdate.lastUpdateTime);
+			// The next interval starts now, e.g. a pass at 1.4 gives the next one at 1.7.
+			lastUpdate.lastUpdateTime = currentTime;
 			increaseTimer = false;
 		}
 

@@ -52,12 +52,11 @@ public class CollectItemBehavior : Behavior {
 	private PathFinder PathFinder { get; set; }
 
 	/// <summary>
-	/// This is true while the path query is pending as well; it becomes false only after the query
-	/// succeeds and the finder is cleared.
+	/// True once the path query has succeeded and the finder is cleared.
 	/// </summary>
 	public bool PathToItemFound
 	{
-		get { return PathFinder != null; }
+		get { return PathFinder == null; }
 	}
 	#endregion
 

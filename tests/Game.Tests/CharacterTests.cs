@@ -10,8 +10,7 @@ public class CharacterTests : GameTest
     [Fact]
     public void CreateCharacterMessageSpawnsAndCountsTheCharacter()
     {
-        var root = Loaded();
-        EngineHost.Build(() => Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker)));
+        var root = CreaturesKit.Level(CreaturesKit.Worker());
 
         var worker = Kit.Spawn(CharacterType.MimsWorker, Vector3.zero);
         EngineHost.Step(0.02f);
@@ -23,10 +22,19 @@ public class CharacterTests : GameTest
     }
 
     [Fact]
+    public void ACharacterTypeWithoutAPrefabIsRefused()
+    {
+        CreaturesKit.Level(CreaturesKit.Worker());
+
+        var error = Assert.Throws<GameException>(() => Kit.Spawn(CharacterType.Bear, Vector3.zero));
+
+        Assert.Contains("'Bear' not found", error.Message);
+    }
+
+    [Fact]
     public void AWorkerSeeingAPredatorRemembersItAndEscapes()
     {
-        Loaded();
-        EngineHost.Build(() => Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker), Kit.Character(CharacterType.Bear, AIType.Predator)));
+        CreaturesKit.Level(CreaturesKit.Worker(), CreaturesKit.Bear());
         var worker = Kit.Spawn(CharacterType.MimsWorker, Vector3.zero);
         var bear = Kit.Spawn(CharacterType.Bear, new Vector3(0f, 0f, 4f));
         EngineHost.Run(0.2f);
@@ -37,12 +45,79 @@ public class CharacterTests : GameTest
     }
 
     [Fact]
+    public void ATiredWorkerRestsInAPoweredHouseWithRoom()
+    {
+        var prefab = CreaturesKit.Worker();
+        prefab.GetComponent<AnimalModelComponent>().exhaustationAlertRatio = 1f;
+        CreaturesKit.Level(prefab);
+        var house = CreaturesKit.PoweredHouse(12, 8);
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(4, 8));
+        EngineHost.Run(0.5f);
+
+        Assert.False(house.IsOpperational());
+        Assert.IsType<WanderBehavior>(worker.AgentAI.Behavior);
+
+        EngineHost.Run(1.5f);
+        Assert.IsType<HousingBehavior>(worker.AgentAI.Behavior);
+        for (int i = 0; i < 1000 && worker.Enabled; i++)
+        {
+            EngineHost.Step(0.02f);
+        }
+        Assert.False(worker.Enabled);
+        Assert.False(house.HasFreeRoom());
+        for (int i = 0; i < 1000 && !worker.Enabled; i++)
+        {
+            EngineHost.Step(0.02f);
+        }
+        Assert.InRange(worker.CharacterModel.Stamina, 99f, 100f);
+    }
+
+    [Fact]
+    public void AWorkerTakingAFruitToTheExtractorKnowsBothPathsWhileWalking()
+    {
+        CreaturesKit.Level(CreaturesKit.Worker());
+        var fruit = CreaturesKit.ExtractorAndFruit(4, 10, 7, 5);
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(4, 4));
+        EngineHost.Run(0.2f);
+
+        var collect = Assert.IsType<CollectToExtractorBehavior>(worker.AgentAI.Behavior);
+        Assert.False(fruit.IsCarried);
+        Assert.True(collect.PathToItemAndDestinationFound);
+    }
+
+    private class PassCounter : IBehaviorResolver
+    {
+        public readonly List<float> Times = new List<float>();
+
+        public bool IsProperResolverForAgent(IAgentAI agent)
+        {
+            Times.Add(Time.time);
+            return false;
+        }
+
+        public bool ResolveAgentBehavior(IAgentAI agent)
+        {
+            return false;
+        }
+    }
+
+    [Fact]
+    public void AllResolversRunAboutEveryThreeTenthsOfASecond()
+    {
+        var root = CreaturesKit.Level(CreaturesKit.Worker());
+        Kit.Spawn(CharacterType.MimsWorker, Vector3.zero);
+        var counter = new PassCounter();
+        root.BehaviorManager.BehaviorResolvers.Add(counter);
+
+        EngineHost.Run(3f);
+
+        Assert.InRange(counter.Times.Count, 9, 11);
+    }
+
+    [Fact]
     public void APredatorStrongerThanAWorkerKillsIt()
     {
-        var root = Loaded();
-        var bearPrefab = Kit.Character(CharacterType.Bear, AIType.Predator);
-        bearPrefab.GetComponent<AnimalModelComponent>().attackDamage = 200;
-        EngineHost.Build(() => Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker), bearPrefab));
+        var root = CreaturesKit.Level(CreaturesKit.Worker(), CreaturesKit.Bear(200));
         var events = new List<string>();
         Messenger.AddListener<CharacterDiesMessage>(MessangerMessage.CharacterDies, m => events.Add("dies"));
         Messenger.AddListener<DestroyedMessage<ICharacter>>(MessangerMessage.CharacterDestroyed, m => events.Add("destroyed"));
@@ -57,5 +132,22 @@ public class CharacterTests : GameTest
         Assert.True(worker.IsDestroyed);
         Assert.Equal(new[] { "dies", "destroyed" }, events);
         Assert.Equal(0, root.ObjectsManager.CharactersManager.MimsWorkersCount.Value);
+    }
+
+    [Fact]
+    public void ADyingCharacterIsNoLongerAnAttackTarget()
+    {
+        CreaturesKit.Level(CreaturesKit.Worker());
+        var worker = Kit.Spawn(CharacterType.MimsWorker, Vector3.zero);
+        EngineHost.Step(0.02f);
+        var target = worker.AgentRoot.GetComponent<AttackTargetComponent>().AttackTarget;
+        Assert.True(target.IsAvailable);
+
+        target.SufferDamage(1000);
+        EngineHost.Step(0.02f);
+
+        Assert.True(worker.CharacterModel.IsDead);
+        Assert.False(worker.IsDestroyed);
+        Assert.False(target.IsAvailable);
     }
 }
