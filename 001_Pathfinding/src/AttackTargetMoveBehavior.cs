@@ -151,9 +151,7 @@ public class AttackTargetMoveBehavior : Behavior {
 				TargetedCharacter = closestCharacterInSensorium.Character;
 				TargetedCharacterAttackTarget = TargetedCharacter.AgentRoot.transform.FindComponentUp<IAttackTargetComponent>().AttackTarget;
 
-				// The range check is made against the main attack target rather than the prey, so
-				// prey is only engaged while the main target is within attack distance.
-				if (AttackAI.IsAttackAttackTargetInDistance(AttackTarget))
+				if (AttackAI.IsAttackAttackTargetInDistance(TargetedCharacterAttackTarget))
 				{
 					MovementAI.RotateToTarget(new Vector3Character(TargetedCharacter));
 				}
@@ -165,7 +163,7 @@ public class AttackTargetMoveBehavior : Behavior {
 			// Relies on TargetedCharacterAttackTarget having been set when the prey was first
 			// picked; it keeps its last value even after TargetedCharacter is cleared.
 			Vector3 attackTargetPosition = TargetedCharacterAttackTarget.Position.Vector3;
-			if (AttackAI.IsAttackAttackTargetInDistance(AttackTarget))
+			if (AttackAI.IsAttackAttackTargetInDistance(TargetedCharacterAttackTarget))
 			{
 				if (!AttackAI.IsAttackAttackTargetOccluded(TargetedCharacterAttackTarget))
 				{

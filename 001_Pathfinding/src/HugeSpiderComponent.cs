@@ -729,9 +729,7 @@ public class HugeSpiderComponent : BaseDestroyableMonoBehaviour, IHealth
             return;
         }
 
-        // Hiding takes priority, so a dead spider with no one nearby hides first and only then
-        // dies later if it returns to idle.
-        if (HidingAllowed && headLookAt.CharactersInObservedRegionCount == 0)
+        if (HidingAllowed && headLookAt.CharactersInObservedRegionCount == 0 && !IsDead)
         {
             CurrentState = HugeSpiderState.Hiding;
         }

@@ -85,6 +85,24 @@ public class CharacterTests : GameTest
         Assert.True(collect.PathToItemAndDestinationFound);
     }
 
+    [Fact]
+    public void AHerdAnimalEatsAFruitItSeesAndGrows()
+    {
+        var sheep = Kit.Character(CharacterType.Sheep, AIType.Herd);
+        var model = sheep.GetComponent<AnimalModelComponent>();
+        model.foodTypes = new[] { CollectibleType.BioFruit };
+        model.initialGrowthRatio = 0.5f;
+        CreaturesKit.Level(sheep);
+        var animal = Kit.Spawn(CharacterType.Sheep, Vector3.zero);
+        var fruit = CreaturesKit.Fruit(new Vector3(0f, 0f, 3f));
+        EngineHost.Run(1f);
+
+        Assert.IsType<FruitEatBehavior>(animal.AgentAI.Behavior);
+        EngineHost.Run(3f);
+        Assert.True(fruit.IsDestroyed);
+        Assert.Equal(1f, animal.CharacterModel.GetGrowthRatio());
+    }
+
     private class PassCounter : IBehaviorResolver
     {
         public readonly List<float> Times = new List<float>();
@@ -149,5 +167,67 @@ public class CharacterTests : GameTest
         Assert.True(worker.CharacterModel.IsDead);
         Assert.False(worker.IsDestroyed);
         Assert.False(target.IsAvailable);
+    }
+
+    [Fact]
+    public void AGuardianKillsThePestsAndPredatorsItSees()
+    {
+        CreaturesKit.Level(CreaturesKit.Guardian(200), CreaturesKit.Bear(1), CreaturesKit.Pest());
+        var guardian = Kit.Spawn(CharacterType.MimsGuardian, Vector3.zero);
+        var pest = Kit.Spawn(CharacterType.Buggle, new Vector3(1f, 0f, 3f));
+        var bear = Kit.Spawn(CharacterType.Bear, new Vector3(-2f, 0f, 4f));
+        EngineHost.Run(1f);
+
+        Assert.IsType<AttackBehavior>(guardian.AgentAI.Behavior);
+        EngineHost.Run(6f);
+        Assert.True(pest.IsDestroyed);
+        Assert.True(bear.IsDestroyed);
+        Assert.False(guardian.CharacterModel.IsDead);
+    }
+
+    [Fact]
+    public void AGuardianOrderedToAttackAFarTargetHitsPreyInReachOnTheWay()
+    {
+        var root = CreaturesKit.Level(CreaturesKit.Guardian(10, false), CreaturesKit.Pest(0f));
+        EngineHost.Build(() => CreaturesKit.Sounds(SoundName.OrderAttack));
+        var guardian = Kit.Spawn(CharacterType.MimsGuardian, new Vector3(0f, 0f, -4f));
+        var near = Kit.Spawn(CharacterType.Buggle, new Vector3(0f, 0f, -2.5f));
+        var far = Kit.Spawn(CharacterType.Buggle, new Vector3(0f, 0f, 5f));
+        EngineHost.Step(0.02f);
+        CreaturesKit.Click(guardian.BodyCenter);
+        EngineHost.SetKey(KeyCode.LeftControl, true);
+        CreaturesKit.Click(far.BodyCenter);
+        EngineHost.SetKey(KeyCode.LeftControl, false);
+
+        Assert.IsType<AttackTargetMoveBehavior>(guardian.AgentAI.Behavior);
+        EngineHost.Run(3f);
+        Assert.InRange(near.CharacterModel.Health, 0f, 60f);
+    }
+
+    /// <summary>
+    /// Damage reaches each creature through its body segment; the spider dies though nobody is near it.
+    /// </summary>
+    [Theory]
+    [InlineData("Dragon")]
+    [InlineData("HugeSpider")]
+    [InlineData("EvilWorm")]
+    [InlineData("EvilPlant")]
+    public void ASpecialCreatureAtZeroHealthDiesAndLeavesItsRemains(string name)
+    {
+        CreaturesKit.Level(CreaturesKit.EvilPlant());
+        var position = new Vector3(0f, 0f, 4f);
+        var root = name == "Dragon" ? CreaturesKit.Creature<DragonComponent>(name, position).gameObject
+            : name == "HugeSpider" ? CreaturesKit.Creature<HugeSpiderComponent>(name, position).gameObject
+            : name == "EvilWorm" ? CreaturesKit.Worm(position).gameObject
+            : Kit.Spawn(CharacterType.CarnivorousPlant, position).AgentRoot;
+        EngineHost.Step(0.02f);
+
+        var target = root.GetComponentInChildren<AttackTargetComponent>().AttackTarget;
+        target.SufferDamage(60);
+        target.SufferDamage(60);
+        EngineHost.Run(3f);
+
+        Assert.True(root == null);
+        Assert.NotNull(GameObject.Find(name + "Remains(Clone)"));
     }
 }

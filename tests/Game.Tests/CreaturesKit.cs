@@ -1,8 +1,11 @@
+using System;
+using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>
-/// Scenes for the character tests: the example level with a characters creator, and structures
-/// characters use, made as a level designer would set them.
+/// Scenes for the character tests: the example level with a characters creator, characters, special
+/// creatures and the structures characters use, made as a level designer would set them.
 /// </summary>
 public static class CreaturesKit
 {
@@ -12,7 +15,11 @@ public static class CreaturesKit
     public static GameRoot Level(params GameObject[] prefabs)
     {
         EngineHost.LoadLevel(ExampleLevel.Name);
-        EngineHost.Build(() => Kit.Characters(prefabs));
+        EngineHost.Build(() =>
+        {
+            Kit.Characters(prefabs);
+            Kit.Technologies(TechnologyName.TechnologyFarm);
+        });
         EngineHost.Step(0.02f);
         return GameRoot.Instance;
     }
@@ -27,6 +34,25 @@ public static class CreaturesKit
         var bear = Kit.Character(CharacterType.Bear, AIType.Predator);
         bear.GetComponent<AnimalModelComponent>().attackDamage = damage;
         return bear;
+    }
+
+    /// <summary>
+    /// A guardian the player can order to attack.
+    /// </summary>
+    public static GameObject Guardian(int damage, bool autonomous = true)
+    {
+        var guardian = Kit.Character(CharacterType.MimsGuardian, AIType.Guardian);
+        guardian.GetComponent<AnimalModelComponent>().attackDamage = damage;
+        guardian.GetComponent<GenericCharacterComponent>().isAutonomous = autonomous;
+        guardian.GetComponent<CharacterSelectionAwareComponent>().hasAttackOrder = true;
+        return guardian;
+    }
+
+    public static GameObject Pest(float speed = 2f)
+    {
+        var pest = Kit.Character(CharacterType.Buggle, AIType.Pest);
+        pest.GetComponent<AnimalModelComponent>().walkSpeed = pest.GetComponent<AnimalModelComponent>().runSpeed = speed;
+        return pest;
     }
 
     /// <summary>
@@ -89,11 +115,7 @@ public static class CreaturesKit
     /// </summary>
     public static ICollectibleObject ExtractorAndFruit(int x, int z, int fx, int fz)
     {
-        EngineHost.Build(() =>
-        {
-            Kit.Technologies(TechnologyName.TechnologyFarm);
-            Sounds(SoundName.ExtractorWork);
-        });
+        EngineHost.Build(() => Sounds(SoundName.ExtractorWork));
         var silos = Structure<SilosStructureGeneratorComponent>("Silos");
         silos.storageSpaceByLevel = new[] { 100 };
         Place<Silos>(silos.gameObject, 0, 0);
@@ -105,7 +127,14 @@ public static class CreaturesKit
         component.knivesCollider = knives.gameObject;
         component.useCharactersExcetionList = false;
         Place<Extractor>(extractor.gameObject, x, z);
+        return Fruit(At(fx, fz));
+    }
 
+    /// <summary>
+    /// A ripe fruit dropped on the ground at the position.
+    /// </summary>
+    public static ICollectibleObject Fruit(Vector3 position)
+    {
         var fruit = EngineHost.CreatePrefab("Fruit");
         fruit.AddComponent<SphereCollider>().radius = 0.15f;
         fruit.AddComponent<Rigidbody>();
@@ -113,11 +142,141 @@ public static class CreaturesKit
         collectible.collectibleType = CollectibleType.BioFruit;
         collectible.fruitValue = 10;
         collectible.lifespan = 60f;
-        var item = (GameObject)Object.Instantiate(fruit, At(fx, fz) + Vector3.up * 0.15f, Quaternion.identity);
+        var item = (GameObject)Object.Instantiate(fruit, position + Vector3.up * 0.15f, Quaternion.identity);
         return item.GetComponent<CollectibleObjectComponent>().CollectibleObject;
     }
 
-    private static void Sounds(params SoundName[] names)
+    /// <summary>
+    /// The evil plant: a character whose own component and AI replace the generic ones.
+    /// </summary>
+    public static GameObject EvilPlant()
+    {
+        var prefab = Kit.Character(CharacterType.CarnivorousPlant, AIType.Neutral);
+        var generic = prefab.GetComponent<GenericCharacterComponent>();
+        Object.DestroyImmediate(generic);
+        var plant = prefab.AddComponent<EvilPlantCharacterComponent>();
+        plant.animalModelComponent = generic.animalModelComponent;
+        plant.seeker = generic.seeker;
+        plant.charactersLayer = generic.charactersLayer;
+        plant.bubblesTarget = prefab.transform;
+        plant.animalModelComponent.deathGhostPrefab = EngineHost.CreatePrefab("EvilPlantRemains");
+        return prefab;
+    }
+
+    private const SoundName CreatureSound = SoundName.PlantShot;
+
+    /// <summary>
+    /// The evil worm; its model carries the animation.
+    /// </summary>
+    public static EvilWormComponent Worm(Vector3 position)
+    {
+        return Creature<EvilWormComponent>("EvilWorm", position, worm => worm.evilEarthwormModel.gameObject.AddComponent<Animation>());
+    }
+
+    /// <summary>
+    /// A special creature placed in the level: every reference its designer sets (clips, model,
+    /// renderer, sockets, sensing regions) and one body segment that takes its damage.
+    /// </summary>
+    public static T Creature<T>(string name, Vector3 position, Action<T> design = null) where T : MonoBehaviour
+    {
+        T creature = null;
+        EngineHost.Build(() =>
+        {
+            Sounds(CreatureSound);
+            creature = Rig(new GameObject(name).AddComponent<T>());
+            creature.transform.position = position;
+            typeof(T).GetField("deathPrefab").SetValue(creature, EngineHost.CreatePrefab(name + "Remains"));
+            var segmentPrefab = Kit.Character(CharacterType.undefined, AIType.Neutral);
+            segmentPrefab.GetComponent<GenericCharacterComponent>().isAutonomous = false;
+            var segment = (GameObject)Object.Instantiate(segmentPrefab, position, Quaternion.identity);
+            segment.transform.parent = creature.transform;
+            foreach (var field in typeof(T).GetFields().Where(f => f.FieldType == typeof(GenericCharacterComponent)))
+            {
+                field.SetValue(creature, segment.GetComponent<GenericCharacterComponent>());
+            }
+            design?.Invoke(creature);
+        });
+        return creature;
+    }
+
+    /// <summary>
+    /// Sets the component's empty references a designer fills: clips, materials, sockets, the
+    /// animation, the renderer and event sources, each on a child named after its field.
+    /// </summary>
+    private static T Rig<T>(T component) where T : Component
+    {
+        foreach (var field in component.GetType().GetFields())
+        {
+            var type = field.FieldType;
+            var current = field.GetValue(component);
+            if (current is SoundInfoData sound && sound.soundName == SoundName._none)
+            {
+                sound.soundName = CreatureSound;
+            }
+            if (current is CharacterPredicatesCollection targets)
+            {
+                targets.predicates = new[] { new CharacterPredicate { aiTypes = new[] { AIType.Worker } } };
+            }
+            if (current != null && !current.Equals(null))
+            {
+                continue;
+            }
+            Object value = null;
+            if (type == typeof(AnimationClip))
+            {
+                value = Kit.Clip(field.Name, 1f);
+            }
+            else if (type == typeof(Material))
+            {
+                value = new Material((Shader)null);
+            }
+            else if (type == typeof(Transform))
+            {
+                value = Child(field.Name, component.gameObject).transform;
+            }
+            else if (type == typeof(Animation) || type == typeof(Renderer))
+            {
+                value = component.gameObject.AddComponent(type == typeof(Renderer) ? typeof(MeshRenderer) : type);
+            }
+            else if (type.Name.Contains("Event") || type == typeof(LookAtCharactersInTriggerComponent))
+            {
+                var child = Child(field.Name, component.gameObject);
+                if (type.Name.Contains("Event"))
+                {
+                    child.AddComponent<BoxCollider>().isTrigger = type == typeof(TriggerEventsComponent);
+                }
+                value = Rig(child.AddComponent(type));
+            }
+            if (value != null)
+            {
+                field.SetValue(component, value);
+            }
+        }
+        return component;
+    }
+
+    private static GameObject Child(string name, GameObject parent)
+    {
+        var child = new GameObject(name);
+        child.transform.parent = parent.transform;
+        child.transform.localPosition = Vector3.zero;
+        return child;
+    }
+
+    /// <summary>
+    /// A left click where the main camera sees the point, as the player makes it.
+    /// </summary>
+    public static void Click(Vector3 point)
+    {
+        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Step(0.02f);
+    }
+
+    public static void Sounds(params SoundName[] names)
     {
         foreach (var name in names)
         {
