@@ -12,7 +12,7 @@ public class CharacterTests : GameTest
     {
         var root = CreaturesKit.Level(CreaturesKit.Worker());
 
-        var worker = Kit.Spawn(CharacterType.MimsWorker, Vector3.zero);
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(8, 8));
         EngineHost.Step(0.02f);
 
         Assert.Equal(CharacterType.MimsWorker, worker.CharacterType);
@@ -26,7 +26,7 @@ public class CharacterTests : GameTest
     {
         CreaturesKit.Level(CreaturesKit.Worker());
 
-        var error = Assert.Throws<GameException>(() => Kit.Spawn(CharacterType.Bear, Vector3.zero));
+        var error = Assert.Throws<GameException>(() => Kit.Spawn(CharacterType.Bear, CreaturesKit.At(8, 8)));
 
         Assert.Contains("'Bear' not found", error.Message);
     }
@@ -35,8 +35,8 @@ public class CharacterTests : GameTest
     public void AWorkerSeeingAPredatorRemembersItAndEscapes()
     {
         CreaturesKit.Level(CreaturesKit.Worker(), CreaturesKit.Bear());
-        var worker = Kit.Spawn(CharacterType.MimsWorker, Vector3.zero);
-        var bear = Kit.Spawn(CharacterType.Bear, new Vector3(0f, 0f, 4f));
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(8, 8));
+        var bear = Kit.Spawn(CharacterType.Bear, CreaturesKit.At(8, 12));
         EngineHost.Run(0.2f);
 
         var ai = (GenericCharacterAgentAI)worker.AgentAI;
@@ -93,8 +93,8 @@ public class CharacterTests : GameTest
         model.foodTypes = new[] { CollectibleType.BioFruit };
         model.initialGrowthRatio = 0.5f;
         CreaturesKit.Level(sheep);
-        var animal = Kit.Spawn(CharacterType.Sheep, Vector3.zero);
-        var fruit = CreaturesKit.Fruit(new Vector3(0f, 0f, 3f));
+        var animal = Kit.Spawn(CharacterType.Sheep, CreaturesKit.At(8, 8));
+        var fruit = CreaturesKit.Fruit(CreaturesKit.At(8, 11));
         EngineHost.Run(1f);
 
         Assert.IsType<FruitEatBehavior>(animal.AgentAI.Behavior);
@@ -123,7 +123,7 @@ public class CharacterTests : GameTest
     public void AllResolversRunAboutEveryThreeTenthsOfASecond()
     {
         var root = CreaturesKit.Level(CreaturesKit.Worker());
-        Kit.Spawn(CharacterType.MimsWorker, Vector3.zero);
+        Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(8, 8));
         var counter = new PassCounter();
         root.BehaviorManager.BehaviorResolvers.Add(counter);
 
@@ -139,8 +139,8 @@ public class CharacterTests : GameTest
         var events = new List<string>();
         Messenger.AddListener<CharacterDiesMessage>(MessangerMessage.CharacterDies, m => events.Add("dies"));
         Messenger.AddListener<DestroyedMessage<ICharacter>>(MessangerMessage.CharacterDestroyed, m => events.Add("destroyed"));
-        var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(0f, 0f, 2f));
-        Kit.Spawn(CharacterType.Bear, Vector3.zero);
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(8, 10));
+        Kit.Spawn(CharacterType.Bear, CreaturesKit.At(8, 8));
 
         for (int i = 0; i < 1000 && !worker.IsDestroyed; i++)
         {
@@ -156,7 +156,7 @@ public class CharacterTests : GameTest
     public void ADyingCharacterIsNoLongerAnAttackTarget()
     {
         CreaturesKit.Level(CreaturesKit.Worker());
-        var worker = Kit.Spawn(CharacterType.MimsWorker, Vector3.zero);
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(8, 8));
         EngineHost.Step(0.02f);
         var target = worker.AgentRoot.GetComponent<AttackTargetComponent>().AttackTarget;
         Assert.True(target.IsAvailable);
@@ -173,9 +173,9 @@ public class CharacterTests : GameTest
     public void AGuardianKillsThePestsAndPredatorsItSees()
     {
         CreaturesKit.Level(CreaturesKit.Guardian(200), CreaturesKit.Bear(1), CreaturesKit.Pest());
-        var guardian = Kit.Spawn(CharacterType.MimsGuardian, Vector3.zero);
-        var pest = Kit.Spawn(CharacterType.Buggle, new Vector3(1f, 0f, 3f));
-        var bear = Kit.Spawn(CharacterType.Bear, new Vector3(-2f, 0f, 4f));
+        var guardian = Kit.Spawn(CharacterType.MimsGuardian, CreaturesKit.At(8, 8));
+        var pest = Kit.Spawn(CharacterType.Buggle, CreaturesKit.At(9, 11));
+        var bear = Kit.Spawn(CharacterType.Bear, CreaturesKit.At(6, 12));
         EngineHost.Run(1f);
 
         Assert.IsType<AttackBehavior>(guardian.AgentAI.Behavior);
@@ -190,9 +190,9 @@ public class CharacterTests : GameTest
     {
         var root = CreaturesKit.Level(CreaturesKit.Guardian(10, false), CreaturesKit.Pest(0f));
         EngineHost.Build(() => CreaturesKit.Sounds(SoundName.OrderAttack));
-        var guardian = Kit.Spawn(CharacterType.MimsGuardian, new Vector3(0f, 0f, -4f));
-        var near = Kit.Spawn(CharacterType.Buggle, new Vector3(0f, 0f, -2.5f));
-        var far = Kit.Spawn(CharacterType.Buggle, new Vector3(0f, 0f, 5f));
+        var guardian = Kit.Spawn(CharacterType.MimsGuardian, CreaturesKit.At(8, 4));
+        var near = Kit.Spawn(CharacterType.Buggle, CreaturesKit.At(8, 5));
+        var far = Kit.Spawn(CharacterType.Buggle, CreaturesKit.At(8, 13));
         EngineHost.Step(0.02f);
         CreaturesKit.Click(guardian.BodyCenter);
         EngineHost.SetKey(KeyCode.LeftControl, true);
@@ -215,7 +215,7 @@ public class CharacterTests : GameTest
     public void ASpecialCreatureAtZeroHealthDiesAndLeavesItsRemains(string name)
     {
         CreaturesKit.Level(CreaturesKit.EvilPlant());
-        var position = new Vector3(0f, 0f, 4f);
+        var position = CreaturesKit.At(8, 12);
         var root = name == "Dragon" ? CreaturesKit.Creature<DragonComponent>(name, position).gameObject
             : name == "HugeSpider" ? CreaturesKit.Creature<HugeSpiderComponent>(name, position).gameObject
             : name == "EvilWorm" ? CreaturesKit.Worm(position).gameObject
