@@ -365,7 +365,7 @@ public class MovementUtils
         if (lineCells.Count - 1 != lastValidCell)
         {
             CellF dirVectorF = endCellF - startCellF;
-            Cell lastValidCellCell = lineCells.Last();
+            Cell lastValidCellCell = lineCells[lastValidCell];
             // Parameter t (0..1 along the line) where the line crosses the far x edge of the last
             // cell. Example: start x 2.5, last cell x 4, direction +3 gives (5-2.5)/3 ≈ 0.83. An
             // axis with no movement leaves 1.

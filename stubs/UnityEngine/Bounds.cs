@@ -87,7 +87,5 @@ namespace UnityEngine
             distance = hit ? tMin : 0f;
             return hit;
         }
-
-        public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
     }
 }

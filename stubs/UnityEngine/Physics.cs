@@ -13,6 +13,7 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public const int AllLayers = ~0;
         private const float ContactSkin = 0.02f;
+        private const float Friction = 0.6f;
 
         private static readonly HashSet<Pair> triggerPairs = new HashSet<Pair>();
         private static readonly HashSet<Pair> collisionPairs = new HashSet<Pair>();
@@ -222,6 +223,7 @@ namespace UnityEngine
 
             var colliders = Engine.LiveObjects().OfType<Collider>().Where(c => c.Live).ToList();
             var contacts = new Dictionary<Pair, ContactPoint>();
+            var grounds = new Dictionary<Rigidbody, Vector3>();
             var triggers = new HashSet<Pair>();
             foreach (var first in colliders)
             {
@@ -264,12 +266,21 @@ namespace UnityEngine
                     {
                         firstBody.PushOut(normal, depth);
                     }
+                    if (!firstBody.isKinematic)
+                    {
+                        grounds[firstBody] = normal;
+                    }
                     else if (secondBody != null && !secondBody.isKinematic && depth > 0f)
                     {
                         secondBody.PushOut(-normal, depth);
                     }
                     contacts[new Pair { a = first, b = second }] = new ContactPoint { point = point, normal = normal, thisCollider = first, otherCollider = second };
                 }
+            }
+
+            foreach (var ground in grounds)
+            {
+                ground.Key.Rub(ground.Value, Friction * Mathf.Max(0f, -Vector3.Dot(gravity, ground.Value)) * dt);
             }
 
             foreach (var pair in triggers)
@@ -491,6 +502,15 @@ namespace UnityEngine
         private Vector3 Freeze(Vector3 v, RigidbodyConstraints x, RigidbodyConstraints y, RigidbodyConstraints z)
         {
             return new Vector3((constraints & x) != 0 ? 0f : v.x, (constraints & y) != 0 ? 0f : v.y, (constraints & z) != 0 ? 0f : v.z);
+        }
+
+        /// <summary>
+        /// Friction of a surface the body rests on: slows the sliding along it by the given speed.
+        /// </summary>
+        internal void Rub(Vector3 normal, float speedLoss)
+        {
+            var sliding = velocity - normal * Vector3.Dot(velocity, normal);
+            velocity -= sliding.magnitude <= speedLoss ? sliding : sliding.normalized * speedLoss;
         }
 
         /// <summary>

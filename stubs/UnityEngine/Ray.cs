@@ -20,7 +20,5 @@ namespace UnityEngine
 
         /// <summary>origin + direction * distance.</summary>
         public Vector3 GetPoint(float distance) { return origin + m_Direction * distance; }
-
-        public override string ToString() { return "Origin: " + origin + ", Dir: " + m_Direction; }
     }
 }

@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Linq;
+using Pathfinding;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J5: paths through the game's PathFinder and a character walking one on the player's order.
+/// </summary>
+public class PathTests : GameTest
+{
+    /// <summary>
+    /// The example level with a wall along cells x 8, z 0 to 11, and a closed pen around cell (13, 3).
+    /// </summary>
+    private static GameRoot LoadedWithWalls()
+    {
+        EngineHost.RegisterLevel("walls", () =>
+        {
+            ExampleLevel.Build();
+            Wall(new Vector3(0.5f, 1f, -2f), new Vector3(1f, 2f, 12f));
+            Wall(new Vector3(5.5f, 1f, -3.5f), new Vector3(3f, 2f, 1f));
+            Wall(new Vector3(5.5f, 1f, -5.5f), new Vector3(3f, 2f, 1f));
+            Wall(new Vector3(4.5f, 1f, -4.5f), new Vector3(1f, 2f, 1f));
+            Wall(new Vector3(6.5f, 1f, -4.5f), new Vector3(1f, 2f, 1f));
+        });
+        EngineHost.LoadLevel("walls");
+        EngineHost.Step(0.02f);
+        return GameRoot.Instance;
+    }
+
+    private static void Wall(Vector3 center, Vector3 size)
+    {
+        var wall = new GameObject("Wall") { layer = ExampleLevel.TerrainLayer };
+        wall.AddComponent<BoxCollider>().size = size;
+        wall.transform.position = center;
+    }
+
+    private static PathFinder FindPath(Vector3 from, Vector3 to)
+    {
+        var pathFinder = new PathFinder();
+        pathFinder.Start(from, to, uint.MaxValue, new List<IPathModifier> { new StartEndModifier(), new ValidCellsOnlyModifier() });
+        EngineHost.Step(0.02f);
+        Assert.True(pathFinder.IsPathCalculated);
+        return pathFinder;
+    }
+
+    [Fact]
+    public void APathGoesAroundAWallToItsTarget()
+    {
+        LoadedWithWalls();
+        var start = new Vector3(-3.5f, 0f, -5.5f);
+        var target = new Vector3(2.5f, 0f, -5.5f);
+
+        var path = FindPath(start, target);
+
+        Assert.True(path.IsExactDestinationReachable);
+        Assert.True((path.LastPoint() - target).magnitude < 0.01f);
+        Assert.True(path.VectorPath.Max(p => p.z) > 3f);
+        Assert.True(path.CalculatePathLength() > (target - start).magnitude + 10f);
+    }
+
+    [Fact]
+    public void AWalledOffTargetGivesAClampedPath()
+    {
+        LoadedWithWalls();
+        var target = new Vector3(5.5f, 0f, -4.5f);
+
+        var path = FindPath(new Vector3(3.5f, 0f, -1.5f), target);
+
+        Assert.False(path.IsExactDestinationReachable);
+        Assert.True((path.LastPoint() - target).magnitude > 0.9f);
+    }
+
+    [Fact]
+    public void AWorkerClickedAndOrderedWalksToTheCell()
+    {
+        var root = Loaded();
+        EngineHost.Build(() => Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker)));
+        var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(-5.5f, 0f, -5.5f));
+        EngineHost.Run(0.5f);
+        worker.AgentAI.IsAutonomous.Value = false;
+
+        Click(worker.BodyCenter);
+        Assert.IsType<CharacterSelectedUserControlState>(root.UserControlState);
+        var target = new Vector3(4.5f, 0f, -5.5f);
+        Click(target);
+        Assert.IsType<GoToBehavior>(worker.AgentAI.Behavior);
+        EngineHost.Run(10f);
+
+        Assert.True((worker.Position - target).magnitude < 0.3f, "worker at " + worker.Position);
+    }
+
+    /// <summary>
+    /// The player's click: the mouse over the point, the left button pressed for a frame and released.
+    /// </summary>
+    public static void Click(Vector3 worldPoint)
+    {
+        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(worldPoint));
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Step(0.02f);
+    }
+}
