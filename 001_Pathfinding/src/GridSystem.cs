@@ -149,7 +149,7 @@ public class GridSystem
 		{
 			var normal = terrainGrid.GetCellNormal(cell);
 			var normalRotation = Quaternion.FromToRotation(Vector3.up, normal);
-			rotation = rotation * normalRotation;
+			rotation = normalRotation * rotation;
 		}
 
 		// Each component of axis is in -1..1.
