@@ -23,7 +23,7 @@ public static class Kit
         collider.height = 1f;
         collider.center = new Vector3(0f, 0.5f, 0f);
         var body = prefab.AddComponent<Rigidbody>();
-        body.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
+        body.constraints = RigidbodyConstraints.FreezeRotation;
         var model = prefab.AddComponent<AnimalModelComponent>();
         model.characterType = type;
         model.characterCollider = collider;

@@ -148,7 +148,7 @@ public class StructureTests : GameTest
         var hut = StructuresKit.Hut();
         var root = LoadedWith(() =>
         {
-            Kit.Characters(StructuresKit.Worker());
+            Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker));
             StructuresKit.Place(StructuresKit.Yard(hut, 2f), Free);
         });
         Kit.Spawn(CharacterType.MimsWorker, new Vector3(-4f, 0f, -4f));
@@ -180,6 +180,28 @@ public class StructureTests : GameTest
         Assert.Equal(0, root.StructuresCollection.ConstructionYardsCount);
         Assert.Null(GameObject.Find("HutYard(Clone)"));
         Assert.Null(GameObject.Find("HutConstructionGhost(Clone)"));
+    }
+
+    [Fact]
+    public void AClickOnAStructureOpensItsOrdersMenu()
+    {
+        var yardPrefab = StructuresKit.Yard(StructuresKit.Hut(), 2f);
+        yardPrefab.layer = ExampleLevel.SelectableLayer;
+        yardPrefab.AddComponent<BoxCollider>();
+        yardPrefab.AddComponent<StructureOrdersMenuModelProviderComponent>();
+        var root = LoadedWith(() =>
+        {
+            StructuresKit.Place(yardPrefab, Free);
+            StructuresKit.Sounds(SoundName.ObjectSelect);
+        });
+        EngineHost.Step(0.02f);
+        IOrdersMenuModelProvider opened = null;
+        Messenger.AddListener<ValueChangedMessage<IOrdersMenuModelProvider>>(MessangerMessage.OrdersMenuModelProviderChanged, m => opened = m.Value);
+
+        StructuresKit.Click(Free);
+
+        Assert.Same(root.GridSystem.GetStructureAt(Free).OrdersMenuModelProvider, opened);
+        Assert.Contains(opened.OrdersMenuModel.Items, item => item.GUIModelName == OrdersMenuGUIModels.OrdersMenuDemolish.ToString());
     }
 
     [Fact]

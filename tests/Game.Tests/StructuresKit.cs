@@ -40,17 +40,6 @@ public static class StructuresKit
     }
 
     /// <summary>
-    /// A worker prefab whose body turns only as its locomotion turns it (rotation frozen for the physics),
-    /// so that it can stand still facing the yard it builds.
-    /// </summary>
-    public static GameObject Worker()
-    {
-        var worker = Kit.Character(CharacterType.MimsWorker, AIType.Worker);
-        worker.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
-        return worker;
-    }
-
-    /// <summary>
     /// A scene object that places the structure on the cell when the level wakes.
     /// </summary>
     public static void Place(GameObject prefab, Cell cell, StructureOrientation orientation = StructureOrientation.Angle0)
