@@ -103,6 +103,35 @@ public static class TechKit
     }
 
     /// <summary>
+    /// A spell button of the level: the spell's prerequisites with a PSI cost, then its GUI model component.
+    /// </summary>
+    public static SpellGUIModelComponent Spell(TechnologyName name, SpellsGUIModels button, SpellGUIModelComponent.SpellRangeType rangeType,
+        GameObject prefab, int psi)
+    {
+        Prerequisites(name).gameObject.AddComponent<PSICostComponent>().psi = psi;
+        var spell = new GameObject("Spell" + name).AddComponent<SpellGUIModelComponent>();
+        spell.technologyName = name;
+        spell.registerSpellGUIModel = button;
+        spell.spellRangeType = rangeType;
+        spell.spellCooldown = 3f;
+        spell.spellePrefab = prefab;
+        return spell;
+    }
+
+    /// <summary>
+    /// The player's left click at the screen point over the world point, through Input.
+    /// </summary>
+    public static void Click(Vector3 point)
+    {
+        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Step(0.02f);
+    }
+
+    /// <summary>
     /// The player's click on a button of the structure's open orders menu; false when the button is disabled.
     /// </summary>
     public static bool Press(IStructure structure, Enum button)

@@ -126,6 +126,9 @@ public class UpgradeTests : GameTest
                 new UpgradeTechCondition.UpgradeCondition { upgradeName = TechnologyName.TechnologyElectricity }
             };
             TechKit.Place(TechKit.Tower(), new Vector3(-2.5f, 0f, -4.5f));
+            var translation = new GameObject("Translation").AddComponent<TechnologyNameTranslatorComponent>();
+            translation.technology = TechnologyName.TechnologyElectricity;
+            translation.translation = "Electricity";
         });
         EngineHost.Step(0.02f);
         int upgraded = 0;
@@ -133,6 +136,8 @@ public class UpgradeTests : GameTest
         var lab = root.StructuresCollection.GetTechLabs().Single();
         var tower = root.StructuresCollection.GetPSITowers().Single();
         Assert.False(TechKit.Press(tower, OrdersMenuGUIModels.OrdersMenuUpgade));
+        var condition = root.TechnologyPrerequisitesManager.GetPrerequisites(TechnologyName.TowerL2).Conditions.OfType<UpgradeTechCondition>().Single();
+        Assert.Equal("Electricity", condition.GetText());
 
         TechKit.Press(lab, TechLabMenuGUIModels.Technologies);
         TechKit.Press(lab, TechLabMenuGUIModels.TechnologyElectricity);
