@@ -32,6 +32,7 @@ public class ActivateCutsceneCutsceneActionComponent : ICutsceneActionComponent
         }
 
         this.CutsceneControllerComponent = ObjectUtils.SafeGetComponent<CutsceneControllerComponent>(cutsceneObject);
+        cutsceneObject.SetActive(true);
 
         // The controller is stored only when waiting, so cleanup does nothing otherwise.
         if(waitUntillActivatedCutsceneEnded)

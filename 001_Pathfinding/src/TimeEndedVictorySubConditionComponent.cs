@@ -48,8 +48,11 @@ public class TimeEndedVictorySubConditionComponent : IVictorySubConditionCompone
 
 		text.SetByPassReadOnly(string.Format(format, ClockComponent.GetFormatedTimeLeft()));
 
-		// Runs only once from OnStart; the state changes later only if UpdateState is called
-		// again.
+		UpdateState();
+	}
+
+	private void Update()
+	{
 		UpdateState();
 	}
 

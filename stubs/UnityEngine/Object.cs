@@ -355,9 +355,9 @@ namespace UnityEngine
                 {
                     value = Activator.CreateInstance(type);
                 }
-                else if (type.IsClass && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+                else if (type.IsClass && !type.IsAbstract && (type.GetConstructor(Type.EmptyTypes) != null || type.IsSerializable))
                 {
-                    value = Activator.CreateInstance(type);
+                    value = New(type);
                     InitializeSerializedFields(value, depth + 1);
                 }
                 if (value != null)
