@@ -1,0 +1,89 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// GUI objects the tests add to the example level, and the player's hand: clicks and key presses
+/// through Input.
+/// </summary>
+public static class GuiKit
+{
+    /// <summary>
+    /// A GUI button bound to a game model by its name provider, at a place of its own.
+    /// </summary>
+    public static ControlComponent Button(GameGUIModels model, Vector3 position)
+    {
+        var button = new GameObject(model.ToString()) { layer = ExampleLevel.GuiLayer };
+        button.transform.position = position;
+        button.AddComponent<BoxCollider>();
+        button.AddComponent<GameGUIModelNameProviderComponent>().guiModelName = model;
+        button.AddComponent<SimpleActionButtonControlComponent>();
+        return button.AddComponent<ControlComponent>();
+    }
+
+    /// <summary>
+    /// The example level with the in-game menu's buttons, shown by a HUD state controller only in the
+    /// in-game menu, and the dialog box's No button beside its Yes button.
+    /// </summary>
+    public static void MenuLevel()
+    {
+        ExampleLevel.Build();
+        UnityEngine.Object.FindObjectOfType<DialogBoxManagerComponent>().dialogBox.noButton.transform.position = new Vector3(2f, 0f, 0f);
+        var menu = new[]
+        {
+            Button(GameGUIModels.InGameMenuResumeButton, new Vector3(-3f, 3f, 0f)),
+            Button(GameGUIModels.InGameMenuRestartButton, new Vector3(-1.5f, 3f, 0f)),
+            Button(GameGUIModels.InGameMenuExitButton, new Vector3(0f, 3f, 0f)),
+            Button(GameGUIModels.InGameMenuControlsButton, new Vector3(1.5f, 3f, 0f))
+        };
+        var open = Button(GameGUIModels.InGameMenuOpen, new Vector3(-5f, 3f, 3f));
+        var hud = new GameObject("HUD").AddComponent<HUDStateControllerComponent>();
+        hud.normalState.visibleControls = new[] { open };
+        hud.normalState.hiddenControls = menu;
+        hud.inGameMenuState.visibleControls = menu;
+        hud.inGameMenuState.hiddenControls = new[] { open };
+    }
+
+    public static void Load(Action build)
+    {
+        EngineHost.RegisterLevel("test", build);
+        EngineHost.LoadLevel("test");
+        EngineHost.Step(0.02f);
+    }
+
+    /// <summary>
+    /// A click where the main camera sees the point: the mouse moves there for a frame, then presses
+    /// for a frame and releases for a frame.
+    /// </summary>
+    public static void Click(Vector3 point, int button = 0)
+    {
+        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(button, true);
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(button, false);
+        EngineHost.Step(0.02f);
+    }
+
+    public static void Click(Component control)
+    {
+        Click(control.transform.position);
+    }
+
+    public static void Press(KeyCode key)
+    {
+        EngineHost.SetKey(key, true);
+        EngineHost.Step(0.02f);
+        EngineHost.SetKey(key, false);
+        EngineHost.Step(0.02f);
+    }
+
+    /// <summary>
+    /// Counts the broadcasts of a message.
+    /// </summary>
+    public static Func<int> Count<T>(MessangerMessage message)
+    {
+        int count = 0;
+        Messenger.AddListener<T>(message, m => count++);
+        return () => count;
+    }
+}
