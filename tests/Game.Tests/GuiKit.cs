@@ -43,6 +43,29 @@ public static class GuiKit
         hud.inGameMenuState.hiddenControls = new[] { open };
     }
 
+    /// <summary>
+    /// The example level with its main camera on a RaycastCameraComponent rig looking north and down.
+    /// </summary>
+    public static RaycastCameraComponent CameraRig(Vector3 position)
+    {
+        ExampleLevel.Build();
+        var rig = new GameObject("CameraRig").AddComponent<RaycastCameraComponent>();
+        rig.transform.position = position;
+        rig.cameraRotationTransform = new GameObject("Rotation").transform;
+        rig.cameraRotationTransform.parent = rig.transform;
+        rig.cameraPitchTransform = new GameObject("Pitch").transform;
+        rig.cameraPitchTransform.parent = rig.cameraRotationTransform;
+        rig.cameraPitchTransform.localRotation = Quaternion.Euler(40f, 0f, 0f);
+        var camera = GameObject.FindWithTag("MainCamera").transform;
+        camera.parent = rig.cameraPitchTransform;
+        camera.localPosition = Vector3.zero;
+        camera.localRotation = Quaternion.identity;
+        rig.movementSpeedUpAccelerations = rig.movementSpeedDownAccelerations = new[] { 4f };
+        rig.heightSpeedUpAccelerations = rig.heightSpeedDownAccelerations = new[] { 4f };
+        rig.obstaclesLayers = 1 << ExampleLevel.TerrainLayer;
+        return rig;
+    }
+
     public static void Load(Action build)
     {
         EngineHost.RegisterLevel("test", build);
