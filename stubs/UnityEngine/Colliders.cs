@@ -321,7 +321,7 @@ namespace UnityEngine
                     }
                 }
             }
-            if (best > maxDistance)
+            if (float.IsPositiveInfinity(best) || best > maxDistance)
             {
                 return false;
             }

@@ -39,7 +39,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             var otherObject = other as Object;
-            if (otherObject == null && other != null)
+            if (ReferenceEquals(otherObject, null) && other != null)
             {
                 return false;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -28,6 +29,9 @@ public static class GuiKit
     {
         ExampleLevel.Build();
         UnityEngine.Object.FindObjectOfType<DialogBoxManagerComponent>().dialogBox.noButton.transform.position = new Vector3(2f, 0f, 0f);
+        var info = UnityEngine.Object.FindObjectOfType<InfoWindowManagerComponent>().infoWindow;
+        info.previousButton.transform.position = new Vector3(-2f, 0f, 0f);
+        info.nextButton.transform.position = new Vector3(2f, 0f, 0f);
         var menu = new[]
         {
             Button(GameGUIModels.InGameMenuResumeButton, new Vector3(-3f, 3f, 0f)),
@@ -64,6 +68,50 @@ public static class GuiKit
         rig.heightSpeedUpAccelerations = rig.heightSpeedDownAccelerations = new[] { 4f };
         rig.obstaclesLayers = 1 << ExampleLevel.TerrainLayer;
         return rig;
+    }
+
+    /// <summary>
+    /// A button of the in-game menu that MenuLevel made.
+    /// </summary>
+    public static ControlComponent Menu(GameGUIModels model)
+    {
+        return UnityEngine.Object.FindObjectOfType<HUDStateControllerComponent>().inGameMenuState.visibleControls.Single(c => c.name == model.ToString());
+    }
+
+    /// <summary>
+    /// A main menu scene: root, camera, cursors, texts and the component that enters the main menu
+    /// state; its HUD hides the in-game menu button.
+    /// </summary>
+    public static void MainMenu()
+    {
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        new GameObject("GameRoot").AddComponent<GameRootComponent>();
+        var gui = new GameObject("GUI");
+        gui.AddComponent<CursorsManagerComponent>();
+        gui.AddComponent<SetUserControlStateToMainMenuStateComponent>();
+        gui.AddComponent<HUDStateControllerComponent>().hiddenState.hiddenControls = new[] { Button(GameGUIModels.InGameMenuOpen, Vector3.zero) };
+    }
+
+    /// <summary>
+    /// Registers a clip for each sound, as a level's RegisterSoundNameComponents do.
+    /// </summary>
+    public static void Sounds(params SoundName[] names)
+    {
+        var sounds = new GameObject("Sounds");
+        foreach (var name in names)
+        {
+            var sound = sounds.AddComponent<RegisterSoundNameComponent>();
+            sound.soundName = name;
+            sound.audioClip = AudioClip.Create(name.ToString(), 44100, 1, 44100, false);
+        }
+    }
+
+    /// <summary>
+    /// Whether a sound of the name is playing (the sound manager names its objects after the sound).
+    /// </summary>
+    public static bool Playing(SoundName name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(a => a.name.EndsWith("_" + name));
     }
 
     public static void Load(Action build)
