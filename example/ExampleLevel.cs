@@ -101,7 +101,6 @@ public static class ExampleLevel
         islandWindow.barMaterial = new Material((Shader)null);
         islandWindow.windTextMesh = Child<TextMesh>("Wind", islandWindow.gameObject);
         islandWindow.okButton = Button("Ok", islandWindow.gameObject);
-        islandWindow.okButtonModelToRegisterName = "IslandInfoWindowOkButtonGUIModel";
         gui.AddComponent<IslandInfoWindowManagerComponent>().islandInfoWindow = islandWindow;
 
         gui.AddComponent<CharactersDropObjectManagerComponent>();
@@ -155,6 +154,7 @@ public static class ExampleLevel
     {
         var prefab = EngineHost.CreatePrefab(name + "Notification");
         prefab.AddComponent<ChangingColorTextNotificationComponent>().textMesh = prefab.AddComponent<TextMesh>();
+        prefab.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
         return prefab;
     }
 }

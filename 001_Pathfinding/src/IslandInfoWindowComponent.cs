@@ -66,7 +66,7 @@ public class IslandInfoWindowComponent : MonoBehaviour
 
     public ControlComponent okButton;
 
-    public string okButtonModelToRegisterName = "InfoWindowOkButtonGUIModel";
+    public string okButtonModelToRegisterName = "IslandInfoWindowOkButtonGUIModel";
 
     private IIslandInfoWindowData CurrentIslandInfoWindowData { get; set; }
 

@@ -71,10 +71,10 @@ public class SimpleSliderComponent : ISimpleValueComponent
 		Vector3 currentScreenPoition = Input.mousePosition - beginScreenPosition;
 		Vector3 projectedScreenPosition = Vector3.Project(currentScreenPoition, projectionVector);
 
-		// The projected offset is divided per axis, so a track that is purely horizontal or
-		// vertical on screen divides by zero on the other axis.
-		float projectedSliderKey = projectedScreenPosition.x / projectionVector.x;
-		float projectedSliderKey2 = projectedScreenPosition.y / projectionVector.y;
+		// The projected offset is measured along the whole track, so a track that is purely
+		// horizontal or vertical on screen works too.
+		float projectedSliderKey = Vector3.Dot(projectedScreenPosition, projectionVector) / projectionVector.sqrMagnitude;
+		float projectedSliderKey2 = projectedSliderKey;
 
 		projectedSliderKey = Mathf.Clamp01(projectedSliderKey);
 		projectedSliderKey2 = Mathf.Clamp01(projectedSliderKey2);

@@ -79,7 +79,7 @@ public static class GuiKit
     }
 
     /// <summary>
-    /// A main menu scene: root, camera, cursors, texts and the component that enters the main menu
+    /// A main menu scene: root, camera, cursors and the component that enters the main menu
     /// state; its HUD hides the in-game menu button.
     /// </summary>
     public static void MainMenu()

@@ -30,7 +30,7 @@ public class InputTests : GameTest
     [Fact]
     public void SecondaryActionNeedsTheMiddleButtonUpAndALockCancelsTheAction()
     {
-        var root = Loaded();
+        Loaded();
         var actions = GuiKit.Count<PerformActionMessage>(MessangerMessage.PerformAction);
         var secondary = GuiKit.Count<PerformActionMessage>(MessangerMessage.PerformSecondaryAction);
 
