@@ -44,7 +44,7 @@ public class AudioZonesBasedAmbientComponent : MonoBehaviour
 			maxAudioZonesInfluence = Mathf.Max(data.Update(cameraPosition), maxAudioZonesInfluence);
 		
 		//if no audiozone affects perceivable now, turn on fallback audio
-		if(fallbackSound != null)
+		if(fallbackSound.soundName != SoundName._none)
 		{
 			if(FallbackSoundData == null)
 			{

@@ -39,7 +39,7 @@ public class SoundLifeControlledByOwner {
             if(DimnishTime == 0 ) {
                 SoundData.Destroy();
             } else {
-                DimnishSoundTask task = new DimnishSoundTask(SoundData, DimnishTime, destroyAfterDimnishing: true);
+                DimnishSoundTask task = new DimnishSoundTask(SoundData, 1f / DimnishTime, destroyAfterDimnishing: true);
                 GameRoot.Instance.TaskManager.Add(task);
             }
         }

@@ -129,12 +129,12 @@ namespace UnityEngine
             var ftr = Corner(1, 1, f);
             return new[]
             {
-                new Plane(nbl, fbl, ftl),
-                new Plane(nbr, ntr, ftr),
-                new Plane(nbl, nbr, fbr),
-                new Plane(ntl, ftl, ftr),
-                new Plane(nbl, ntl, ntr),
-                new Plane(fbl, fbr, ftr)
+                new Plane(nbl, ftl, fbl),
+                new Plane(nbr, ftr, ntr),
+                new Plane(nbl, fbr, nbr),
+                new Plane(ntl, ftr, ftl),
+                new Plane(nbl, ntr, ntl),
+                new Plane(fbl, ftr, fbr)
             };
         }
 
