@@ -42,10 +42,10 @@ public static class LevelLoader
     }
 
     /// <summary>
-    /// Reloads Level as last set; after LoadMainMenuLevel it is empty.
+    /// Reloads the loaded level, also one not entered through LevelLoader.
     /// </summary>
     public static void RestartLevel()
     {
-        Application.LoadLevel(Level);
+        Application.LoadLevel(Application.loadedLevelName);
     }
 }

@@ -31,12 +31,12 @@ namespace UnityEngine
 
         public static AsyncOperation LoadLevelAsync(string name)
         {
-            return Engine.pendingLoad = new AsyncOperation { levelName = name };
+            return Engine.Queue(new AsyncOperation { levelName = name });
         }
 
         public static AsyncOperation LoadLevelAdditiveAsync(string name)
         {
-            return Engine.pendingLoad = new AsyncOperation { levelName = name, additive = true };
+            return Engine.Queue(new AsyncOperation { levelName = name, additive = true });
         }
 
         public static void Quit()

@@ -23,7 +23,7 @@ namespace UnityEngine
 
         internal static readonly Dictionary<string, Action> levels = new Dictionary<string, Action>();
         internal static readonly List<string> levelOrder = new List<string>();
-        internal static AsyncOperation pendingLoad;
+        internal static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
 
         private sealed class InvokeEntry
         {
@@ -507,6 +507,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Queues a load for the end of the frame; loads asked for in one frame happen in order.
+        /// </summary>
+        public static AsyncOperation Queue(AsyncOperation load)
+        {
+            pendingLoads.Add(load);
+            return load;
+        }
+
         public static void LoadLevel(string name, bool additive)
         {
             Action build;
@@ -574,12 +583,11 @@ namespace UnityEngine
             CallAll("LateUpdate");
             ResumeCoroutines(c => c.waitingFor is WaitForEndOfFrame);
             ProcessDestroyQueue();
-            if (pendingLoad != null)
+            foreach (var load in pendingLoads.ToList())
             {
-                var load = pendingLoad;
                 if (load.allowSceneActivation)
                 {
-                    pendingLoad = null;
+                    pendingLoads.Remove(load);
                     LoadLevel(load.levelName, load.additive);
                     load.progress = 1f;
                     load.isDone = true;
@@ -609,7 +617,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             levels.Clear();
             levelOrder.Clear();
-            pendingLoad = null;
+            pendingLoads.Clear();
             deferDepth = 0;
             fixedAccumulator = 0f;
         }

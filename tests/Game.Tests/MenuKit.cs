@@ -53,4 +53,73 @@ public static class MenuKit
         EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(target.transform.position));
         EngineHost.Step(0.02f);
     }
+
+    public const string MainMenu = "menuMain";
+    public const string Loader = "LoadingScene";
+
+    /// <summary>
+    /// What every menu scene holds: the main camera looking along z at the menu's plane, GameRoot and the texts.
+    /// </summary>
+    public static void Scene()
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+        new GameObject("GameRoot").AddComponent<GameRootComponent>();
+        new GameObject("Texts").AddComponent<TextManagerTextLoaderComponent>().textsDataAssets = new[]
+        {
+            new TextManagerTextLoaderComponent.LocalizationData { languageCultureName = "en-US", textsDataFile = Resources.Load<TextAsset>("Texts.en-US") }
+        };
+    }
+
+    /// <summary>
+    /// The main menu (jobs.md A3): cursors, the main menu state and a dialog box, then the content.
+    /// </summary>
+    public static Action Menu(Action content)
+    {
+        return () =>
+        {
+            Scene();
+            var gui = new GameObject("GUI");
+            gui.AddComponent<CursorsManagerComponent>();
+            gui.AddComponent<SetUserControlStateToMainMenuStateComponent>();
+            var dialogBox = new GameObject("DialogBox").AddComponent<DialogBoxComponent>();
+            dialogBox.textMesh = dialogBox.gameObject.AddComponent<TextMesh>();
+            dialogBox.yesButton = Button<ControlComponent>("Yes", new Vector3(-1f, -3f, 0f));
+            dialogBox.noButton = Button<ControlComponent>("No", new Vector3(1f, -3f, 0f));
+            dialogBox.yesButton.transform.parent = dialogBox.noButton.transform.parent = dialogBox.transform;
+            dialogBox.gameObject.SetActive(false);
+            gui.AddComponent<DialogBoxManagerComponent>().dialogBox = dialogBox;
+            content();
+        };
+    }
+
+    /// <summary>
+    /// The loader scene: it loads LevelLoader's level (as set) and shows the progress.
+    /// </summary>
+    public static Action LoaderScene(bool additive, bool async)
+    {
+        return () =>
+        {
+            Scene();
+            var loader = new GameObject("Loader").AddComponent<LoadLevelComponent>();
+            loader.sceneLoadMethod = SceneLoadMethod.Start;
+            loader.additiveLoad = additive;
+            loader.asyncLoad = async;
+            loader.gameObject.AddComponent<SetLevelToLoadFromLevelLoaderComponent>().loadLevelComponent = loader;
+            var progress = new GameObject("Progress").AddComponent<LoadLevelProgressComponent>();
+            progress.textMesh = progress.gameObject.AddComponent<TextMesh>();
+            progress.loadLevelComponent = loader;
+        };
+    }
+
+    /// <summary>
+    /// A GUI button: a control with a collider on the GUI layer, holding the component.
+    /// </summary>
+    public static T Button<T>(string name, Vector3 position) where T : Component
+    {
+        var button = Clickable<ControlComponent>(name, position);
+        button.gameObject.layer = ExampleLevel.GuiLayer;
+        return button.GetComponent<T>() ?? button.gameObject.AddComponent<T>();
+    }
 }

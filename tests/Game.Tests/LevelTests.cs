@@ -1,0 +1,148 @@
+using System;
+using Object = UnityEngine.Object;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J27 levels through the loader, level statuses and the menu's markers; J28 level data; J29 credits.
+/// </summary>
+public class LevelTests : GameTest
+{
+    private readonly List<string> loaded = new List<string>();
+
+    private void Register(string name, Action build)
+    {
+        EngineHost.RegisterLevel(name, () =>
+        {
+            loaded.Add(name);
+            build();
+        });
+    }
+
+    [Fact]
+    public void ALevelButtonLoadsTheLoaderThenTheLevel()
+    {
+        OnClickLoadSceneWithLoaderComponent button = null;
+        Register(MenuKit.MainMenu, MenuKit.Menu(() =>
+        {
+            button = MenuKit.Button<OnClickLoadSceneWithLoaderComponent>("Level1", Vector3.zero);
+            button.levelToLoad = ExampleLevel.Name;
+        }));
+        Register(MenuKit.Loader, MenuKit.LoaderScene(false, false));
+        Register(ExampleLevel.Name, ExampleLevel.Build);
+        EngineHost.LoadLevel(MenuKit.MainMenu);
+        EngineHost.Step(0.02f);
+        Assert.IsType<MainMenuUserControlState>(GameRoot.Instance.UserControlState);
+
+        MenuKit.Click(button);
+        EngineHost.Step(0.02f);
+
+        Assert.Equal(new[] { MenuKit.MainMenu, MenuKit.Loader, ExampleLevel.Name }, loaded);
+        Assert.Equal(ExampleLevel.Name, LevelLoader.Level);
+        Assert.Empty(LevelLoader.Arguments);
+        Assert.NotNull(GameRoot.Instance.TerrainGrid);
+    }
+
+    [Fact]
+    public void AnAdditiveLoaderStaysShowingTheProgressAndTheLevelAddsItsScenes()
+    {
+        Register("splash", () =>
+        {
+            MenuKit.Scene();
+            var load = new GameObject("Load").AddComponent<LoadSceneWithLoaderComponent>();
+            load.levelToLoad = "level1";
+            load.sceneLoadMethod = SceneLoadMethod.Start;
+        });
+        Register(MenuKit.Loader, MenuKit.LoaderScene(true, true));
+        Register("level1", () => new GameObject("Level1").AddComponent<ScenesLoaderComponent>().scenesToAdd = new[] { "hud", "sky" });
+        Register("hud", () => new GameObject("Hud"));
+        Register("sky", () => new GameObject("Sky"));
+
+        EngineHost.LoadLevel("splash");
+        EngineHost.Run(0.1f);
+
+        Assert.Equal(new[] { "splash", MenuKit.Loader, "level1", "hud", "sky" }, loaded);
+        Assert.Contains("100", Object.FindObjectOfType<LoadLevelProgressComponent>().textMesh.text);
+        Assert.True(Object.FindObjectOfType<LoadLevelComponent>().IsCompleted.Value);
+        Assert.NotNull(GameObject.Find("Level1"));
+    }
+
+    [Fact]
+    public void CompletingALevelOpensTheNextMarkerAndResetClosesIt()
+    {
+        LevelSelectionObjectStateControllerComponent first = null, second = null;
+        LevelSelectionInfoTableComponent table = null;
+        OnClickResetLevelsStatusesComponent reset = null;
+        LevelUncoveredItemSelectionItemEnabledComponent item = null;
+        var image = new Material((Shader)null);
+        Register(MenuKit.MainMenu, MenuKit.Menu(() =>
+        {
+            first = Marker("level1", null, new Vector3(-3f, 2f, 0f));
+            second = Marker("level2", "level1", new Vector3(3f, 2f, 0f));
+            table = new GameObject("InfoTable").AddComponent<LevelSelectionInfoTableComponent>();
+            table.textMesh = table.gameObject.AddComponent<TextMesh>();
+            table.imageRenderer = new GameObject("Image").AddComponent<MeshRenderer>();
+            var hover = first.gameObject.AddComponent<OnHoverSetLevelSelectionInfoTableComponent>();
+            hover.levelSelectionInfoTable = table;
+            hover.textKey = "RestartQuestion";
+            hover.imageMaterial = image;
+            reset = MenuKit.Button<OnClickResetLevelsStatusesComponent>("Reset", new Vector3(0f, -1f, 0f));
+            item = new GameObject("FreeGameLevel").AddComponent<LevelUncoveredItemSelectionItemEnabledComponent>();
+            item.levelNameToObserve = "level1";
+        }));
+        Register("level1", () =>
+        {
+            MenuKit.Scene();
+            var won = new GameObject("Won").AddComponent<SetLevelCompletionStatusComponent>();
+            won.levelName = "level1";
+            won.completionValue = true;
+        });
+        EngineHost.LoadLevel(MenuKit.MainMenu);
+        EngineHost.Step(0.02f);
+        Assert.Equal((true, 2, false), (first.gameObject.activeSelf, first.renderer.sharedMaterials.Length, second.gameObject.activeSelf));
+        Assert.False(item.ItemEnabled);
+        MenuKit.Hover(first);
+        Assert.Equal(("Restart the level?", image, true), (table.textMesh.text, table.imageRenderer.sharedMaterial, table.imageRenderer.enabled));
+
+        LevelLoader.LoadLevel("level1");
+        EngineHost.Step(0.02f);
+        EngineHost.Step(0.02f);
+        Assert.Contains("<LevelName>level1</LevelName>", PlayerPrefs.GetString("LevelsStatus"));
+        LevelLoader.LoadMainMenuLevel();
+        EngineHost.Step(0.02f);
+        EngineHost.Step(0.02f);
+        Assert.Equal((1, true, 2), (first.renderer.sharedMaterials.Length, second.gameObject.activeSelf, second.renderer.sharedMaterials.Length));
+        Assert.True(item.ItemEnabled);
+
+        MenuKit.Click(reset);
+        MenuKit.Click(Object.FindObjectOfType<DialogBoxComponent>().yesButton);
+        Assert.False(second.gameObject.activeSelf);
+        Assert.False(item.ItemEnabled);
+        Assert.DoesNotContain("level1", PlayerPrefs.GetString("LevelsStatus"));
+    }
+
+    private static LevelSelectionObjectStateControllerComponent Marker(string level, string previous, Vector3 position)
+    {
+        var marker = MenuKit.Clickable<LevelSelectionObjectStateControllerComponent>(level, position);
+        marker.levelName = level;
+        marker.previousLevelName = previous;
+        marker.currentLevelAdditionalMaterial = new Material((Shader)null);
+        marker.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        return marker;
+    }
+
+    [Fact]
+    public void ALevelStartedDirectlyRestartsItself()
+    {
+        Register(ExampleLevel.Name, ExampleLevel.Build);
+        EngineHost.LoadLevel(ExampleLevel.Name);
+        EngineHost.Step(0.02f);
+
+        GameRoot.Instance.RestartLevel();
+        EngineHost.Step(0.02f);
+
+        Assert.Equal(new[] { ExampleLevel.Name, ExampleLevel.Name }, loaded);
+    }
+}
