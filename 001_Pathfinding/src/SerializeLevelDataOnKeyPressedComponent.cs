@@ -1,5 +1,9 @@
+using System.IO;
 using UnityEngine;
 
+/// <summary>
+/// On its key, saves the level's objects to levelDataFileName as the XML that DeserializeLevelDataComponent loads.
+/// </summary>
 public class SerializeLevelDataOnKeyPressedComponent : MonoBehaviour
 {
 
@@ -7,4 +11,13 @@ public class SerializeLevelDataOnKeyPressedComponent : MonoBehaviour
 	/// Key that triggers level serialization; defaults to Tab.
 	/// </summary>
 	public KeyCode key = KeyCode.Tab;
+	public string levelDataFileName = "LevelData.xml";
+
+	void Update()
+	{
+		if (Input.GetKeyDown(key))
+		{
+			File.WriteAllText(levelDataFileName, GameRoot.Instance.LevelDataSerializersManager.Serialize());
+		}
+	}
 }

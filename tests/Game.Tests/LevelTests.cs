@@ -145,4 +145,87 @@ public class LevelTests : GameTest
 
         Assert.Equal(new[] { ExampleLevel.Name, ExampleLevel.Name }, loaded);
     }
+
+    [Fact]
+    public void AQuestionButtonMarksTheAnswersLevelsAndLoadsItsLevel()
+    {
+        ExtendedOnClickLoadSceneWithLoaderComponent button = null;
+        Register(MenuKit.MainMenu, MenuKit.Menu(() =>
+        {
+            button = MenuKit.Button<ExtendedOnClickLoadSceneWithLoaderComponent>("Tutorial", Vector3.zero);
+            button.questionKey = "RestartQuestion";
+            button.levelToLoadOnYes = "tutorial";
+            button.levelToLoadOnNo = "level1";
+            button.onYesAddToCompleted = new string[0];
+            button.onNoAddToCompleted = new[] { "tutorial" };
+        }));
+        Register(MenuKit.Loader, MenuKit.LoaderScene(false, false));
+        Register("level1", MenuKit.Scene);
+        EngineHost.LoadLevel(MenuKit.MainMenu);
+        EngineHost.Step(0.02f);
+
+        MenuKit.Click(button);
+        var dialog = Object.FindObjectOfType<DialogBoxComponent>();
+        Assert.Equal("Restart the level?", dialog.textMesh.text);
+        MenuKit.Click(dialog.noButton);
+        EngineHost.Step(0.02f);
+
+        Assert.Equal(new[] { MenuKit.MainMenu, MenuKit.Loader, "level1" }, loaded);
+        Assert.True(GameRoot.Instance.LevelsStatusesManager.GetLevelStatusData("tutorial").IsCompleted);
+    }
+
+    [Fact]
+    public void ALevelSavedOnTabLoadsIntoANewLevelWithTheSameObjects()
+    {
+        var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "i14-LevelData.xml");
+        GameObject hut = null;
+        Action content = () =>
+        {
+            ExampleLevel.Build();
+            hut = EngineHost.CreatePrefab("Hut");
+            hut.AddComponent<BoxCollider>();
+            hut.AddComponent<StructurePrebuildDataComponent>();
+            var data = new GameObject("LevelData");
+            data.AddComponent<StructureLevelDataLoaderComponent>().serializablePrefabs = new[] { hut };
+            data.AddComponent<CharactersLevelDataLoaderComponent>();
+            Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker));
+        };
+        Register("saved", () =>
+        {
+            content();
+            new GameObject("Save").AddComponent<SerializeLevelDataOnKeyPressedComponent>().levelDataFileName = file;
+        });
+        Register("loaded", () =>
+        {
+            content();
+            new GameObject("Load").AddComponent<DeserializeLevelDataComponent>().levelDataFile = new TextAsset(System.IO.File.ReadAllText(file));
+        });
+        EngineHost.LoadLevel("saved");
+        EngineHost.Step(0.02f);
+        var root = GameRoot.Instance;
+        var prebuild = hut.GetComponent<StructurePrebuildDataComponent>().PrebuildData;
+        root.GridSystem.PlaceStructure(prebuild, new Cell(3, 4), StructureOrientation.Angle90, Quaternion.Euler(0f, 90f, 0f), Vector3.one);
+        root.GridSystem.PlaceStructure(prebuild, new Cell(10, 2), StructureOrientation.Angle180, Quaternion.Euler(0f, 180f, 0f), Vector3.one);
+        Kit.Spawn(CharacterType.MimsWorker, new Vector3(-2f, 0f, -3f));
+        EngineHost.Step(0.02f);
+        var saved = Contents(root);
+
+        EngineHost.SetKey(KeyCode.Tab, true);
+        EngineHost.Step(0.02f);
+        EngineHost.SetKey(KeyCode.Tab, false);
+        EngineHost.LoadLevel("loaded");
+        EngineHost.Run(0.04f);
+
+        System.IO.File.Delete(file);
+        Assert.Equal(saved, Contents(GameRoot.Instance));
+        Assert.True(saved.Length == 3, string.Join("|", saved));
+        Assert.Throws<GameException>(() => GameRoot.Instance.LevelDataSerializersManager.Deserialize(
+            "<ArrayOfSerializableLevelObjectData><SerializableLevelObjectData><PrefabName>Ghost</PrefabName></SerializableLevelObjectData></ArrayOfSerializableLevelObjectData>"));
+    }
+
+    private static string[] Contents(GameRoot root)
+    {
+        return root.StructuresCollection.GetStructuresCollection().Select(s => s.PrebuildData.Name + s.Cell + s.StructureOrientation)
+            .Concat(root.ObjectsManager.CharactersManager.GetCharacters(c => true).Select(c => c.CharacterType + " " + c.Position)).OrderBy(x => x).ToArray();
+    }
 }
