@@ -94,12 +94,12 @@ public class ResolutionSelectionComponent : ISimpleValueComponent
 
     protected override void OnSetValue (object value)
     {
-        // A resolution not in the list is logged and ignored, so the shown entry stays unchanged.
+        // A resolution not in the list, such as a free window size, is added to it.
         int index = AvailableResolutions.GetIndex((Resolution)value);
         if (index < 0)
         {
-            Debug.Log("Missing object.");
-            return;
+            AvailableResolutions = ArrayTools.PushLast(AvailableResolutions, (Resolution)value);
+            index = AvailableResolutions.Length - 1;
         }
         CurrentItemIndex = index;
         UpdateDisplay();

@@ -120,7 +120,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys every object and brings time, input, player prefs, physics settings and the log back to
+        /// Destroys every object and brings time, input, player prefs, physics, screen and quality settings and the log back to
         /// their start.
         /// </summary>
         public static void Reset()
@@ -131,6 +131,7 @@ namespace UnityEngine
             Application.Reset();
             PlayerPrefs.DeleteAll();
             Physics.Reset();
+            Screen.Reset();
             AudioListener.pause = false;
             AudioListener.volume = 1f;
             log.Clear();

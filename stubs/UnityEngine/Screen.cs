@@ -30,6 +30,13 @@ namespace UnityEngine
             Screen.height = height;
             fullScreen = fullscreen;
         }
+
+        internal static void Reset()
+        {
+            SetResolution(1024, 768, false);
+            QualitySettings.vSyncCount = QualitySettings.antiAliasing = 0;
+            QualitySettings.SetQualityLevel(5);
+        }
     }
 
     public struct Resolution

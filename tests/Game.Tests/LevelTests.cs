@@ -223,6 +223,34 @@ public class LevelTests : GameTest
             "<ArrayOfSerializableLevelObjectData><SerializableLevelObjectData><PrefabName>Ghost</PrefabName></SerializableLevelObjectData></ArrayOfSerializableLevelObjectData>"));
     }
 
+    [Fact]
+    public void CreditsSendALineEveryIntervalAlongTheCurveAndLoop()
+    {
+        Loaded();
+        CreditsComponent credits = null;
+        EngineHost.Build(() =>
+        {
+            credits = new GameObject("Credits").AddComponent<CreditsComponent>();
+            credits.textPrefab = EngineHost.CreatePrefab("Line");
+            credits.textPrefab.AddComponent<TextMesh>();
+            credits.text = "A\nB\nC\nD";
+            credits.beginTransform = new GameObject("Begin").transform;
+            credits.endTransform = new GameObject("End").transform;
+            credits.endTransform.position = new Vector3(0f, 10f, 0f);
+            credits.movementDuration = 3.5f;
+        });
+        string[] Lines() => Object.FindObjectsOfType<TextMesh>().Where(t => t.name == "Line(Clone)")
+            .OrderByDescending(t => t.transform.position.y).Select(t => t.text).ToArray();
+
+        EngineHost.Run(3.05f);
+        Assert.Equal(new[] { "A", "B", "C" }, Lines());
+        EngineHost.Run(3f);
+        Assert.Equal(new[] { "C", "D", "A", "B" }, Lines());
+        Time.timeScale = 0f;
+        EngineHost.Run(1f);
+        Assert.Equal(new[] { "C", "D", "A", "B" }, Lines());
+    }
+
     private static string[] Contents(GameRoot root)
     {
         return root.StructuresCollection.GetStructuresCollection().Select(s => s.PrebuildData.Name + s.Cell + s.StructureOrientation)

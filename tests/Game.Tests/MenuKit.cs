@@ -122,4 +122,91 @@ public static class MenuKit
         button.gameObject.layer = ExampleLevel.GuiLayer;
         return button.GetComponent<T>() ?? button.gameObject.AddComponent<T>();
     }
+
+    /// <summary>
+    /// The options panel (jobs.md A3) with its value controls, every clickable part a GUI control.
+    /// </summary>
+    public static OptionsControllerComponent Options()
+    {
+        var options = new GameObject("Options").AddComponent<OptionsControllerComponent>();
+        options.applyButton = Button<SimpleButtonComponent>("Apply", new Vector3(3f, -4f, 0f));
+        options.resetButton = Button<SimpleButtonComponent>("Reset", new Vector3(-3f, -4f, 0f));
+        options.fullscreenValue = Checkbox("FullScreen", new Vector3(-4f, 4f, 0f));
+        options.vSyncValue = Checkbox("VSync", new Vector3(-2f, 4f, 0f));
+        options.resolutionValue = Carousel<ResolutionSelectionComponent>("Resolution", 3f);
+        options.qualityLevelValue = Carousel<QualityLevelSelectionComponent>("Quality", 2f);
+        var antiAliasing = Carousel<SimpleSelectionComponent>("AntiAliasing", 1f);
+        antiAliasing.items = new[] { "0", "2", "4", "8" };
+        options.antiAliasingValue = antiAliasing;
+        var difficulty = Carousel<SimpleSelectionComponent>("Difficulty", 0f);
+        difficulty.items = new[] { "Easy", "Normal", "Hard" };
+        difficulty.returnedValueIsCurrentIndex = true;
+        options.difficultyLevelValue = difficulty;
+        options.volumeValue = Slider("Volume", -1.5f);
+        options.musicVolumeValue = Slider("Music", -3f);
+        return options;
+    }
+
+    private static SimpleCheckboxComponent Checkbox(string name, Vector3 position)
+    {
+        var checkbox = Button<SimpleCheckboxComponent>(name, position);
+        checkbox.activateWhenChecked = new GameObject(name + "On");
+        checkbox.activateWhenNotChecked = new GameObject(name + "Off");
+        return checkbox;
+    }
+
+    /// <summary>
+    /// A carousel row: previous and next buttons at the sides, three item places and the item text prefabs.
+    /// </summary>
+    private static T Carousel<T>(string name, float y) where T : Component
+    {
+        var carousel = new GameObject(name).AddComponent<T>();
+        dynamic parts = carousel;
+        parts.previousButton = Button<SimpleButtonComponent>(name + "Previous", new Vector3(-4f, y, 0f));
+        parts.nextButton = Button<SimpleButtonComponent>(name + "Next", new Vector3(4f, y, 0f));
+        parts.previousItemPosition = new GameObject(name + "PreviousItem").transform;
+        parts.currentItemPosition = new GameObject(name + "CurrentItem").transform;
+        parts.nextItemPosition = new GameObject(name + "NextItem").transform;
+        var text = EngineHost.CreatePrefab(name + "Text");
+        text.AddComponent<SimpleTextComponent>().textMesh = text.AddComponent<TextMesh>();
+        if (carousel is ResolutionSelectionComponent)
+        {
+            parts.singleResolutionPrefabForCurrent = parts.singleResolutionPrefabForOther = text;
+        }
+        else
+        {
+            parts.singleTextPrefabForCurrent = parts.singleTextPrefabForOther = text;
+        }
+        return carousel;
+    }
+
+    /// <summary>
+    /// A slider whose track runs diagonally on the screen, from (-2, y - 0.5) to (2, y + 0.5).
+    /// </summary>
+    private static SimpleSliderComponent Slider(string name, float y)
+    {
+        var slider = Button<SimpleSliderComponent>(name, new Vector3(0f, y, 0f));
+        slider.GetComponent<BoxCollider>().size = new Vector3(4f, 1f, 0.1f);
+        slider.begin = new GameObject(name + "Begin").transform;
+        slider.begin.position = new Vector3(-2f, y - 0.5f, 0f);
+        slider.end = new GameObject(name + "End").transform;
+        slider.end.position = new Vector3(2f, y + 0.5f, 0f);
+        slider.slider = new GameObject(name + "Knob").transform;
+        return slider;
+    }
+
+    /// <summary>
+    /// The player's part: press on the slider, drag to the given fraction of its track, release.
+    /// </summary>
+    public static void Drag(SimpleSliderComponent slider, float fraction)
+    {
+        Hover(slider);
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Step(0.02f);
+        var target = Vector3.Lerp(slider.begin.position, slider.end.position, fraction);
+        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(target));
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Step(0.02f);
+    }
 }
