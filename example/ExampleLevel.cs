@@ -154,6 +154,7 @@ public static class ExampleLevel
     private static GameObject TextNotification(string name)
     {
         var prefab = EngineHost.CreatePrefab(name + "Notification");
+        prefab.AddComponent<MeshRenderer>().material = new Material((Shader)null);
         prefab.AddComponent<ChangingColorTextNotificationComponent>().textMesh = prefab.AddComponent<TextMesh>();
         return prefab;
     }

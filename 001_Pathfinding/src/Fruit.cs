@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Fruit : CollectibleObject, IFruit
+public class Fruit : CollectibleObject, IFruit, IGrowable, IDecayable
 {
     private float lastUpdateTime = 0.0f;
     private float fruitSmell = 0.0f;

@@ -1,0 +1,106 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Economy prefabs (extractor, silos, fruit, gem, generator, tower) set as a level designer would, and
+/// their placing through the game's level-start path.
+/// </summary>
+public static class EconomyKit
+{
+    /// <summary>
+    /// Centre of grid cell (x, z) of the example level.
+    /// </summary>
+    public static Vector3 At(int x, int z)
+    {
+        return new Vector3(x - 7.5f, 0f, z - 7.5f);
+    }
+
+    /// <summary>
+    /// A structure prefab with prebuild data and its generator component.
+    /// </summary>
+    public static T Prefab<T>(string name) where T : Component
+    {
+        var prefab = EngineHost.CreatePrefab(name);
+        prefab.AddComponent<StructurePrebuildDataComponent>();
+        return prefab.AddComponent<T>();
+    }
+
+    public static Transform Child(string name, GameObject parent, Vector3 localPosition)
+    {
+        var child = new GameObject(name).transform;
+        child.parent = parent.transform;
+        child.localPosition = localPosition;
+        return child;
+    }
+
+    /// <summary>
+    /// Places the prefab at cell (x, z) with a PlaceStructureComponent, as a level does at its start.
+    /// </summary>
+    public static T Place<T>(GameObject prefab, int x, int z) where T : class, IStructure
+    {
+        EngineHost.Build(() =>
+        {
+            var placer = new GameObject("Place " + prefab.name);
+            placer.transform.position = At(x, z);
+            placer.AddComponent<PlaceStructureComponent>().structurePrefab = prefab;
+        });
+        return GameRoot.Instance.GridSystem.GetStructureAt(new Cell(x, z)) as T;
+    }
+
+    /// <summary>
+    /// The level's sound registrations (a short clip for each name).
+    /// </summary>
+    public static void Sounds(params SoundName[] names)
+    {
+        foreach (var name in names)
+        {
+            var sound = new GameObject(name.ToString()).AddComponent<RegisterSoundNameComponent>();
+            sound.soundName = name;
+            sound.audioClip = AudioClip.Create(name.ToString(), 44100, 1, 44100, false);
+        }
+    }
+
+    public static GameObject Extractor()
+    {
+        var generator = Prefab<ExtractorStructureGeneratorComponent>("Extractor");
+        var prefab = generator.gameObject;
+        generator.extractorWorkSound.soundName = SoundName.ExtractorWork;
+        generator.throwingPoint = Child("ThrowingPoint", prefab, new Vector3(0f, 1f, 0f));
+        var knives = Child("Knives", prefab, new Vector3(0f, 0.5f, 0f)).gameObject;
+        var trigger = knives.AddComponent<BoxCollider>();
+        trigger.isTrigger = true;
+        trigger.size = new Vector3(1f, 1f, 1f);
+        var extractor = knives.AddComponent<ExtractorComponent>();
+        extractor.knivesCollider = knives;
+        extractor.useCharactersExcetionList = false;
+        return prefab;
+    }
+
+    public static GameObject Silos(int storage)
+    {
+        var generator = Prefab<SilosStructureGeneratorComponent>("Silos");
+        generator.storageSpaceByLevel = new[] { storage };
+        return generator.gameObject;
+    }
+
+    /// <summary>
+    /// A collectible prefab: a small ball with a body, and its model's type and value.
+    /// </summary>
+    public static GameObject Collectible(CollectibleType type, int value)
+    {
+        var prefab = EngineHost.CreatePrefab(type.ToString());
+        prefab.AddComponent<SphereCollider>().radius = 0.15f;
+        prefab.AddComponent<Rigidbody>();
+        var collectible = prefab.AddComponent<CollectibleObjectComponent>();
+        collectible.collectibleType = type;
+        collectible.fruitValue = collectible.gemValue = collectible.rockValue = value;
+        collectible.lifespan = 60f;
+        return prefab;
+    }
+
+    public static ICollectibleObject Drop(GameObject prefab, Vector3 position)
+    {
+        var item = (GameObject)UnityEngine.Object.Instantiate(prefab, position + Vector3.up * 0.15f, Quaternion.identity);
+        return item.GetComponent<CollectibleObjectComponent>().CollectibleObject;
+    }
+}
