@@ -46,6 +46,7 @@ public static class ExampleLevel
 
         var gui = new GameObject("GUI");
         gui.AddComponent<CursorsManagerComponent>();
+        gui.AddComponent<SetGUICameraInCameraManagerComponent>().guiCamera = Child<Camera>("GUI Camera", gui);
         gui.AddComponent<StructureSelectorComponent>();
         var notifications = gui.AddComponent<NotificationCenterComponent>();
         notifications.electricityNotificationPrefab = TextNotification("Electricity");

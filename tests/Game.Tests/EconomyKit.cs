@@ -103,4 +103,42 @@ public static class EconomyKit
         var item = (GameObject)UnityEngine.Object.Instantiate(prefab, position + Vector3.up * 0.15f, Quaternion.identity);
         return item.GetComponent<CollectibleObjectComponent>().CollectibleObject;
     }
+
+    /// <summary>
+    /// A PSI tower with its capsule animation, worker spawn point and a gems trigger on top.
+    /// </summary>
+    public static GameObject Tower()
+    {
+        var generator = Prefab<PSITowerStructureGeneratorComponent>("PSITower");
+        var prefab = generator.gameObject;
+        generator.spawnPoint = Child("SpawnPoint", prefab, new Vector3(0f, 0f, -1.5f));
+        generator.notificationPositions = new[] { Child("Notification", prefab, new Vector3(0f, 2f, 0f)) };
+        generator.capsuleLaunchAndReturn = Kit.Clip("capsule", 1f);
+        prefab.AddComponent<Animation>().AddClip(generator.capsuleLaunchAndReturn, "capsule");
+        generator.psiGenerationEffectPrefab = EngineHost.CreatePrefab("PSIEffect");
+        generator.capsuleLaunchSound.soundName = SoundName.CapsuleLaunch;
+        generator.capsuleLandSound.soundName = SoundName.CapsuleLand;
+        var gems = Child("GemsTrigger", prefab, new Vector3(0f, 0.5f, 0f)).gameObject;
+        var trigger = gems.AddComponent<BoxCollider>();
+        trigger.isTrigger = true;
+        gems.AddComponent<GemsConsumerComponent>();
+        return prefab;
+    }
+
+    /// <summary>
+    /// A technology's data and its registered prerequisites with a gems and biomass cost.
+    /// </summary>
+    public static TechnologyPrerequisitesRegisterationComponent Technology(TechnologyName name, int gems, int bioMass, params float[] values)
+    {
+        var holder = new GameObject(name.ToString());
+        var data = holder.AddComponent<TechnologyDataComponent>();
+        data.technologyName = name;
+        data.data = new TechnologyData { values = values };
+        var cost = holder.AddComponent<GemsBioMassCostComponent>();
+        cost.gems = gems;
+        cost.bioMass = bioMass;
+        var prerequisites = holder.AddComponent<TechnologyPrerequisitesRegisterationComponent>();
+        prerequisites.technologyName = name;
+        return prerequisites;
+    }
 }

@@ -66,4 +66,70 @@ public class EconomyTests : GameTest
         EngineHost.Run(2.5f);
         Assert.True(fruit.IsDestroyed);
     }
+
+    [Fact]
+    public void TheTowersCreateMimsOrderPaysAndAddsAWorker()
+    {
+        var root = Economy();
+        EngineHost.Build(() =>
+        {
+            EconomyKit.Technology(TechnologyName.CreateMims, 10, 0, 0f, 2f);
+            new GameObject("Gems").AddComponent<AddGemsComponent>().gemsCount = 5;
+        });
+        var tower = EconomyKit.Place<PSITower>(EconomyKit.Tower(), 8, 8);
+        var button = Assert.Single(tower.OrdersMenuModelProvider.OrdersMenuModel.Items, i => i.GUIModelName == "MimsCreate").GUIModel as BaseControlGUIModel;
+        EngineHost.Step(0.02f);
+        Assert.False(button.EnabledBinding.Enabled);
+
+        EngineHost.Build(() => new GameObject("Gems").AddComponent<AddGemsComponent>().gemsCount = 5);
+        EngineHost.Step(0.02f);
+        Assert.True(button.EnabledBinding.Enabled);
+        button.ActionBinding.DoAction();
+        Assert.Equal(0, root.ResourcesManager.GemsStorageManager.CurrentAmmount.Value);
+        Assert.False(button.EnabledBinding.Enabled);
+
+        EngineHost.Run(2.1f);
+        Assert.Equal(1, root.ObjectsManager.CharactersManager.MimsWorkersCount.Value);
+        var worker = Object.FindObjectOfType<GenericCharacterComponent>().transform.position;
+        Assert.InRange((worker - tower.GameObject.transform.Find("SpawnPoint").position).magnitude, 0f, 0.3f);
+    }
+
+    [Fact]
+    public void PrerequisitesAreTheAndOfTheirCostsAndConditions()
+    {
+        var root = Economy();
+        var silos = EconomyKit.Silos(100);
+        TechnologyPrerequisitesRegisterationComponent registration = null;
+        EngineHost.Build(() =>
+        {
+            EconomyKit.Technology(TechnologyName.CreateMims, 0, 0, 0f, 1f);
+            registration = EconomyKit.Technology(TechnologyName.TechnologyEconomic, 10, 5, 0f, 1f);
+            registration.gameObject.AddComponent<PSICostComponent>().psi = 1;
+            registration.gameObject.AddComponent<StructureTechConditionComponent>().structureConditions =
+                new[] { new StructureTechCondition.StructureCondition { structurePrefab = silos, structurePrefabs = new GameObject[0] } };
+            new GameObject("Gems").AddComponent<AddGemsComponent>().gemsCount = 10;
+        });
+        EngineHost.Step(0.02f);
+        var prerequisites = registration.TechnologyPrerequisites;
+        Assert.Equal(3, prerequisites.FindCosts().Length);
+        Assert.False(prerequisites.IsFulfilled.Value);
+
+        EconomyKit.Place<Silos>(silos, 1, 14);
+        EngineHost.Build(() => new GameObject("BioMass").AddComponent<AddBioMassComponent>().bioMass = 5);
+        EngineHost.Step(0.02f);
+        Assert.False(prerequisites.IsFulfilled.Value);
+
+        EconomyKit.Place<PSITower>(EconomyKit.Tower(), 8, 8);
+        EngineHost.Run(2.5f);
+        Assert.True(prerequisites.IsFulfilled.Value);
+
+        foreach (var cost in prerequisites.FindCosts())
+        {
+            cost.Pay();
+        }
+        Assert.False(prerequisites.IsFulfilled.Value);
+        Assert.Equal(0, root.ResourcesManager.GemsStorageManager.CurrentAmmount.Value);
+        Assert.Equal(0, root.ResourcesManager.BioMassStorageManager.CurrentAmmount.Value);
+        Assert.Throws<GameException>(() => prerequisites.FindCosts()[0].Pay());
+    }
 }
