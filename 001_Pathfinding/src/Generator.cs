@@ -195,10 +195,10 @@ public class Generator : Structure
     private void UpdateEnergyProduction(float dTime)
     {
         // Carries the leftover fraction from the last cycle into storage as whole units while
-        // there is room; the loop body sets OverProduction to -1, so it runs at most once.
+        // there is room.
         while(currentEnergyStorage < maxEnergyStorageSpace && OverProduction >= 1f)
         {
-            OverProduction = -1f;
+            OverProduction -= 1f;
             currentEnergyStorage++;
         }
 
@@ -252,7 +252,7 @@ public class Generator : Structure
             int wholeNumberEnergy = (int)energy;
             // Any whole units beyond the free space are dropped, not kept as overproduction.
             currentEnergyStorage = Mathf.Min(maxEnergyStorageSpace, currentEnergyStorage + wholeNumberEnergy);
-            OverProduction = energy - wholeNumberEnergy;
+            OverProduction += energy - wholeNumberEnergy;
         }
     }
 

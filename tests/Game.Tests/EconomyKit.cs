@@ -141,4 +141,24 @@ public static class EconomyKit
         prerequisites.technologyName = name;
         return prerequisites;
     }
+
+    public static GameObject Generator(float productionTime, int cost, float ratio)
+    {
+        var generator = Prefab<GeneratorStructureGeneratorComponent>("Generator");
+        generator.notificationPosition = Child("Notification", generator.gameObject, new Vector3(0f, 2f, 0f));
+        generator.generatorWorkSound.soundName = SoundName.GeneratorWork;
+        generator.unitOfEnergyProductionTime = productionTime;
+        generator.unitOfEnergyProductionCost = cost;
+        generator.productionRatioByLevel = new[] { ratio };
+        return generator.gameObject;
+    }
+
+    public static GameObject Accumulator(float capacity)
+    {
+        var generator = Prefab<AccumulatorGeneratorComponent>("Accumulator");
+        generator.notificationPositions = Child("Notification", generator.gameObject, new Vector3(0f, 2f, 0f));
+        generator.workSound.soundName = SoundName.GeneratorWork;
+        generator.energyCapacity = capacity;
+        return generator.gameObject;
+    }
 }

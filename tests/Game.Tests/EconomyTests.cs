@@ -132,4 +132,68 @@ public class EconomyTests : GameTest
         Assert.Equal(0, root.ResourcesManager.BioMassStorageManager.CurrentAmmount.Value);
         Assert.Throws<GameException>(() => prerequisites.FindCosts()[0].Pay());
     }
+
+    [Fact]
+    public void AGeneratorBurnsBiomassIntoTheTowersEnergy()
+    {
+        var root = Economy();
+        EngineHost.Build(() => EconomyKit.Technology(TechnologyName.CreateMims, 0, 0, 0f, 1f));
+        EconomyKit.Place<Silos>(EconomyKit.Silos(100), 1, 14);
+        EngineHost.Build(() => new GameObject("BioMass").AddComponent<AddBioMassComponent>().bioMass = 10);
+        EconomyKit.Place<PSITower>(EconomyKit.Tower(), 8, 8);
+        EngineHost.Step(0.02f);
+        var energy = root.ResourcesManager.EnergyRequestsManager;
+        Assert.Equal(20, energy.GetCurrentEnergyNeeds());
+        Assert.True(root.ResourcesManager.PSIManager.IsMissingElectricity);
+
+        EconomyKit.Place<Generator>(EconomyKit.Generator(1f, 2, 1f), 3, 3);
+        EngineHost.Run(2.5f);
+
+        Assert.Equal(6, root.ResourcesManager.BioMassStorageManager.CurrentAmmount.Value);
+        Assert.InRange(energy.GetCurrentEnergyNeeds(), 0, 19);
+        Assert.False(root.ResourcesManager.PSIManager.IsMissingElectricity);
+    }
+
+    private static void Wind(float speed)
+    {
+        EngineHost.Build(() =>
+        {
+            var wind = new GameObject("Wind").AddComponent<SetWindSpeedComponent>();
+            wind.minWindSpeed = wind.maxWindSpeed = speed;
+        });
+    }
+
+    [Fact]
+    public void AWindTurbineFillsAnAccumulatorOnlyInTheWind()
+    {
+        Economy();
+        Wind(0f);
+        var accumulator = EconomyKit.Place<Accumulator>(EconomyKit.Accumulator(10f), 3, 3);
+        EconomyKit.Place<WindTurbine>(EconomyKit.Prefab<WindTurbineStructureGeneratorComponent>("WindTurbine").gameObject, 5, 3);
+        EngineHost.Run(3f);
+        Assert.Equal(0f, accumulator.CurrentEnergy);
+
+        Wind(2f);
+        EngineHost.Run(4.1f);
+        Assert.Equal(2f, accumulator.CurrentEnergy);
+    }
+
+    [Fact]
+    public void AnAccumulatorStoresAllTheGeneratorMakesAndFeedsTheTower()
+    {
+        var root = Economy();
+        EngineHost.Build(() => EconomyKit.Technology(TechnologyName.CreateMims, 0, 0, 0f, 1f));
+        EconomyKit.Place<Silos>(EconomyKit.Silos(100), 1, 14);
+        EngineHost.Build(() => new GameObject("BioMass").AddComponent<AddBioMassComponent>().bioMass = 10);
+        var accumulator = EconomyKit.Place<Accumulator>(EconomyKit.Accumulator(100f), 3, 3);
+        EconomyKit.Place<Generator>(EconomyKit.Generator(1f, 1, 1.5f), 5, 3);
+        EngineHost.Run(4.1f);
+        Assert.Equal(6f, accumulator.CurrentEnergy);
+
+        EconomyKit.Place<PSITower>(EconomyKit.Tower(), 8, 8);
+        EngineHost.Step(0.02f);
+        Assert.Equal(0f, accumulator.CurrentEnergy);
+        EngineHost.Run(1.5f);
+        Assert.False(root.ResourcesManager.PSIManager.IsMissingElectricity);
+    }
 }
