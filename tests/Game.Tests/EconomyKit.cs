@@ -76,6 +76,18 @@ public static class EconomyKit
         return prefab;
     }
 
+    public static GameObject RocksCollector()
+    {
+        var generator = Prefab<CollectibleObjectsCollectorStructureGeneratorComponent>("RocksCollector");
+        var prefab = generator.gameObject;
+        generator.throwingPoint = Child("ThrowingPoint", prefab, new Vector3(0f, 1f, 0f));
+        generator.collectedTypes = new[] { CollectibleType.Rock };
+        var collecting = Child("Collecting", prefab, new Vector3(0f, 0.5f, 0f)).gameObject;
+        collecting.AddComponent<BoxCollider>().isTrigger = true;
+        collecting.AddComponent<CollectibleObjectsCollectorComponent>().collectingTrigger = collecting;
+        return prefab;
+    }
+
     public static GameObject Silos(int storage)
     {
         var generator = Prefab<SilosStructureGeneratorComponent>("Silos");
@@ -160,5 +172,36 @@ public static class EconomyKit
         generator.workSound.soundName = SoundName.GeneratorWork;
         generator.energyCapacity = capacity;
         return generator.gameObject;
+    }
+
+    /// <summary>
+    /// A spaceport with its transporter, door, loading area in front and gem drop point.
+    /// </summary>
+    public static GameObject Spaceport(float flightTime)
+    {
+        var transporter = EngineHost.CreatePrefab("Transporter").AddComponent<TransporterComponent>();
+        transporter.landing = Kit.Clip("landing", 1f);
+        transporter.takeoff = Kit.Clip("takeoff", 1f);
+        transporter.floating = Kit.Clip("floating", 1f);
+        transporter.selectionPrefab = EngineHost.CreatePrefab("Selection");
+        transporter.engineWorkSound.soundName = SoundName.TransporterEngine;
+        transporter.takeoffSound.soundName = SoundName.TransportrStart;
+        transporter.landSound.soundName = SoundName.TransporterLanding;
+
+        var generator = Prefab<SpaceportStructureGeneratorComponent>("Spaceport");
+        var prefab = generator.gameObject;
+        generator.baseTransporterFlightTime = flightTime;
+        generator.transporterPrefab = transporter.gameObject;
+        generator.insideArea = Child("Inside", prefab, new Vector3(0f, 0.5f, -1f)).gameObject;
+        generator.insideArea.AddComponent<BoxCollider>().isTrigger = true;
+        generator.doorArea = Child("Door", prefab, new Vector3(0f, 0.5f, -1f)).gameObject;
+        generator.doorArea.AddComponent<BoxCollider>().isTrigger = true;
+        generator.transporterSocket = Child("Socket", prefab, new Vector3(0f, 1f, 0f));
+        generator.gemGenerationPoint = Child("Gems", prefab, new Vector3(1.5f, 1f, 0f));
+        generator.gemPrefab = Collectible(CollectibleType.Gem, 1);
+        generator.doorState = Kit.Clip("door", 1f);
+        generator.animationObject = prefab.AddComponent<Animation>();
+        generator.doorSound.soundName = SoundName.spaceport_door;
+        return prefab;
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -11,9 +12,10 @@ public class EconomyTests : GameTest
         var root = Loaded();
         EngineHost.Build(() =>
         {
-            Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker));
+            Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker), Kit.Character(CharacterType.Chicken, AIType.Herd));
             Kit.Technologies(TechnologyName.TechnologyFarm, TechnologyName.TechnologyElectricity);
-            EconomyKit.Sounds(SoundName.ExtractorWork, SoundName.GeneratorWork, SoundName.CapsuleLaunch, SoundName.CapsuleLand);
+            EconomyKit.Sounds(SoundName.ExtractorWork, SoundName.GeneratorWork, SoundName.CapsuleLaunch, SoundName.CapsuleLand,
+                SoundName.TransporterEngine, SoundName.TransportrStart, SoundName.TransporterLanding, SoundName.spaceport_door);
         });
         return root;
     }
@@ -33,6 +35,77 @@ public class EconomyTests : GameTest
         Assert.Equal(100, root.ResourcesManager.BioMassStorageManager.MaxAmmount.Value);
         Assert.Equal(10, root.ResourcesManager.BioMassStorageManager.CurrentAmmount.Value);
         Assert.True(fruit.IsDestroyed);
+    }
+
+    [Fact]
+    public void AWorkerThrowsAGemIntoTheTower()
+    {
+        var root = Economy();
+        EngineHost.Build(() => EconomyKit.Technology(TechnologyName.CreateMims, 0, 0, 0f, 1f));
+        EconomyKit.Place<PSITower>(EconomyKit.Tower(), 4, 10);
+        Kit.Spawn(CharacterType.MimsWorker, EconomyKit.At(4, 4));
+        var gem = EconomyKit.Drop(EconomyKit.Collectible(CollectibleType.Gem, 7), EconomyKit.At(7, 5));
+
+        EngineHost.Run(20f);
+
+        Assert.Equal(7, root.ResourcesManager.GemsStorageManager.CurrentAmmount.Value);
+        Assert.True(gem.IsDestroyed);
+    }
+
+    [Fact]
+    public void AWorkerDeliversARockToACollectorOfRocks()
+    {
+        Economy();
+        var collector = EconomyKit.Place<CollectibleObjectsCollector>(EconomyKit.RocksCollector(), 4, 10);
+        ICollectibleObject collected = null;
+        collector.CollectibleCollected += (sender, args) => collected = args.Collectible;
+        Kit.Spawn(CharacterType.MimsWorker, EconomyKit.At(4, 4));
+        var rock = EconomyKit.Drop(EconomyKit.Collectible(CollectibleType.Rock, 1), EconomyKit.At(7, 5));
+
+        EngineHost.Run(20f);
+
+        Assert.Same(rock, collected);
+        Assert.True(rock.IsDestroyed);
+    }
+
+    [Fact]
+    public void ASpaceportFliesItsAnimalsAwayAndLandsWithGems()
+    {
+        var root = Economy();
+        EngineHost.Build(() =>
+        {
+            EconomyKit.Technology(TechnologyName.RefuelTransporter, 0, 0, 0f, 1f);
+            EconomyKit.Technology(TechnologyName.ChickenCreate, 0, 0, 3f, 1f);
+            foreach (var upgrade in new[] { TechnologyName.TransporterCapacityL2, TechnologyName.TransporterSpeedL2, TechnologyName.TransporterRefuelSpeedUp })
+            {
+                EconomyKit.Technology(upgrade, 0, 0, 0f, 1f).isUpgrade = true;
+            }
+        });
+        var spaceport = EconomyKit.Place<Spaceport>(EconomyKit.Spaceport(3f), 8, 8);
+        var chicken = Kit.Spawn(CharacterType.Chicken, EconomyKit.At(4, 4));
+        EngineHost.Run(1.5f);
+
+        Order(spaceport, "TransporterRefuel");
+        EngineHost.Run(1.1f);
+        Order(spaceport, "TransporterLoad");
+        EngineHost.Run(10f);
+        Assert.Single(spaceport.StoredCharacters);
+
+        Order(spaceport, "TransporterTakeoff");
+        Assert.True(chicken.IsDestroyed);
+        EngineHost.Run(5f);
+        Assert.Equal(3, Object.FindObjectsOfType<CollectibleObjectComponent>().Count(c => c.CollectibleObject is Gem));
+        Assert.True(spaceport.IsDocked.Value);
+    }
+
+    /// <summary>
+    /// The player's click on an enabled, visible button of the structure's orders menu.
+    /// </summary>
+    private static void Order(IStructure structure, string button)
+    {
+        var model = (BaseControlGUIModel)structure.OrdersMenuModelProvider.OrdersMenuModel.Items.Single(i => i.GUIModelName == button).GUIModel;
+        Assert.True(model.EnabledBinding.Enabled && model.VisibleBinding.Visible, button);
+        model.ActionBinding.DoAction();
     }
 
     [Fact]
