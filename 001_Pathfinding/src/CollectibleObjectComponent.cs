@@ -3,7 +3,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Builds the collectible model from collectibleType. Enum values between Unknown and Bomb are
+/// Builds the collectible model from collectibleType. Enum values between _FruitsBegin and _FruitsEnd are
 /// treated as fruit and receive a jittered lifespan.
 /// </summary>
 public class CollectibleObjectComponent: MonoBehaviour {

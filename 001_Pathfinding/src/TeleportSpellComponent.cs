@@ -153,7 +153,7 @@ public class TeleportSpellComponent : RangedSpellComponent
                 }
 
                 // Relies on the fruit types forming a contiguous range in the enum from RedFruit
-                // to YellowFruit.
+                // to VioletFruit.
                 if (fruits && collectibleObjectComponent.CollectibleObject.CollectibleType >= CollectibleType.RedFruit && collectibleObjectComponent.CollectibleObject.CollectibleType <= CollectibleType.VioletFruit)
                 {
                     collectibles.Add(collectibleObjectComponent);

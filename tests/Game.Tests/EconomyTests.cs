@@ -20,21 +20,71 @@ public class EconomyTests : GameTest
         return root;
     }
 
+    private static BaseControlGUIModel Button(IStructure structure, string name)
+    {
+        return (BaseControlGUIModel)structure.OrdersMenuModelProvider.OrdersMenuModel.Items.Single(i => i.GUIModelName == name).GUIModel;
+    }
+
+    /// <summary>
+    /// The player's click on an enabled, visible button of the structure's orders menu.
+    /// </summary>
+    private static void Order(IStructure structure, string name)
+    {
+        var button = Button(structure, name);
+        Assert.True(button.EnabledBinding.Enabled && button.VisibleBinding.Visible, name);
+        button.ActionBinding.DoAction();
+    }
+
+    private static void Wind(float speed)
+    {
+        EngineHost.Build(() =>
+        {
+            var wind = new GameObject("Wind").AddComponent<SetWindSpeedComponent>();
+            wind.minWindSpeed = wind.maxWindSpeed = speed;
+        });
+    }
+
     [Fact]
     public void AWorkerThrowsAFruitIntoTheExtractorForBiomass()
     {
         var root = Economy();
         EconomyKit.Place<Silos>(EconomyKit.Silos(100), 1, 14);
-        var extractor = EconomyKit.Place<Extractor>(EconomyKit.Extractor(), 4, 10);
+        EconomyKit.Place<Extractor>(EconomyKit.Extractor(), 4, 10);
         Kit.Spawn(CharacterType.MimsWorker, EconomyKit.At(4, 4));
         var fruit = EconomyKit.Drop(EconomyKit.Collectible(CollectibleType.BioFruit, 10), EconomyKit.At(7, 5));
 
         EngineHost.Run(20f);
 
-        Assert.NotNull(extractor);
         Assert.Equal(100, root.ResourcesManager.BioMassStorageManager.MaxAmmount.Value);
         Assert.Equal(10, root.ResourcesManager.BioMassStorageManager.CurrentAmmount.Value);
         Assert.True(fruit.IsDestroyed);
+    }
+
+    [Fact]
+    public void TheKnivesTakeOnlyBiomassFruitWhileOnAndUpToTheStorage()
+    {
+        var root = Economy();
+        EconomyKit.Place<Silos>(EconomyKit.Silos(15), 1, 14);
+        var extractor = EconomyKit.Place<Extractor>(EconomyKit.Extractor(), 4, 10);
+        var bioMass = root.ResourcesManager.BioMassStorageManager.CurrentAmmount;
+        var red = EconomyKit.Drop(EconomyKit.Collectible(CollectibleType.RedFruit, 10), EconomyKit.At(4, 10));
+        EngineHost.Run(0.5f);
+        Assert.True(red.IsDestroyed);
+        Assert.Equal(0, bioMass.Value);
+
+        Order(extractor, "OrdersMenuOnOff");
+        var fruit = EconomyKit.Collectible(CollectibleType.BioFruit, 10);
+        var first = EconomyKit.Drop(fruit, EconomyKit.At(4, 10));
+        EngineHost.Run(0.5f);
+        Assert.False(first.IsDestroyed);
+
+        Order(extractor, "OrdersMenuOnOff");
+        EngineHost.Run(0.5f);
+        Assert.True(first.IsDestroyed);
+        EconomyKit.Drop(fruit, EconomyKit.At(4, 10));
+        EngineHost.Run(0.5f);
+        Assert.Equal(15, bioMass.Value);
+        Assert.False(extractor.CanReceiveFruits());
     }
 
     [Fact]
@@ -98,16 +148,6 @@ public class EconomyTests : GameTest
         Assert.True(spaceport.IsDocked.Value);
     }
 
-    /// <summary>
-    /// The player's click on an enabled, visible button of the structure's orders menu.
-    /// </summary>
-    private static void Order(IStructure structure, string button)
-    {
-        var model = (BaseControlGUIModel)structure.OrdersMenuModelProvider.OrdersMenuModel.Items.Single(i => i.GUIModelName == button).GUIModel;
-        Assert.True(model.EnabledBinding.Enabled && model.VisibleBinding.Visible, button);
-        model.ActionBinding.DoAction();
-    }
-
     [Fact]
     public void APlantRipensItsFruitAndTheDroppedFruitDecays()
     {
@@ -150,16 +190,14 @@ public class EconomyTests : GameTest
             new GameObject("Gems").AddComponent<AddGemsComponent>().gemsCount = 5;
         });
         var tower = EconomyKit.Place<PSITower>(EconomyKit.Tower(), 8, 8);
-        var button = Assert.Single(tower.OrdersMenuModelProvider.OrdersMenuModel.Items, i => i.GUIModelName == "MimsCreate").GUIModel as BaseControlGUIModel;
         EngineHost.Step(0.02f);
-        Assert.False(button.EnabledBinding.Enabled);
+        Assert.False(Button(tower, "MimsCreate").EnabledBinding.Enabled);
 
         EngineHost.Build(() => new GameObject("Gems").AddComponent<AddGemsComponent>().gemsCount = 5);
         EngineHost.Step(0.02f);
-        Assert.True(button.EnabledBinding.Enabled);
-        button.ActionBinding.DoAction();
+        Order(tower, "MimsCreate");
         Assert.Equal(0, root.ResourcesManager.GemsStorageManager.CurrentAmmount.Value);
-        Assert.False(button.EnabledBinding.Enabled);
+        Assert.False(Button(tower, "MimsCreate").EnabledBinding.Enabled);
 
         EngineHost.Run(2.1f);
         Assert.Equal(1, root.ObjectsManager.CharactersManager.MimsWorkersCount.Value);
@@ -225,15 +263,6 @@ public class EconomyTests : GameTest
         Assert.Equal(6, root.ResourcesManager.BioMassStorageManager.CurrentAmmount.Value);
         Assert.InRange(energy.GetCurrentEnergyNeeds(), 0, 19);
         Assert.False(root.ResourcesManager.PSIManager.IsMissingElectricity);
-    }
-
-    private static void Wind(float speed)
-    {
-        EngineHost.Build(() =>
-        {
-            var wind = new GameObject("Wind").AddComponent<SetWindSpeedComponent>();
-            wind.minWindSpeed = wind.maxWindSpeed = speed;
-        });
     }
 
     [Fact]
