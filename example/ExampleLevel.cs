@@ -47,7 +47,6 @@ public static class ExampleLevel
         var gui = new GameObject("GUI");
         gui.AddComponent<SetGUICameraInCameraManagerComponent>().guiCamera = Child<Camera>("GUI Camera", gui);
         gui.AddComponent<CursorsManagerComponent>();
-        gui.AddComponent<SetGUICameraInCameraManagerComponent>().guiCamera = Child<Camera>("GUI Camera", gui);
         gui.AddComponent<StructureSelectorComponent>();
         var notifications = gui.AddComponent<NotificationCenterComponent>();
         notifications.electricityNotificationPrefab = TextNotification("Electricity");
@@ -155,7 +154,6 @@ public static class ExampleLevel
     private static GameObject TextNotification(string name)
     {
         var prefab = EngineHost.CreatePrefab(name + "Notification");
-        prefab.AddComponent<MeshRenderer>().material = new Material((Shader)null);
         prefab.AddComponent<ChangingColorTextNotificationComponent>().textMesh = prefab.AddComponent<TextMesh>();
         prefab.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
         return prefab;
