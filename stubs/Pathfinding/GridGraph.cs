@@ -156,7 +156,7 @@ namespace Pathfinding
                 return new NNInfo(null, position);
             }
             float px = (position.x - anchor.x) / nodeSize - 0.5f, pz = (position.z - anchor.z) / nodeSize - 0.5f;
-            int cx = Math.Clamp((int)Math.Round(px), 0, width - 1), cz = Math.Clamp((int)Math.Round(pz), 0, depth - 1);
+            int cx = Math.Clamp((int)Math.Floor(px + 0.5f), 0, width - 1), cz = Math.Clamp((int)Math.Floor(pz + 0.5f), 0, depth - 1);
             float off = Math.Max(Math.Abs(cx - px), Math.Abs(cz - pz)), bestSq = float.PositiveInfinity;
             GridNode best = null;
             for (int r = 0; r <= Math.Max(width, depth) && (best == null || r <= off || (r - off) * (r - off) <= bestSq); r++)

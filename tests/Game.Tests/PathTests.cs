@@ -72,6 +72,18 @@ public class PathTests : GameTest
     }
 
     [Fact]
+    public void ATargetOnACellBorderIsReachedExactly()
+    {
+        Loaded();
+        var target = new Vector3(0.5f, 0.5f, -1f);
+
+        var path = FindPath(new Vector3(2.5f, 0f, -2.1f), target);
+
+        Assert.True(path.IsExactDestinationReachable);
+        Assert.Equal(target, path.LastPoint());
+    }
+
+    [Fact]
     public void AWorkerClickedAndOrderedWalksToTheCell()
     {
         var root = Loaded();
