@@ -486,8 +486,8 @@ namespace UnityEngine
                 {
                     Call(component, "OnDestroy", null);
                 }
-                component.gameObject.components.Remove(component);
                 component.destroyed = true;
+                component.gameObject.components.Remove(component);
                 StopCoroutines(component as MonoBehaviour, x => true);
             }
             obj.destroyed = true;
