@@ -296,10 +296,10 @@ public static class MathUtils
         float dx = x2 - x1;
         float dz = z2 - z1;
 
-        // Cells are the floor of the coordinates, so a point exactly on a border belongs to the
-        // cell on its positive side.
-        int desiredX = Mathf.FloorToInt(x2);
-        int desiredZ = Mathf.FloorToInt(z2);
+        // Cells are the floor of the coordinates; the end cell is taken a hair back along the line,
+        // so an end exactly on a border or corner belongs to the cell the line comes from.
+        int desiredX = Mathf.FloorToInt(x2 - dx * 0.0001f);
+        int desiredZ = Mathf.FloorToInt(z2 - dz * 0.0001f);
 
         int currentX = Mathf.FloorToInt(x1);
         int currentZ = Mathf.FloorToInt(z1);

@@ -103,6 +103,9 @@ public class GridTests : GameTest
         root.TerrainGrid.GetCellAtPoint(blocked.LastValidPointOnCell, out last);
         Assert.Equal(lastValid, last);
 
+        var toCorner = MathUtils.LineSupercover(new CellF(8.1839f, 8.171825f), new CellF(8f, 11f), true);
+        Assert.Equal(new[] { new Cell(8, 8), new Cell(8, 9), new Cell(8, 10) }, toCorner);
+
         var closest = MovementUtils.FindClosestValidPosition(root.TerrainGrid.GetCellCenterXZ(new Cell(8, 2)), 3, everyTag);
         Assert.True(root.GridSystem.IsWalkable(closest));
         Cell random;
