@@ -45,6 +45,7 @@ public static class ExampleLevel
         pathfinding.gameObject.AddComponent<TerrainCursorObserverComponent>().targetLayer = 1 << TerrainLayer;
 
         var gui = new GameObject("GUI");
+        gui.AddComponent<SetGUICameraInCameraManagerComponent>().guiCamera = Child<Camera>("GUI Camera", gui);
         gui.AddComponent<CursorsManagerComponent>();
         gui.AddComponent<StructureSelectorComponent>();
         var notifications = gui.AddComponent<NotificationCenterComponent>();
@@ -154,6 +155,7 @@ public static class ExampleLevel
     private static GameObject TextNotification(string name)
     {
         var prefab = EngineHost.CreatePrefab(name + "Notification");
+        prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
         prefab.AddComponent<ChangingColorTextNotificationComponent>().textMesh = prefab.AddComponent<TextMesh>();
         return prefab;
     }

@@ -1,0 +1,58 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Scene pieces the level-scripting and forces tests add to the example level, set as a level
+/// designer would set them.
+/// </summary>
+public static class ScriptingKit
+{
+    /// <summary>
+    /// A box trigger area with its TriggerEventsComponent.
+    /// </summary>
+    public static TriggerEventsComponent Area(string name, Vector3 center, Vector3 size)
+    {
+        var area = new GameObject(name);
+        area.transform.position = center;
+        var box = area.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = size;
+        return area.AddComponent<TriggerEventsComponent>();
+    }
+
+    /// <summary>
+    /// The example level with a worker prefab; build adds the test's scene objects.
+    /// </summary>
+    public static void Level(Action build)
+    {
+        EngineHost.LoadLevel(ExampleLevel.Name);
+        EngineHost.Build(() =>
+        {
+            Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker));
+            build();
+        });
+        EngineHost.Step(0.02f);
+    }
+
+    /// <summary>
+    /// The player's order to walk somewhere, run until the character stands there (or 15 s pass).
+    /// </summary>
+    public static void Walk(ICharacter character, Vector3 destination)
+    {
+        character.AgentAI.Behavior = new GoToBehavior(character.AgentAI, new Vector3Wrapper(destination), false, true);
+        for (int i = 0; i < 750 && !character.CharacterModel.IsDead && Flat(character.Position - destination).magnitude > 0.2f; i++)
+        {
+            EngineHost.Step(0.02f);
+        }
+    }
+
+    public static Vector3 Flat(Vector3 v)
+    {
+        return new Vector3(v.x, 0f, v.z);
+    }
+
+    public static int Gems
+    {
+        get { return GameRoot.Instance.ResourcesManager.GemsStorageManager.CurrentAmmount.Value; }
+    }
+}
