@@ -92,8 +92,8 @@ public class SimpleVectorFieldComponent : IVectorFieldComponent
             z = minVec.z;
         }
 
-        // The result is in local space; nothing rotates it back to world space.
-        Vector3 ret = new Vector3(x, y, z);
+        // The result is turned back from local space to world space.
+        Vector3 ret = transform.rotation * new Vector3(x, y, z);
 
         return ret;
     }

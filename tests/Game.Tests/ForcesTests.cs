@@ -104,6 +104,103 @@ public class ForcesTests : GameTest
         return meteor;
     }
 
+    [Fact]
+    public void FieldsTurnWithTheirObjectOpposingSamplesCancelAndSpawnedMoversFollowThem()
+    {
+        Rigidbody still = null, running = null;
+        SpawnGameObjectComponent spawn = null;
+        Level(() =>
+        {
+            var field = new GameObject("Field").AddComponent<SimpleVectorFieldComponent>();
+            field.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            field.distanceInfluenceCoef = 0f;
+            field.fieldVectors = new[] { Sample(Vector3.zero, new Vector3(3f, 0f, 0f)), Sample(Vector3.one, new Vector3(-1f, 0f, 0f)) };
+            var push = field.gameObject.AddComponent<AddForceInVectorFieldComponent>();
+            push.vectorField = field;
+            push.triggerComponent = Area("FieldArea", new Vector3(0f, 2f, 0f), new Vector3(6f, 2f, 6f));
+            still = Crate("Still", new Vector3(-1f, 2f, 0f));
+            running = Crate("Running", new Vector3(1f, 2f, 0f));
+            still.useGravity = running.useGravity = false;
+            running.velocity = new Vector3(0f, 0f, 3f);
+
+            var movers = new GameObject("Movers").AddComponent<TransformsInVectorFieldComponent>();
+            movers.vectorField = field;
+            movers.fallbackTargets = new[] { new GameObject("Home").transform };
+            spawn = new GameObject("Spawn").AddComponent<SpawnGameObjectComponent>();
+            spawn.transform.position = new Vector3(0f, 5f, 0f);
+            spawn.baseTimeToSpawn = 0.1f;
+            spawn.spawnPrefab = EngineHost.CreatePrefab("Mover");
+            spawn.spawnPrefab.AddComponent<MoveTransformInVectorFieldComponent>();
+            movers.objectSpawns = new[] { spawn };
+        });
+        EngineHost.Step(0.02f);
+        Near(new Vector3(0f, 0f, -1f), still.velocity);
+        Near(new Vector3(0f, 0f, -1f), running.velocity);
+        EngineHost.Run(0.2f);
+        var mover = GameObject.Find("Mover(Clone)").transform;
+        EngineHost.Run(3f);
+        Assert.True(mover.position.z < -1f);
+    }
+
+    [Fact]
+    public void ForceComponentsPushTheBodiesTheyReach()
+    {
+        Rigidbody once = null, steady = null, blown = null, pulled = null, kicked = null;
+        Level(() =>
+        {
+            once = Crate("Once", new Vector3(-6f, 3f, 6f));
+            var push = once.gameObject.AddComponent<AddForceComponent>();
+            push.force = new Vector3(0f, 0f, 2f);
+            steady = Crate("Steady", new Vector3(-4f, 3f, 6f));
+            push = steady.gameObject.AddComponent<AddForceComponent>();
+            push.force = new Vector3(0f, 0f, 1f);
+            push.forceMode = ForceMode.Acceleration;
+            push.continousForce = true;
+            once.useGravity = steady.useGravity = false;
+
+            blown = Crate("Blown", new Vector3(0f, 0.25f, 6f));
+            var blast = blown.gameObject.AddComponent<AddExplosionForceComponent>();
+            blast.explosionCenter = new GameObject("Bang").transform;
+            blast.explosionCenter.position = new Vector3(-1f, 0.25f, 6f);
+
+            var well = new GameObject("Well").AddComponent<GravitationPointComponent>();
+            well.transform.position = new Vector3(6f, 4f, -6f);
+            well.trigger = Area("WellArea", new Vector3(6f, 3f, -6f), new Vector3(3f, 4f, 3f));
+            pulled = Crate("Pulled", new Vector3(6f, 2f, -6f));
+
+            var kick = Area("KickArea", new Vector3(-6f, 0.5f, -2f), new Vector3(2f, 1f, 2f)).gameObject.AddComponent<OnTriggerEnterAddRandomForceComponent>();
+            kick.trigger = kick.GetComponent<TriggerEventsComponent>();
+            kick.randomAngle = AnimationCurve.Linear(0f, 0f, 1f, 0f);
+            kick.randomForce = AnimationCurve.Linear(0f, 4f, 1f, 4f);
+            kicked = Crate("Kicked", new Vector3(-6f, 0.25f, -2f));
+        });
+        var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(3.5f, 0f, 0.5f));
+        EngineHost.Build(() =>
+        {
+            var updraft = new GameObject("Updraft").AddComponent<DirectionalForceComponent>();
+            updraft.transform.position = new Vector3(3.5f, 0f, 0.5f);
+            updraft.force = Vector3.up * 5f;
+            updraft.targetLayer = 1 << Kit.CharactersLayer;
+            updraft.target.predicates = new[] { new CharacterPredicate { aiTypes = new[] { AIType.Worker } } };
+        });
+        var locomotion = ((IMovementAI)worker.AgentAI).LocomotionSuspended;
+        EngineHost.Run(0.2f);
+        Assert.True(worker.Position.y > 0.5f && !locomotion.IsFree);
+        EngineHost.Run(0.8f);
+
+        Assert.True(locomotion.IsFree);
+        Assert.Equal(new Vector3(0f, 0f, 2f), once.velocity);
+        Assert.InRange(steady.velocity.z, 0.9f, 1.1f);
+        Assert.True(blown.position.x > 0.5f);
+        Assert.True(pulled.position.y > 2.5f);
+        Near(new Vector3(0f, 0f, 4f), Flat(kicked.velocity));
+    }
+
+    private static SimpleVectorFieldComponent.FieldVector Sample(Vector3 position, Vector3 vector)
+    {
+        return new SimpleVectorFieldComponent.FieldVector { position = position, vector = vector };
+    }
+
     private static Rigidbody Crate(string name, Vector3 position)
     {
         var crate = new GameObject(name);

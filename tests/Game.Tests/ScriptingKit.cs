@@ -51,6 +51,11 @@ public static class ScriptingKit
         return new Vector3(v.x, 0f, v.z);
     }
 
+    public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
+    {
+        Xunit.Assert.True((expected - actual).magnitude <= tolerance, "expected " + expected + ", got " + actual);
+    }
+
     public static int Gems
     {
         get { return GameRoot.Instance.ResourcesManager.GemsStorageManager.CurrentAmmount.Value; }
