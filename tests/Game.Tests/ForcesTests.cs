@@ -196,6 +196,32 @@ public class ForcesTests : GameTest
         Near(new Vector3(0f, 0f, 4f), Flat(kicked.velocity));
     }
 
+    [Fact]
+    public void TornadoLiftsWhatItCatchesAndSetsCharactersBackOnTheirFeet()
+    {
+        Rigidbody crate = null;
+        Level(() => crate = Crate("Crate", new Vector3(-3f, 0.25f, -2f)));
+        var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(-4.5f, 0f, -3.5f));
+        EngineHost.Build(() =>
+        {
+            var tornado = new GameObject("Tornado").AddComponent<TornadoComponent>();
+            tornado.transform.position = new Vector3(-4f, 0f, -3f);
+            tornado.targetsLayer = 1 | 1 << Kit.CharactersLayer;
+            tornado.heightRatioByTime = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+            tornado.duration = 3f;
+        });
+        var locomotion = ((IMovementAI)worker.AgentAI).LocomotionSuspended;
+        EngineHost.Run(1f);
+        Assert.True(worker.Position.y > 1f && crate.position.y > 1f);
+        Assert.False(locomotion.IsFree);
+        Assert.Equal(RigidbodyConstraints.None, worker.CharacterModel.Body.constraints);
+
+        EngineHost.Run(10f);
+        Assert.Null(GameObject.Find("Tornado"));
+        Assert.True(locomotion.IsFree);
+        Assert.True(Vector3.Angle(Vector3.up, worker.Orientation * Vector3.up) < 1f);
+    }
+
     private static SimpleVectorFieldComponent.FieldVector Sample(Vector3 position, Vector3 vector)
     {
         return new SimpleVectorFieldComponent.FieldVector { position = position, vector = vector };
