@@ -222,6 +222,44 @@ public class ForcesTests : GameTest
         Assert.True(Vector3.Angle(Vector3.up, worker.Orientation * Vector3.up) < 1f);
     }
 
+    [Fact]
+    public void EarthquakeDemolishesItsShareOfStructuresButNotTheExcludedOnes()
+    {
+        GameObject silo = Silo("Silo"), shrine = Silo("Shrine");
+        Level(() =>
+        {
+            Place(silo, 2, 2);
+            Place(silo, 4, 2);
+            Place(silo, 6, 2);
+            Place(shrine, 8, 2);
+        });
+        EngineHost.Build(() =>
+        {
+            var quake = new GameObject("Quake").AddComponent<EarthquakeComponent>();
+            quake.duration = 1f;
+            quake.dimnishingTime = 0.5f;
+            quake.minStructuresCount = 2;
+            quake.maxStructuresCount = 3;
+            quake.excludedStructures = new[] { shrine };
+        });
+        Assert.Equal(3, Structures(silo));
+        EngineHost.Run(2f);
+        Assert.Null(GameObject.Find("Quake"));
+        Assert.Equal(1, Structures(silo));
+        Assert.Equal(1, Structures(shrine));
+
+        EngineHost.Build(() =>
+        {
+            var quake = new GameObject("Quake").AddComponent<EarthquakeComponent>();
+            quake.destroyAllStructures = true;
+            quake.duration = 0.5f;
+            quake.excludedStructures = new[] { shrine };
+        });
+        EngineHost.Run(1f);
+        Assert.Equal(0, Structures(silo));
+        Assert.Equal(1, Structures(shrine));
+    }
+
     private static SimpleVectorFieldComponent.FieldVector Sample(Vector3 position, Vector3 vector)
     {
         return new SimpleVectorFieldComponent.FieldVector { position = position, vector = vector };

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -49,6 +50,33 @@ public static class ScriptingKit
     public static Vector3 Flat(Vector3 v)
     {
         return new Vector3(v.x, 0f, v.z);
+    }
+
+    /// <summary>
+    /// A 1x1 silo structure prefab with its prebuild data.
+    /// </summary>
+    public static GameObject Silo(string name)
+    {
+        var prefab = EngineHost.CreatePrefab(name);
+        prefab.AddComponent<BoxCollider>();
+        prefab.AddComponent<StructurePrebuildDataComponent>();
+        prefab.AddComponent<SilosStructureGeneratorComponent>();
+        return prefab;
+    }
+
+    /// <summary>
+    /// A scene object that places the structure on the cell when the level wakes.
+    /// </summary>
+    public static void Place(GameObject prefab, int x, int z)
+    {
+        var spot = new GameObject(prefab.name + "Spot").AddComponent<PlaceStructureComponent>();
+        spot.transform.position = new Vector3(x - 7.5f, 0f, z - 7.5f);
+        spot.structurePrefab = prefab;
+    }
+
+    public static int Structures(GameObject prefab)
+    {
+        return GameRoot.Instance.StructuresCollection.GetAllPlayerStructures().Count(s => s.PrebuildData.Prefab == prefab);
     }
 
     public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)

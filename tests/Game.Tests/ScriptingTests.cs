@@ -49,4 +49,40 @@ public class ScriptingTests : GameTest
         EngineHost.Run(0.06f);
         Assert.True(nest == null);
     }
+
+    [Fact]
+    public void StructuresDestroyedInABoxSpawnAtTheirCellsAndActivateTheirWatchers()
+    {
+        GameObject silo = Silo("Silo"), shrine = Silo("Shrine"), alarm = null;
+        Level(() =>
+        {
+            Place(silo, 2, 2);
+            Place(silo, 3, 2);
+            Place(shrine, 4, 2);
+            alarm = new GameObject("Alarm");
+            alarm.SetActive(false);
+            var watch = new GameObject("Watch").AddComponent<ActivateWhenStructureDestroyedComponent>();
+            watch.cellX = watch.cellZ = 2;
+            watch.activateObjects.objects = new[] { alarm };
+            var ruins = new GameObject("Ruins").AddComponent<SpawnOnStructuresDestroyedComponent>();
+            ruins.structuresPrefab = new[] { silo };
+            ruins.prefab = EngineHost.CreatePrefab("Ruin");
+            ruins.count = 5;
+        });
+        EngineHost.Step(0.02f);
+        EngineHost.Build(() =>
+        {
+            var wreck = new GameObject("Wreck").AddComponent<DestroyStructuresInBoundsComponent>();
+            wreck.transform.position = new Vector3(-4.5f, 0f, -5.5f);
+            wreck.boundsSize = new Vector3(3f, 1f, 1f);
+            wreck.specifiedPrefabs = new[] { shrine };
+        });
+        EngineHost.Run(0.04f);
+
+        Assert.Equal(0, Structures(silo));
+        Assert.Equal(1, Structures(shrine));
+        Assert.True(alarm.activeSelf);
+        var spots = Object.FindObjectsOfType<Transform>().Where(t => t.name == "Ruin(Clone)").Select(t => t.position.x).OrderBy(x => x);
+        Assert.Equal(new[] { -5.5f, -4.5f }, spots);
+    }
 }
