@@ -78,10 +78,9 @@ using UnityEngine;
 				// The interval is re-read from refreshIntervalTime each time it elapses, so the
 				// curve shapes the pace over elapsed time. The default curve is a flat 2 seconds.
 				RefreshInterval.IntervalValue = 
-					refreshIntervalTime.Evaluate(
 						MathUtils.RandomDeviation(
 							refreshIntervalTime.Evaluate(CurrentTime), 
-							refreshIntervalDeviation));
+							refreshIntervalDeviation);
 
 				RefreshInterval.Reset();
 				

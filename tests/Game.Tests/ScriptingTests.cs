@@ -85,4 +85,130 @@ public class ScriptingTests : GameTest
         var spots = Object.FindObjectsOfType<Transform>().Where(t => t.name == "Ruin(Clone)").Select(t => t.position.x).OrderBy(x => x);
         Assert.Equal(new[] { -5.5f, -4.5f }, spots);
     }
+
+    [Fact]
+    public void AreasCountTheLivingCharactersInsideAndKilledOnesActivateTheirMemorial()
+    {
+        GameObject lamp = null, memorial = null, bell = EngineHost.CreatePrefab("Bell");
+        Level(() =>
+        {
+            var area = Area("Area", new Vector3(3f, 0.5f, 0f), new Vector3(3f, 1f, 3f));
+            lamp = new GameObject("Lamp");
+            var activate = area.gameObject.AddComponent<ActivateWhenCharactersInAreaComponent>();
+            activate.trigger = area;
+            activate.objectsToSet = new[] { lamp };
+            activate.charactersCount = 2;
+            var bells = area.gameObject.AddComponent<SpawnObjectWhenCharactersInAreaComponent>();
+            bells.trigger = area;
+            bells.prefabToSpawn = bell;
+        });
+        var first = Kit.Spawn(CharacterType.MimsWorker, new Vector3(2.5f, 0f, 0.5f));
+        EngineHost.Step(0.02f);
+        Assert.False(lamp.activeSelf);
+        var second = Kit.Spawn(CharacterType.MimsWorker, new Vector3(3.5f, 0f, -0.5f));
+        EngineHost.Build(() =>
+        {
+            memorial = new GameObject("Memorial");
+            memorial.SetActive(false);
+            var watch = new GameObject("Watch").AddComponent<ActivateWhenCharactersKilledComponent>();
+            watch.searchingPositions = new[] { GameObject.Find("Area").transform };
+            watch.searchRange = 2f;
+            watch.objectsToSet = new[] { memorial };
+        });
+        EngineHost.Step(0.02f);
+        Assert.True(lamp.activeSelf);
+        Assert.Equal(2, Bells());
+
+        first.CharacterModel.Health = 0f;
+        EngineHost.Run(1.5f);
+        Assert.True(first.IsDestroyed);
+        Assert.False(lamp.activeSelf);
+        Assert.Equal(3, Bells());
+        Assert.False(memorial.activeSelf);
+        second.CharacterModel.Health = 0f;
+        EngineHost.Run(1.5f);
+        Assert.True(memorial.activeSelf);
+    }
+
+    [Fact]
+    public void CountsGemsAndNamedConditionsActivateTheirObjects()
+    {
+        GameObject crowd = null, treasure = null, door = null;
+        Level(() =>
+        {
+            crowd = Inactive("Crowd");
+            var count = new GameObject("Count").AddComponent<ActivateOnCharactersCountComponent>();
+            count.activate.objects = new[] { crowd };
+            count.targetCharactersCount = 2;
+            var creator = new GameObject("Creator").AddComponent<GenerateCharacterComponent>();
+            creator.characterType = CharacterType.MimsWorker;
+            creator.healthRatio = 0.5f;
+
+            treasure = Inactive("Treasure");
+            new GameObject("Gift").AddComponent<AddGemsComponent>().gemsCount = 12;
+            new GameObject("Gems").AddComponent<ActivateOnGemsCountComponent>().activateObjects.objects = new[] { treasure };
+            new GameObject("Tribute").AddComponent<ChangeResourcesOnDestroyComponent>().gemsChangeCount = -2;
+
+            door = Inactive("Door");
+            var named = new GameObject("Named").AddComponent<ActivateOnNamedConditionComponent>();
+            named.conditionName = "open";
+            named.targetObjects.objects = new[] { door };
+        });
+        EngineHost.Step(0.02f);
+        var first = GameRoot.Instance.ObjectsManager.CharactersManager.GetCharacters(c => true).Single();
+        Assert.Equal(first.CharacterModel.MaxHealth * 0.5f, first.CharacterModel.Health);
+        Assert.False(crowd.activeSelf);
+        Kit.Spawn(CharacterType.MimsWorker, new Vector3(2.5f, 0f, 0.5f));
+        EngineHost.Step(0.02f);
+        Assert.True(crowd.activeSelf);
+
+        Assert.False(treasure.activeSelf);
+        Object.Destroy(GameObject.Find("Tribute"));
+        EngineHost.Step(0.02f);
+        Assert.Equal(10, Gems);
+        Assert.True(treasure.activeSelf);
+
+        EngineHost.Build(() => new GameObject("Opener").AddComponent<InvokeNamedConditionMessageComponent>().namedConditionName = "Open");
+        EngineHost.Step(0.02f);
+        Assert.False(door.activeSelf);
+        EngineHost.Build(() => new GameObject("Opener").AddComponent<InvokeNamedConditionMessageComponent>().namedConditionName = "open");
+        EngineHost.Step(0.02f);
+        Assert.True(door.activeSelf);
+    }
+
+    [Fact]
+    public void MissingCharactersAreGeneratedAtThePaceOfTheCurve()
+    {
+        Level(() =>
+        {
+            var nursery = new GameObject("Nursery").AddComponent<GenerateCharactersWhenMissingComponent>();
+            nursery.transform.position = new Vector3(0.5f, 0f, 0.5f);
+            nursery.characterType = CharacterType.MimsWorker;
+            nursery.refreshIntervalTime = AnimationCurve.Linear(0f, 4f, 4f, 0.5f);
+            nursery.refreshIntervalDeviation = 0f;
+            nursery.maxCharactersOfTypeCount = 3;
+        });
+        var characters = GameRoot.Instance.ObjectsManager.CharactersManager;
+        EngineHost.Run(4.2f);
+        Assert.Equal(1, characters.GetCharacters(c => true).Count);
+        EngineHost.Run(1.5f);
+        var workers = characters.GetCharacters(c => true);
+        Assert.Equal(3, workers.Count);
+
+        workers[0].CharacterModel.Health = 0f;
+        EngineHost.Run(2f);
+        Assert.Equal(3, characters.GetCharacters(c => !c.IsDestroyed).Count);
+    }
+
+    private static GameObject Inactive(string name)
+    {
+        var inactive = new GameObject(name);
+        inactive.SetActive(false);
+        return inactive;
+    }
+
+    private static int Bells()
+    {
+        return Object.FindObjectsOfType<Transform>().Count(t => t.name == "Bell(Clone)");
+    }
 }
