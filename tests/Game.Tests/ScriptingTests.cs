@@ -200,6 +200,50 @@ public class ScriptingTests : GameTest
         Assert.Equal(3, characters.GetCharacters(c => !c.IsDestroyed).Count);
     }
 
+    [Fact]
+    public void ChangersReplaceCharactersInRangeDyingOrEnteringWithTheirPrefab()
+    {
+        Level(() =>
+        {
+            var ghosts = new GameObject("Ghosts").AddComponent<ChangeCharacterOnCharacterDiesComponent>();
+            ghosts.changeIntoThisPrefab = EngineHost.CreatePrefab("Ghost");
+            ghosts.changeEffect = EngineHost.CreatePrefab("Mist");
+            var area = Area("Pool", new Vector3(5f, 0.5f, 5f), new Vector3(2f, 1f, 2f));
+            var frogs = area.gameObject.AddComponent<ChangeCharactersOnEnteringAreaComponent>();
+            frogs.trigger = area;
+            frogs.changeIntoThisPrefab = EngineHost.CreatePrefab("Frog");
+            frogs.changeEffect = EngineHost.CreatePrefab("Splash");
+            frogs.killBeforeChange = false;
+        });
+        var near = Kit.Spawn(CharacterType.MimsWorker, new Vector3(-2.5f, 0f, -2.5f));
+        var dying = Kit.Spawn(CharacterType.MimsWorker, new Vector3(-5.5f, 0f, 4.5f));
+        var bather = Kit.Spawn(CharacterType.MimsWorker, new Vector3(4.5f, 0f, 4.5f));
+        EngineHost.Step(0.02f);
+        EngineHost.Build(() =>
+        {
+            var stones = new GameObject("Stones").AddComponent<ChangeCharactersInRangeComponent>();
+            stones.transform.position = new Vector3(-3f, 0f, -3f);
+            stones.range = 1f;
+            stones.changeIntoThisPrefab = EngineHost.CreatePrefab("Statue");
+            stones.changeEffect = EngineHost.CreatePrefab("Dust");
+        });
+        dying.CharacterModel.Health = 0f;
+        EngineHost.Run(0.04f);
+        Near(near.Position, GameObject.Find("Dust(Clone)").transform.position);
+        EngineHost.Run(0.6f);
+
+        Assert.True(near.IsDestroyed && dying.IsDestroyed && bather.IsDestroyed);
+        Near(Found("Dust").position, Found("Statue").position);
+        Near(Found("Mist").position, Found("Ghost").position);
+        Near(Found("Splash").position, Found("Frog").position);
+        Assert.Null(GameObject.Find("Stones"));
+    }
+
+    private static Transform Found(string prefabName)
+    {
+        return GameObject.Find(prefabName + "(Clone)").transform;
+    }
+
     private static GameObject Inactive(string name)
     {
         var inactive = new GameObject(name);
