@@ -264,12 +264,4 @@ public class ForcesTests : GameTest
     {
         return new SimpleVectorFieldComponent.FieldVector { position = position, vector = vector };
     }
-
-    private static Rigidbody Crate(string name, Vector3 position)
-    {
-        var crate = new GameObject(name);
-        crate.transform.position = position;
-        crate.AddComponent<SphereCollider>().radius = 0.25f;
-        return crate.AddComponent<Rigidbody>();
-    }
 }

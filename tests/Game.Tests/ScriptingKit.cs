@@ -53,6 +53,17 @@ public static class ScriptingKit
     }
 
     /// <summary>
+    /// A small ball with a body.
+    /// </summary>
+    public static Rigidbody Crate(string name, Vector3 position)
+    {
+        var crate = new GameObject(name);
+        crate.transform.position = position;
+        crate.AddComponent<SphereCollider>().radius = 0.25f;
+        return crate.AddComponent<Rigidbody>();
+    }
+
+    /// <summary>
     /// A 1x1 silo structure prefab with its prebuild data.
     /// </summary>
     public static GameObject Silo(string name)

@@ -239,6 +239,54 @@ public class ScriptingTests : GameTest
         Assert.Null(GameObject.Find("Stones"));
     }
 
+    [Fact]
+    public void DestroyersRemoveWhatTouchesWhatTheyWatchAndWhatHasFaded()
+    {
+        Rigidbody crate = null, lost = null;
+        GameObject nest = null, clock = null, ghost = null, dance = null;
+        Level(() =>
+        {
+            var spikes = new GameObject("Spikes");
+            spikes.transform.position = new Vector3(-5f, 0.5f, 5f);
+            spikes.AddComponent<BoxCollider>();
+            spikes.AddComponent<DestroyOnTouchComponent>();
+            crate = Crate("Crate", new Vector3(-5f, 2f, 5f));
+            var edge = Area("Edge", new Vector3(5f, 0.5f, 5f), Vector3.one);
+            edge.gameObject.AddComponent<GameBoundaryComponent>();
+            lost = Crate("Lost", new Vector3(5f, 2f, 5f));
+
+            nest = new GameObject("Nest");
+            new GameObject("Egg").transform.parent = nest.transform;
+            new GameObject("Chick").transform.parent = nest.transform;
+            nest.AddComponent<DestroyWhenChildDestroyedComponent>();
+            clock = new GameObject("Clock");
+            var timer = clock.AddComponent<DestroyGameObjectsComponent>();
+            timer.targets = new[] { clock.transform };
+            timer.time = 0.5f;
+
+            ghost = new GameObject("Ghost");
+            ghost.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { color = Color.white };
+            var fade = ghost.AddComponent<FadeAndDestroyObjectComponent>();
+            fade.fadeCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+            fade.prefabOnComplete = EngineHost.CreatePrefab("Ashes");
+            dance = new GameObject("Dance");
+            var animation = dance.AddComponent<Animation>();
+            animation.clip = Kit.Clip("dance", 0.7f);
+            animation.clip.wrapMode = WrapMode.Once;
+            dance.AddComponent<DestroyOnAnimationCompletedComponent>();
+        });
+        Object.Destroy(nest.transform.GetChild(0).gameObject);
+        EngineHost.Run(0.4f);
+        Assert.True(crate == null && lost == null && nest == null);
+        Assert.False(clock == null || dance == null);
+        Assert.InRange(ghost.GetComponent<Renderer>().sharedMaterial.color.a, 0.5f, 0.7f);
+        EngineHost.Run(0.4f);
+        Assert.True(clock == null && dance == null);
+        EngineHost.Run(0.3f);
+        Assert.True(ghost == null);
+        Assert.NotNull(GameObject.Find("Ashes(Clone)"));
+    }
+
     private static Transform Found(string prefabName)
     {
         return GameObject.Find(prefabName + "(Clone)").transform;
