@@ -117,13 +117,13 @@ public class ScriptingTests : GameTest
         });
         EngineHost.Step(0.02f);
         Assert.True(lamp.activeSelf);
-        Assert.Equal(2, Bells());
+        Assert.Equal(2, Count("Bell"));
 
         first.CharacterModel.Health = 0f;
         EngineHost.Run(1.5f);
         Assert.True(first.IsDestroyed);
         Assert.False(lamp.activeSelf);
-        Assert.Equal(3, Bells());
+        Assert.Equal(3, Count("Bell"));
         Assert.False(memorial.activeSelf);
         second.CharacterModel.Health = 0f;
         EngineHost.Run(1.5f);
@@ -287,6 +287,92 @@ public class ScriptingTests : GameTest
         Assert.NotNull(GameObject.Find("Ashes(Clone)"));
     }
 
+    [Fact]
+    public void ClickingLeversActivatesObjectsOnceEveryLeverWasUsed()
+    {
+        GameObject gate = null, light = null, dark = null;
+        PerformActionOnColliderListenerComponent left = null, right = null;
+        Level(() =>
+        {
+            left = Lever("Left", new Vector3(-2f, 0.5f, -2f));
+            right = Lever("Right", new Vector3(2f, 0.5f, -2f));
+            gate = Inactive("Gate");
+            var both = new GameObject("Both").AddComponent<ActivateOnPerformingActionOnColliders>();
+            both.observedColliders = new[] { left, right };
+            both.toggleOnAction = true;
+            both.objectsToActivate.objects = new[] { gate };
+            light = Inactive("Light");
+            dark = new GameObject("Dark");
+            var one = new GameObject("One").AddComponent<SetObjectsActivationWhenPerformingActionOnCollider>();
+            one.observedCollider = left;
+            one.objectsToActivate.objects = new[] { light };
+            one.objectsToDeactivate.objects = new[] { dark };
+        });
+        Click(left.transform.position);
+        Assert.True(light.activeSelf && !dark.activeSelf && !gate.activeSelf);
+        Click(new Vector3(0f, 0f, -2f));
+        Assert.False(gate.activeSelf);
+        Click(right.transform.position);
+        Assert.True(gate.activeSelf);
+    }
+
+    [Fact]
+    public void TimedSpawnersKeepTheirPaceAndLimits()
+    {
+        Level(() =>
+        {
+            var drip = new GameObject("Drip").AddComponent<SpawnGameObjectComponent>();
+            drip.spawnPrefab = EngineHost.CreatePrefab("Drop");
+            drip.baseTimeToSpawn = 0.5f;
+            drip.periodic = drip.limitedSpawn = drip.destroyAfterSpawn = true;
+            drip.maxSpawnCount = 3;
+            var flock = new GameObject("Flock").AddComponent<SpawnGameObjectsByCurvesComponent>();
+            flock.prefab = EngineHost.CreatePrefab("Bird");
+            flock.spawnIntervalTime = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+            flock.spawnCount = AnimationCurve.Linear(0f, 2f, 1f, 2f);
+            flock.intervalDeviation = 0f;
+            flock.singleObjectSpawnIntervalTime = 0.2f;
+            var zone = new GameObject("Garden").AddComponent<BoxZoneComponent>();
+            zone.transform.position = new Vector3(4f, 0f, 4f);
+            zone.size = new Vector3(2f, 0f, 2f);
+            var seeds = zone.gameObject.AddComponent<SpawnGameObjectInsideZoneComponent>();
+            seeds.zone = zone;
+            seeds.spawnPrefab = EngineHost.CreatePrefab("Sprout");
+            seeds.baseTimeToSpawn = 0.25f;
+            seeds.periodic = true;
+            var later = new GameObject("Later").AddComponent<SpawnGameObjectAsGameEventComponent>();
+            later.prefab = EngineHost.CreatePrefab("Visitor");
+            later.spawnAsgameEventType = GameEventType.Pests;
+            later.timeToActivate = 1f;
+        });
+        EngineHost.Run(1.1f);
+        Assert.Equal(2, Count("Drop"));
+        Assert.Equal(1, Count("Visitor"));
+        Assert.Null(GameObject.Find("Later"));
+        EngineHost.Run(0.5f);
+        Assert.Equal(3, Count("Drop"));
+        Assert.Equal(2, Count("Bird"));
+        EngineHost.Run(0.5f);
+        Assert.Null(GameObject.Find("Drip"));
+        Assert.Equal(3, Count("Drop"));
+        var sprouts = Object.FindObjectsOfType<Transform>().Where(t => t.name == "Sprout(Clone)").ToList();
+        Assert.Equal(8, sprouts.Count);
+        Assert.All(sprouts, t => Assert.Contains(Flat(t.position), new[] { new Vector3(3.5f, 0f, 3.5f), new Vector3(4.5f, 0f, 3.5f), new Vector3(3.5f, 0f, 4.5f), new Vector3(4.5f, 0f, 4.5f) }));
+    }
+
+    private static int Count(string prefabName)
+    {
+        return Object.FindObjectsOfType<Transform>().Count(t => t.name == prefabName + "(Clone)");
+    }
+
+    private static PerformActionOnColliderListenerComponent Lever(string name, Vector3 position)
+    {
+        var lever = new GameObject(name) { layer = Kit.CharactersLayer };
+        lever.transform.position = position;
+        lever.AddComponent<BoxCollider>();
+        return lever.AddComponent<PerformActionOnColliderListenerComponent>();
+    }
+
     private static Transform Found(string prefabName)
     {
         return GameObject.Find(prefabName + "(Clone)").transform;
@@ -297,10 +383,5 @@ public class ScriptingTests : GameTest
         var inactive = new GameObject(name);
         inactive.SetActive(false);
         return inactive;
-    }
-
-    private static int Bells()
-    {
-        return Object.FindObjectsOfType<Transform>().Count(t => t.name == "Bell(Clone)");
     }
 }
