@@ -109,9 +109,9 @@ public class GenerateObjectsInsidePolylineComponent : MonoBehaviour {
             // cells with no repeats.
             cellIndexes = ArrayTools.Shuffle(cellIndexes);
 
-            // With density above 1, generationsCount is larger than cellIndexes.Length, so the
-            // loop must not be allowed to index past the array.
-            int generationsCount = (int)(widthCount * heightCount * density);
+            // With density above 1, the product is larger than cellIndexes.Length, so it is
+            // capped to keep the loop from indexing past the array.
+            int generationsCount = Mathf.Min(cellIndexes.Length, (int)(widthCount * heightCount * density));
 
             for(int ii = 0; ii < generationsCount; ii += 1) {
 

@@ -360,6 +360,59 @@ public class ScriptingTests : GameTest
         Assert.All(sprouts, t => Assert.Contains(Flat(t.position), new[] { new Vector3(3.5f, 0f, 3.5f), new Vector3(4.5f, 0f, 3.5f), new Vector3(3.5f, 0f, 4.5f), new Vector3(4.5f, 0f, 4.5f) }));
     }
 
+    [Fact]
+    public void ScatteringSpawnersFillTheirRegionOncePerCell()
+    {
+        GameObject plant = Silo("Bush");
+        Transform pillar = null;
+        Level(() =>
+        {
+            var field = new GameObject("Field").AddComponent<PolyLineComponent>();
+            field.positions = new[] { new Vector3(-6f, 0f, -6f), new Vector3(-2f, 0f, -6f), new Vector3(-2f, 0f, -2f), new Vector3(-6f, 0f, -2f) };
+            var stones = field.gameObject.AddComponent<GenerateObjectsInsidePolylineComponent>();
+            stones.polyLine = field;
+            stones.density = 2f;
+            stones.objectsPrefabs = new[] { new GenerateObjectsInsidePolylineComponent.ObjectToSpawn { prefab = EngineHost.CreatePrefab("Pebble") } };
+
+            var rain = new GameObject("Rain").AddComponent<GlobalObjectsSpawnComponent>();
+            rain.prefab = EngineHost.CreatePrefab("Puddle");
+            rain.objectRange = 4f;
+            rain.positionByRangeDeviation = 0f;
+            rain.timeToSpawnNewObject = 0.1f;
+
+            var gardener = new GameObject("Gardener").AddComponent<GlobalPlantingComponent>();
+            gardener.plantPrefab = plant;
+            gardener.plantingEffect = EngineHost.CreatePrefab("Leaves");
+            gardener.minPlantsCount = 2;
+            gardener.maxPlantsCount = 3;
+
+            var pick = new GameObject("Pick").AddComponent<SpawnRandomGameObjectComponent>();
+            pick.spawnableObjects = new[]
+            {
+                new SpawnRandomGameObjectComponent.GameObjectToSpawnData { prefab = EngineHost.CreatePrefab("Never"), probabilityWeight = 0f },
+                new SpawnRandomGameObjectComponent.GameObjectToSpawnData { prefab = EngineHost.CreatePrefab("Always") }
+            };
+            pillar = new GameObject("Pillar").transform;
+            pillar.position = new Vector3(1f, 2f, 3f);
+            var statue = new GameObject("Statue").AddComponent<SpawnAtRandomTransformComponent>();
+            statue.transforms = new[] { pillar };
+            statue.prefab = EngineHost.CreatePrefab("Bust");
+        });
+        var pebbles = Object.FindObjectsOfType<Transform>().Where(t => t.name == "Pebble(Clone)").Select(t => Flat(t.position)).ToList();
+        Assert.Equal(16, pebbles.Distinct().Count());
+        Assert.All(pebbles, p => Assert.True(p.x > -6f && p.x < -2f && p.z > -6f && p.z < -2f));
+        Assert.Equal(1, Count("Always"));
+        Assert.Equal(0, Count("Never"));
+        Assert.Equal(pillar.position, GameObject.Find("Bust(Clone)").transform.position);
+
+        EngineHost.Run(3f);
+        Assert.Equal(16, Count("Puddle"));
+        Assert.Null(GameObject.Find("Rain"));
+        Assert.Equal(2, Count("Leaves"));
+        Assert.Equal(2, Structures(plant));
+        Assert.Null(GameObject.Find("Gardener"));
+    }
+
     private static int Count(string prefabName)
     {
         return Object.FindObjectsOfType<Transform>().Count(t => t.name == prefabName + "(Clone)");
