@@ -413,6 +413,63 @@ public class ScriptingTests : GameTest
         Assert.Null(GameObject.Find("Gardener"));
     }
 
+    [Fact]
+    public void SetComponentsSwitchObjectsLightsParticlesScaleAndUpgrades()
+    {
+        GameObject on = null, off = null, sign = null;
+        Light lamp = null;
+        ParticleSystem smoke = null, steam = null, sparks = null;
+        Transform balloon = null;
+        Level(() =>
+        {
+            on = Inactive("On");
+            off = new GameObject("Off");
+            var show = new GameObject("Show").AddComponent<SetActiveComponent>();
+            show.gameObjects = new[] { on };
+            var hide = new GameObject("Hide").AddComponent<SetActiveComponent>();
+            hide.gameObjects = new[] { off };
+            hide.activeState = false;
+
+            lamp = new GameObject("Lamp").AddComponent<Light>();
+            lamp.gameObject.AddComponent<SetLightIntensityByTimeComponent>();
+            smoke = new GameObject("Smoke").AddComponent<ParticleSystem>();
+            steam = new GameObject("Steam").AddComponent<ParticleSystem>();
+            steam.transform.parent = smoke.transform;
+            smoke.gameObject.AddComponent<SetParticleEmmisonComponent>().recursive = true;
+            var slow = smoke.gameObject.AddComponent<SetParticlePlaybackSpeedComponent>();
+            slow.playbackSpeed = 0.5f;
+            slow.recursive = true;
+            sparks = new GameObject("Sparks").AddComponent<ParticleSystem>();
+            var quiet = sparks.gameObject.AddComponent<SetParticleEmmisonComponent>();
+            quiet.emmisionAsRatio = false;
+            quiet.emmisionValue = 0f;
+            balloon = new GameObject("Balloon").transform;
+            balloon.gameObject.AddComponent<SetTransformScaleByTimeComponent>().scaleY = false;
+
+            new GameObject("Upgrade").AddComponent<SetUpgradeComponent>().upgradeName = TechnologyName.SkillFruitFreeze;
+            var button = new GameObject("Button") { layer = Kit.CharactersLayer }.AddComponent<PushableButtonComponent>();
+            button.transform.position = new Vector3(0f, 0.5f, -4f);
+            button.gameObject.AddComponent<BoxCollider>();
+            button.normalState = new GameObject("Up").transform;
+            button.pushedState = new GameObject("Down").transform;
+            sign = Inactive("Sign");
+            var pushed = new GameObject("Pushed").AddComponent<SetActiveOnPushButtonComponent>();
+            pushed.pushableButton = button;
+            pushed.target = sign;
+        });
+        EngineHost.Run(0.48f);
+        Assert.True(on.activeSelf && !off.activeSelf && !sign.activeSelf);
+        Assert.InRange(lamp.intensity, 0.45f, 0.55f);
+        Assert.Equal(new[] { 20f, 20f, 0.5f, 0.5f }, new[] { smoke.emissionRate, steam.emissionRate, smoke.playbackSpeed, steam.playbackSpeed });
+        Assert.False(sparks.enableEmission);
+        Assert.InRange(balloon.localScale.x, 0.45f, 0.55f);
+        Assert.Equal(1f, balloon.localScale.y);
+        Assert.True(GameRoot.Instance.UpgradesManager.GetUpgrade(TechnologyName.SkillFruitFreeze).IsUpgraded);
+
+        Click(new Vector3(0f, 0.5f, -4f));
+        Assert.True(sign.activeSelf);
+    }
+
     private static int Count(string prefabName)
     {
         return Object.FindObjectsOfType<Transform>().Count(t => t.name == prefabName + "(Clone)");
