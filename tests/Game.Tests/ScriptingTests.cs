@@ -470,6 +470,41 @@ public class ScriptingTests : GameTest
         Assert.True(sign.activeSelf);
     }
 
+    [Fact]
+    public void LinksCarryAnObjectUntilItGoesAndLetGoOfWhatIsDestroyed()
+    {
+        CollectibleObjectComponent stone = null;
+        GameObject basket = null, balloon = null;
+        Level(() =>
+        {
+            var rock = Crate("Stone", new Vector3(1.5f, 0.25f, 0.5f));
+            stone = rock.gameObject.AddComponent<CollectibleObjectComponent>();
+            stone.collectibleType = CollectibleType.Rock;
+            basket = new GameObject("Basket");
+            balloon = new GameObject("Balloon");
+            balloon.transform.parent = basket.transform;
+            balloon.AddComponent<DetachFromParentComponent>();
+        });
+        Assert.Null(balloon.transform.parent);
+        Object.Destroy(basket);
+        var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(0.5f, 0f, 0.5f));
+        EngineHost.Step(0.02f);
+        var junction = ((ICollectObjectAI)worker.AgentAI).AttachCollectedObject(stone.CollectibleObject);
+        var carry = worker.AgentRoot.GetComponent<CarryLinkComponent>();
+        EngineHost.Run(3f);
+        Assert.False(balloon == null);
+        Assert.Same(junction, stone.CollectibleObject.CollectibleJunction);
+        Assert.InRange(stone.transform.position.y, 1.3f, 1.7f);
+        Assert.InRange(Flat(stone.transform.position - worker.Position).magnitude, 0f, 1.2f);
+
+        stone.CollectibleObject.Destroy();
+        Assert.False(carry.IsChildBodyAttached);
+        var menu = (IDestroyed)worker.AgentRoot.GetComponent<CharacterOrdersMenuModelProviderComponent>().OrdersMenuModelProvider;
+        worker.CharacterModel.Health = 0f;
+        EngineHost.Run(1.5f);
+        Assert.True(menu.IsDestroyed);
+    }
+
     private static int Count(string prefabName)
     {
         return Object.FindObjectsOfType<Transform>().Count(t => t.name == prefabName + "(Clone)");
