@@ -260,6 +260,105 @@ public class ForcesTests : GameTest
         Assert.Equal(1, Structures(shrine));
     }
 
+    [Fact]
+    public void PortalDevoursItsShareAndBlackHoleSpitsRewardsUntilItsObjectsCloseIt()
+    {
+        GameObject gate = null, lid = null;
+        ParticleSystem glow = null;
+        Level(() =>
+        {
+            var mouth = Area("Portal", new Vector3(-4f, 0.5f, -4f), new Vector3(3f, 1f, 3f));
+            var portal = mouth.gameObject.AddComponent<DevouringPortalComponent>();
+            portal.devourCharacterTrigger = mouth;
+            portal.charactersToDevour = 2;
+            glow = new GameObject("Glow").AddComponent<ParticleSystem>();
+            glow.transform.parent = mouth.transform;
+            portal.particleTransform = mouth.transform;
+            gate = new GameObject("Gate");
+            portal.destroyOnRelease = gate.transform;
+
+            var hole = Area("Hole", new Vector3(4f, 0.5f, 4f), new Vector3(2f, 1f, 2f));
+            var blackHole = hole.gameObject.AddComponent<BlackHoleComponent>();
+            blackHole.trigger = hole;
+            blackHole.refreshTime = 1f;
+            var coin = EngineHost.CreatePrefab("Coin");
+            coin.AddComponent<SphereCollider>().radius = 0.2f;
+            coin.AddComponent<Rigidbody>();
+            var chest = EngineHost.CreatePrefab("Chest");
+            chest.AddComponent<BoxCollider>();
+            chest.AddComponent<Rigidbody>();
+            blackHole.spitObjects = new[]
+            {
+                new BlackHoleComponent.SpitObject { prefab = chest, valueCost = 500f },
+                new BlackHoleComponent.SpitObject { prefab = coin, valueCost = 50f }
+            };
+            lid = Inactive("Lid");
+            blackHole.activateOnBlackHoleClosing.objects = new[] { lid };
+        });
+        var first = Kit.Spawn(CharacterType.MimsWorker, new Vector3(-4.5f, 0f, -4.5f));
+        var second = Kit.Spawn(CharacterType.MimsWorker, new Vector3(-3.5f, 0f, -3.5f));
+        var swallowed = Kit.Spawn(CharacterType.MimsWorker, new Vector3(3.5f, 0f, 3.5f));
+        float worth = swallowed.CharacterModel.MaxHealth + swallowed.CharacterModel.AttackDamage;
+        EngineHost.Step(0.02f);
+        EngineHost.Step(0.02f);
+        Assert.True(first.IsDestroyed && second.IsDestroyed && swallowed.IsDestroyed);
+        Assert.True(gate == null);
+        Assert.False(glow.enableEmission);
+
+        EngineHost.Run(2.5f);
+        Assert.Equal((int)(worth / 50f), Count("Coin"));
+        Assert.Equal(0, Count("Chest"));
+        EngineHost.Build(() => Crate("Relic", new Vector3(4f, 0.25f, 4f)).gameObject.AddComponent<BlackHoleObjectComponent>().value = 10f);
+        EngineHost.Run(0.1f);
+        Assert.Null(GameObject.Find("Hole"));
+        Assert.Null(GameObject.Find("Relic"));
+        Assert.True(lid.activeSelf);
+    }
+
+    [Fact]
+    public void GeyserEruptsEveryCycleAndCreepSpreadsOverItsRegion()
+    {
+        Transform water = null, high = null, low = null;
+        CreepRegionComponent creep = null;
+        Level(() =>
+        {
+            var geyser = new GameObject("Geyser").AddComponent<GeyserComponent>();
+            geyser.geyserHole = geyser.transform;
+            geyser.geyserEruptionPrefab = EngineHost.CreatePrefab("Eruption");
+            geyser.waterSurface = water = new GameObject("Water").transform;
+            geyser.highWaterPosition = high = new GameObject("High").transform;
+            high.position = Vector3.up;
+            geyser.lowWaterPosition = low = new GameObject("Low").transform;
+            geyser.beforeEruptionWaterLevelCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+            geyser.afterEruptionWaterLevelCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+
+            var field = new GameObject("Field").AddComponent<PolyLineComponent>();
+            field.positions = new[] { new Vector3(-6f, 0f, -6f), new Vector3(-2f, 0f, -6f), new Vector3(-2f, 0f, -2f), new Vector3(-6f, 0f, -2f) };
+            creep = field.gameObject.AddComponent<CreepRegionComponent>();
+            creep.polyLine = field;
+            creep.creepPrefabs = new[] { EngineHost.CreatePrefab("Moss") };
+            var seed = new GameObject("Seed").transform;
+            seed.position = new Vector3(-5.5f, 0f, -5.5f);
+            creep.creepStartingPoints = new[] { seed };
+            creep.timeToCreepNeighbours = AnimationCurve.Linear(0f, 0.3f, 1f, 0.3f);
+        });
+        EngineHost.Run(0.5f);
+        Assert.InRange(water.position.y, 0.45f, 0.55f);
+        Assert.InRange(creep.CreepedCellsCount, 2, 15);
+        EngineHost.Run(0.6f);
+        Assert.Equal(1, Count("Eruption"));
+        Assert.True(water.position.y < 0.2f);
+        EngineHost.Run(1f);
+        Assert.True(water.position.y > 0.8f);
+        EngineHost.Run(1f);
+        Assert.Equal(2, Count("Eruption"));
+
+        Assert.Equal(16, creep.CreepedCellsCount);
+        Assert.All(creep.GetComponentsInChildren<Transform>().Where(t => t.name == "Moss(Clone)"), t => Assert.InRange(t.position.x, -6f, -2f));
+        Assert.False(creep.StartCreepingAt(new Vector3(-4.5f, 0f, -4.5f)));
+        Assert.False(creep.StartCreepingAt(new Vector3(4.5f, 0f, 4.5f)));
+    }
+
     private static SimpleVectorFieldComponent.FieldVector Sample(Vector3 position, Vector3 vector)
     {
         return new SimpleVectorFieldComponent.FieldVector { position = position, vector = vector };

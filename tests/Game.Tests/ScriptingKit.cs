@@ -103,6 +103,21 @@ public static class ScriptingKit
         return GameRoot.Instance.StructuresCollection.GetAllPlayerStructures().Count(s => s.PrebuildData.Prefab == prefab);
     }
 
+    public static GameObject Inactive(string name)
+    {
+        var inactive = new GameObject(name);
+        inactive.SetActive(false);
+        return inactive;
+    }
+
+    /// <summary>
+    /// How many copies of the prefab the scene holds.
+    /// </summary>
+    public static int Count(string prefabName)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == prefabName + "(Clone)");
+    }
+
     public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
     {
         Xunit.Assert.True((expected - actual).magnitude <= tolerance, "expected " + expected + ", got " + actual);

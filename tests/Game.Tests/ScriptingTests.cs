@@ -505,11 +505,6 @@ public class ScriptingTests : GameTest
         Assert.True(menu.IsDestroyed);
     }
 
-    private static int Count(string prefabName)
-    {
-        return Object.FindObjectsOfType<Transform>().Count(t => t.name == prefabName + "(Clone)");
-    }
-
     private static PerformActionOnColliderListenerComponent Lever(string name, Vector3 position)
     {
         var lever = new GameObject(name) { layer = Kit.CharactersLayer };
@@ -521,12 +516,5 @@ public class ScriptingTests : GameTest
     private static Transform Found(string prefabName)
     {
         return GameObject.Find(prefabName + "(Clone)").transform;
-    }
-
-    private static GameObject Inactive(string name)
-    {
-        var inactive = new GameObject(name);
-        inactive.SetActive(false);
-        return inactive;
     }
 }
