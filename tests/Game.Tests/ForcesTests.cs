@@ -359,6 +359,38 @@ public class ForcesTests : GameTest
         Assert.False(creep.StartCreepingAt(new Vector3(4.5f, 0f, 4.5f)));
     }
 
+    [Fact]
+    public void ShadeWandersCapturesASoulAndRecoversFromDamageInsteadOfLosingHealth()
+    {
+        var shadePrefab = Kit.Character(CharacterType.Shade, AIType.Predator);
+        shadePrefab.GetComponent<Rigidbody>().isKinematic = true;
+        var shade = shadePrefab.AddComponent<ShadeComponent>();
+        shade.capturedSoulPrefab = EngineHost.CreatePrefab("Soul");
+        shade.capturedSoulPosition = shadePrefab.transform;
+        EngineHost.LoadLevel(ExampleLevel.Name);
+        EngineHost.Build(() => Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker), shadePrefab));
+        EngineHost.Step(0.02f);
+        var ghost = Kit.Spawn(CharacterType.Shade, new Vector3(0.5f, 2f, 0.5f));
+        EngineHost.Run(2f);
+        Assert.True(Flat(ghost.Position - new Vector3(0.5f, 0f, 0.5f)).magnitude > 0.5f);
+        var worker = Kit.Spawn(CharacterType.MimsWorker, ghost.Position - Vector3.up * ghost.Position.y);
+        for (int i = 0; i < 500 && GameObject.Find("Soul(Clone)") == null; i++)
+        {
+            EngineHost.Step(0.02f);
+        }
+        Assert.NotNull(GameObject.Find("Soul(Clone)"));
+
+        ghost.CharacterModel.Health -= 30f;
+        Assert.Equal(ghost.CharacterModel.MaxHealth, ghost.CharacterModel.Health);
+        for (int i = 0; i < 500 && ghost.Enabled; i++)
+        {
+            EngineHost.Step(0.02f);
+        }
+        Assert.False(ghost.Enabled);
+        EngineHost.Run(3.1f);
+        Assert.True(ghost.Enabled);
+    }
+
     private static SimpleVectorFieldComponent.FieldVector Sample(Vector3 position, Vector3 vector)
     {
         return new SimpleVectorFieldComponent.FieldVector { position = position, vector = vector };
