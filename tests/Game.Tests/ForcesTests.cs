@@ -391,6 +391,85 @@ public class ForcesTests : GameTest
         Assert.True(ghost.Enabled);
     }
 
+    [Fact]
+    public void RocketDrillStrikesForEachShareOfBioMassAndTheRockFallsApartOverItsStrikes()
+    {
+        var pieces = new Rigidbody[4];
+        GameObject opened = null;
+        Level(() =>
+        {
+            var sound = new GameObject("Sound").AddComponent<RegisterSoundNameComponent>();
+            sound.soundName = SoundName.ExtractorWork;
+            sound.audioClip = AudioClip.Create("work", 4410, 1, 44100, false);
+            Kit.Technologies(TechnologyName.TechnologyFarm);
+            var rock = new GameObject("DrilledRock").AddComponent<DrilledRockComponent>();
+            rock.strikesToDestruct = 2;
+            rock.stoneToDrillTransparentMaterial = new Material((Shader)null) { color = Color.white };
+            for (int i = 0; i < pieces.Length; i++)
+            {
+                pieces[i] = Crate("Piece" + i, new Vector3(6f, 0.25f + i, 6f));
+                pieces[i].isKinematic = true;
+                pieces[i].gameObject.AddComponent<MeshRenderer>();
+                pieces[i].gameObject.AddComponent<FadeAndDestroyObjectComponent>().enabled = false;
+            }
+            rock.rockPieces = pieces.Select(p => p.transform).ToArray();
+            opened = Inactive("Passage");
+            rock.activateOnCompleted.objects = new[] { opened };
+        });
+        EngineHost.Build(() => Place(Collector(), 8, 8));
+        EngineHost.Step(0.02f);
+        var drill = Object.FindObjectOfType<RocketDrillComponent>();
+        int strikes = 0;
+        drill.DrillStrike += (sender, e) => strikes++;
+
+        EngineHost.Build(() => Fruit(new Vector3(0.5f, 1f, 0.5f), 15));
+        EngineHost.Run(1.5f);
+        Assert.Equal(1, strikes);
+        Assert.Equal(5, drill.AccumulatedBioMass);
+        Assert.Equal(new[] { false, false, true, true }, pieces.Select(p => p.isKinematic));
+        Assert.False(opened.activeSelf);
+
+        EngineHost.Build(() => Fruit(new Vector3(0.5f, 1f, 0.5f), 5));
+        EngineHost.Run(1.5f);
+        Assert.Equal(2, strikes);
+        Assert.True(pieces.All(p => !p.isKinematic));
+        Assert.True(opened.activeSelf);
+        EngineHost.Run(3f);
+        Assert.True(pieces.All(p => p == null));
+    }
+
+    /// <summary>
+    /// A fruit collector whose knives extract fruit and whose rocket drill strikes every 10 biomass.
+    /// </summary>
+    private static GameObject Collector()
+    {
+        var prefab = EngineHost.CreatePrefab("Collector");
+        prefab.AddComponent<BoxCollider>();
+        prefab.AddComponent<StructurePrebuildDataComponent>();
+        var generator = prefab.AddComponent<FruitCollectorStructureGeneratorComponent>();
+        generator.throwingPoint = prefab.transform;
+        generator.fruitCollectorWorkSound.soundName = SoundName.ExtractorWork;
+        var knives = new GameObject("Knives");
+        knives.transform.parent = prefab.transform;
+        knives.AddComponent<BoxCollider>().isTrigger = true;
+        prefab.AddComponent<ExtractorComponent>().knivesCollider = knives;
+        var drill = new GameObject("Drill").AddComponent<RocketDrillComponent>();
+        drill.transform.parent = prefab.transform;
+        drill.targetAnimation = drill.gameObject.AddComponent<Animation>();
+        drill.drillStrikeAnimClip = Kit.Clip("strike", 0.5f);
+        drill.drillStrikeBackAnimClip = Kit.Clip("back", 0.5f);
+        drill.drillExtractAnimClip = Kit.Clip("extract", 1f);
+        return prefab;
+    }
+
+    private static void Fruit(Vector3 position, int value)
+    {
+        var fruit = Crate("Fruit", position).gameObject.AddComponent<CollectibleObjectComponent>();
+        fruit.collectibleType = CollectibleType.BioFruit;
+        fruit.fruitValue = value;
+        fruit.lifespan = 100f;
+    }
+
     private static SimpleVectorFieldComponent.FieldVector Sample(Vector3 position, Vector3 vector)
     {
         return new SimpleVectorFieldComponent.FieldVector { position = position, vector = vector };
