@@ -438,6 +438,30 @@ public class ForcesTests : GameTest
         Assert.True(pieces.All(p => p == null));
     }
 
+    [Fact]
+    public void FertilityRegionSetsTheRatioOfPlantsStandingInIt()
+    {
+        var bush = EngineHost.CreatePrefab("Bush");
+        bush.AddComponent<BoxCollider>();
+        bush.AddComponent<StructurePrebuildDataComponent>();
+        var growth = Kit.Clip("growth", 1f);
+        bush.AddComponent<Animation>().AddClip(growth, growth.name);
+        bush.AddComponent<FruitPlantComponent>().growth = growth;
+        Level(() =>
+        {
+            Place(bush, 2, 2);
+            Place(bush, 12, 4);
+            var meadow = new GameObject("Meadow").AddComponent<PolyLineComponent>();
+            meadow.positions = new[] { new Vector3(-6f, 0f, -6f), new Vector3(-2f, 0f, -6f), new Vector3(-2f, 0f, -2f), new Vector3(-6f, 0f, -2f) };
+            var fertile = meadow.gameObject.AddComponent<FertilityRegionComponent>();
+            fertile.polyLine = meadow;
+            fertile.fertilityRatioInRegion = 3f;
+        });
+        EngineHost.Build(() => Place(bush, 3, 3));
+        var ratios = Object.FindObjectsOfType<FruitPlantComponent>().OrderBy(p => p.transform.position.x).Select(p => p.FertilityRatio);
+        Assert.Equal(new[] { 3f, 3f, 1f }, ratios);
+    }
+
     /// <summary>
     /// A fruit collector whose knives extract fruit and whose rocket drill strikes every 10 biomass.
     /// </summary>
