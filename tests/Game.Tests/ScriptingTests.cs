@@ -505,6 +505,51 @@ public class ScriptingTests : GameTest
         Assert.True(menu.IsDestroyed);
     }
 
+    [Fact]
+    public void AddersFillUpToTheSpaceAndTheFreeModeDataChoosesWhatIsOn()
+    {
+        GameObject free = null, story = null, survival = null, grave = EngineHost.CreatePrefab("Grave");
+        EngineHost.RegisterLevel("free", () =>
+        {
+            ExampleLevel.Build();
+            Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker));
+            Place(Silo("Silo"), 2, 2);
+            new GameObject("Harvest").AddComponent<AddBioMassComponent>().bioMass = 25;
+            free = Inactive("Free");
+            story = new GameObject("Story");
+            var mode = new GameObject("Mode").AddComponent<ActivateOnFreeGameModeDataPresenceComponent>();
+            mode.activateOnFreeGameModeDataPresent.objects = new[] { free };
+            mode.deactivateOnFreeGameModeDataPresent.objects = new[] { story };
+            survival = Inactive("Survival");
+            new GameObject("Type").AddComponent<ActivateOnFreeGameModeGameTypeComponent>().activate.objects = new[] { survival };
+            var graves = new GameObject("Graveyard").AddComponent<SpawnOnCharacterDestroyedComponent>();
+            graves.prefab = grave;
+            graves.transform.position = new Vector3(5f, 0f, 5f);
+        });
+        LevelLoader.LoadLevel("free", new FreeGameModeData { GameType = "SurvivalEasy" });
+        EngineHost.Run(0.04f);
+        var bioMass = GameRoot.Instance.ResourcesManager.BioMassStorageManager;
+        Assert.True(bioMass.MaxAmmount.Value > 0 && bioMass.MaxAmmount.Value < 25);
+        Assert.Equal(bioMass.MaxAmmount.Value, bioMass.CurrentAmmount.Value);
+        Assert.True(free.activeSelf && !story.activeSelf && survival.activeSelf);
+
+        var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(0.5f, 0f, 0.5f));
+        EngineHost.Step(0.02f);
+        EngineHost.Build(() =>
+        {
+            var hats = new GameObject("Hats").AddComponent<AddObjectToCharactersComponent>();
+            hats.prefab = EngineHost.CreatePrefab("Hat");
+            hats.randomTime = 0.2f;
+        });
+        EngineHost.Run(0.1f);
+        Assert.Equal(0, Count("Hat"));
+        EngineHost.Run(0.2f);
+        Assert.Same(worker.AgentRoot.transform, Found("Hat").parent);
+        worker.CharacterModel.Health = 0f;
+        EngineHost.Run(1.5f);
+        Assert.Equal(new Vector3(5f, 0f, 5f), Found("Grave").position);
+    }
+
     private static PerformActionOnColliderListenerComponent Lever(string name, Vector3 position)
     {
         var lever = new GameObject(name) { layer = Kit.CharactersLayer };
