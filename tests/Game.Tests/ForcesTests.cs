@@ -462,6 +462,25 @@ public class ForcesTests : GameTest
         Assert.Equal(new[] { 3f, 3f, 1f }, ratios);
     }
 
+    [Fact]
+    public void AnEatenFruitIsSwallowedShrinkingIntoTheMouthThenGone()
+    {
+        Level(() => Kit.Technologies(TechnologyName.TechnologyFarm));
+        var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(0.5f, 0f, 0.5f));
+        EngineHost.Build(() => Fruit(new Vector3(1.5f, 0.25f, 0.5f), 5));
+        EngineHost.Step(0.02f);
+        var fruit = GameObject.Find("Fruit");
+        var eaten = (IFruit)fruit.GetComponent<CollectibleObjectComponent>().CollectibleObject;
+        ((IEatAI)worker.AgentAI).Eat(eaten);
+        Assert.False(eaten.IsCollectible);
+        float swallowAt = worker.CharacterModel.EatNormalizedPosition * worker.CharacterModel.eat.length;
+        EngineHost.Run(swallowAt + 0.15f);
+        Assert.InRange(fruit.transform.localScale.x, 0.01f, 0.99f);
+        EngineHost.Run(0.4f);
+        Assert.True(fruit == null);
+        Assert.Null(GameObject.Find("New Game Object"));
+    }
+
     /// <summary>
     /// A fruit collector whose knives extract fruit and whose rocket drill strikes every 10 biomass.
     /// </summary>

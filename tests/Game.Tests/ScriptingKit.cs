@@ -22,14 +22,15 @@ public static class ScriptingKit
     }
 
     /// <summary>
-    /// The example level with a worker prefab; build adds the test's scene objects.
+    /// The example level with a worker prefab (the plain one unless given); build adds the test's
+    /// scene objects.
     /// </summary>
-    public static void Level(Action build)
+    public static void Level(Action build, GameObject worker = null)
     {
         EngineHost.LoadLevel(ExampleLevel.Name);
         EngineHost.Build(() =>
         {
-            Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker));
+            Kit.Characters(worker ?? Kit.Character(CharacterType.MimsWorker, AIType.Worker));
             build();
         });
         EngineHost.Step(0.02f);

@@ -474,7 +474,11 @@ public class ScriptingTests : GameTest
     public void LinksCarryAnObjectUntilItGoesAndLetGoOfWhatIsDestroyed()
     {
         CollectibleObjectComponent stone = null;
-        GameObject basket = null, balloon = null;
+        GameObject basket = null, balloon = null, porter = Kit.Character(CharacterType.MimsWorker, AIType.Worker);
+        var wrap = porter.GetComponent<AnimalModelComponent>().collectPrefab = EngineHost.CreatePrefab("Wrap");
+        wrap.AddComponent<Animation>();
+        wrap.AddComponent<WrappingForceComponent>().fadeIn = Kit.Clip("fadeIn", 0.2f);
+        wrap.GetComponent<WrappingForceComponent>().fadeOut = Kit.Clip("fadeOut", 0.2f);
         Level(() =>
         {
             var rock = Crate("Stone", new Vector3(1.5f, 0.25f, 0.5f));
@@ -484,7 +488,7 @@ public class ScriptingTests : GameTest
             balloon = new GameObject("Balloon");
             balloon.transform.parent = basket.transform;
             balloon.AddComponent<DetachFromParentComponent>();
-        });
+        }, porter);
         Assert.Null(balloon.transform.parent);
         Object.Destroy(basket);
         var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(0.5f, 0f, 0.5f));
@@ -496,9 +500,12 @@ public class ScriptingTests : GameTest
         Assert.Same(junction, stone.CollectibleObject.CollectibleJunction);
         Assert.InRange(stone.transform.position.y, 1.3f, 1.7f);
         Assert.InRange(Flat(stone.transform.position - worker.Position).magnitude, 0f, 1.2f);
+        Near(stone.transform.position, Found("Wrap").position);
 
         stone.CollectibleObject.Destroy();
         Assert.False(carry.IsChildBodyAttached);
+        EngineHost.Run(0.5f);
+        Assert.Equal(0, Count("Wrap"));
         var menu = (IDestroyed)worker.AgentRoot.GetComponent<CharacterOrdersMenuModelProviderComponent>().OrdersMenuModelProvider;
         worker.CharacterModel.Health = 0f;
         EngineHost.Run(1.5f);
