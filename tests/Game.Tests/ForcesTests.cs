@@ -84,26 +84,6 @@ public class ForcesTests : GameTest
         Assert.Equal(putOut, worker.CharacterModel.Health);
     }
 
-    private static GameObject Meteor()
-    {
-        var meteor = EngineHost.CreatePrefab("Meteor");
-        var falling = meteor.AddComponent<FallingMeteorComponent>();
-        var rock = new GameObject("Stone");
-        rock.transform.parent = meteor.transform;
-        falling.meteorCollider = rock.AddComponent<SphereCollider>();
-        rock.AddComponent<Rigidbody>();
-        falling.meteorModel = rock.transform;
-        falling.meteorTail = new GameObject("Tail").AddComponent<ParticleSystem>();
-        falling.meteorTail.transform.parent = rock.transform;
-        falling.onHitPrefab = EngineHost.CreatePrefab("Blast");
-        var blast = falling.onHitPrefab.AddComponent<BlastComponent>();
-        blast.targetLayer = 1 << Kit.CharactersLayer;
-        blast.explosionMaxDamage = 30;
-        blast.range = 4f;
-        blast.autoDestroy = true;
-        return meteor;
-    }
-
     [Fact]
     public void FieldsTurnWithTheirObjectOpposingSamplesCancelAndSpawnedMoversFollowThem()
     {
@@ -479,6 +459,26 @@ public class ForcesTests : GameTest
         EngineHost.Run(0.4f);
         Assert.True(fruit == null);
         Assert.Null(GameObject.Find("New Game Object"));
+    }
+
+    private static GameObject Meteor()
+    {
+        var meteor = EngineHost.CreatePrefab("Meteor");
+        var falling = meteor.AddComponent<FallingMeteorComponent>();
+        var rock = new GameObject("Stone");
+        rock.transform.parent = meteor.transform;
+        falling.meteorCollider = rock.AddComponent<SphereCollider>();
+        rock.AddComponent<Rigidbody>();
+        falling.meteorModel = rock.transform;
+        falling.meteorTail = new GameObject("Tail").AddComponent<ParticleSystem>();
+        falling.meteorTail.transform.parent = rock.transform;
+        falling.onHitPrefab = EngineHost.CreatePrefab("Blast");
+        var blast = falling.onHitPrefab.AddComponent<BlastComponent>();
+        blast.targetLayer = 1 << Kit.CharactersLayer;
+        blast.explosionMaxDamage = 30;
+        blast.range = 4f;
+        blast.autoDestroy = true;
+        return meteor;
     }
 
     /// <summary>

@@ -19,8 +19,7 @@ public class ScriptingTests : GameTest
             var activate = new GameObject("Activation").AddComponent<ActivateWhenCharactersInAreaComponent>();
             activate.trigger = Area("Area", new Vector3(3f, 0.5f, 0f), new Vector3(2f, 1f, 2f));
             activate.objectsToSet = new[] { lamp };
-            new GameObject("Boundary").AddComponent<GameBoundaryComponent>().gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            GameObject.Find("Boundary").transform.position = new Vector3(-6f, 0.5f, -6f);
+            Area("Boundary", new Vector3(-6f, 0.5f, -6f), Vector3.one).gameObject.AddComponent<GameBoundaryComponent>();
             new GameObject("Undertaker").AddComponent<SpawnOnCharacterKilledComponent>().prefab = grave;
             new GameObject("Gift").AddComponent<AddGemsComponent>().gemsCount = 5;
             nest = new GameObject("Nest");
@@ -39,8 +38,8 @@ public class ScriptingTests : GameTest
 
         Walk(worker, new Vector3(-5.5f, 0f, -5.5f));
         Assert.True(worker.CharacterModel.IsDead);
-        var spawned = Object.FindObjectsOfType<Transform>().Single(t => t.name == "Grave(Clone)");
-        Assert.True(Flat(spawned.position - worker.Position).magnitude < 0.1f);
+        Assert.Equal(1, Count("Grave"));
+        Near(Flat(worker.Position), Flat(Found("Grave").position), 0.1f);
 
         Object.Destroy(nest.transform.GetChild(0).gameObject);
         EngineHost.Step(0.02f);
@@ -190,7 +189,7 @@ public class ScriptingTests : GameTest
         });
         var characters = GameRoot.Instance.ObjectsManager.CharactersManager;
         EngineHost.Run(4.2f);
-        Assert.Equal(1, characters.GetCharacters(c => true).Count);
+        Assert.Single(characters.GetCharacters(c => true));
         EngineHost.Run(1.5f);
         var workers = characters.GetCharacters(c => true);
         Assert.Equal(3, workers.Count);
