@@ -347,14 +347,32 @@ public class ForcesTests : GameTest
         var shade = shadePrefab.AddComponent<ShadeComponent>();
         shade.capturedSoulPrefab = EngineHost.CreatePrefab("Soul");
         shade.capturedSoulPosition = shadePrefab.transform;
+        var model = shadePrefab.GetComponent<AnimalModelComponent>();
+        model.runSpeed = 6f;
+        model.maxAngularSpeed = 540f;
+        model.attackDistance = 2f;
         EngineHost.LoadLevel(ExampleLevel.Name);
-        EngineHost.Build(() => Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker), shadePrefab));
+        BoxZoneComponent sky = null;
+        EngineHost.Build(() =>
+        {
+            Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker), shadePrefab);
+            sky = new GameObject("Sky").AddComponent<BoxZoneComponent>();
+            sky.transform.position = Vector3.up;
+            sky.size = new Vector3(20f, 2f, 20f);
+            foreach (var side in new[] { Vector3.right, Vector3.left, Vector3.forward, Vector3.back })
+            {
+                var wall = new GameObject("Pen").AddComponent<BoxCollider>();
+                wall.transform.position = new Vector3(0.5f, 0.3f, 0.5f) + side * 1.5f;
+                wall.size = new Vector3(side.z == 0f ? 0.2f : 3f, 0.6f, side.x == 0f ? 0.2f : 3f);
+            }
+        });
         EngineHost.Step(0.02f);
-        var ghost = Kit.Spawn(CharacterType.Shade, new Vector3(0.5f, 2f, 0.5f));
+        var ghost = Kit.Spawn(CharacterType.Shade, new Vector3(0.5f, 1.5f, 0.5f));
+        ghost.AgentRoot.GetComponent<ShadeComponent>().flyZone = sky;
         EngineHost.Run(2f);
         Assert.True(Flat(ghost.Position - new Vector3(0.5f, 0f, 0.5f)).magnitude > 0.5f);
-        var worker = Kit.Spawn(CharacterType.MimsWorker, ghost.Position - Vector3.up * ghost.Position.y);
-        for (int i = 0; i < 500 && GameObject.Find("Soul(Clone)") == null; i++)
+        Kit.Spawn(CharacterType.MimsWorker, new Vector3(0.5f, 0f, 0.5f));
+        for (int i = 0; i < 1500 && GameObject.Find("Soul(Clone)") == null; i++)
         {
             EngineHost.Step(0.02f);
         }
