@@ -154,7 +154,6 @@ public static class ExampleLevel
     private static GameObject TextNotification(string name)
     {
         var prefab = EngineHost.CreatePrefab(name + "Notification");
-        prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
         prefab.AddComponent<ChangingColorTextNotificationComponent>().textMesh = prefab.AddComponent<TextMesh>();
         prefab.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
         return prefab;

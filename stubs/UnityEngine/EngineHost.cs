@@ -134,6 +134,7 @@ namespace UnityEngine
             Screen.Reset();
             AudioListener.pause = false;
             AudioListener.volume = 1f;
+            Random.seed = 0;
             log.Clear();
         }
 

@@ -266,7 +266,7 @@ namespace UnityEngine
                     {
                         firstBody.PushOut(normal, depth);
                     }
-                    if (!firstBody.isKinematic)
+                    if (!firstBody.isKinematic && !(first is SphereCollider))
                     {
                         grounds[firstBody] = normal;
                     }
@@ -505,7 +505,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Friction of a surface the body rests on: slows the sliding along it by the given speed.
+        /// Friction of a surface the body rests on (a sphere rolls instead): slows the sliding along it by
+        /// the given speed.
         /// </summary>
         internal void Rub(Vector3 normal, float speedLoss)
         {
