@@ -26,12 +26,6 @@ namespace UnityEngine
             get { return states.Any(s => s.enabled); }
         }
 
-        public bool IsPlaying(string name)
-        {
-            var state = this[name];
-            return state != null && state.enabled;
-        }
-
         public IEnumerator GetEnumerator()
         {
             return states.ToList().GetEnumerator();
@@ -46,11 +40,6 @@ namespace UnityEngine
         public void RemoveClip(string clipName)
         {
             states.RemoveAll(s => s.name == clipName);
-        }
-
-        public void RemoveClip(AnimationClip clip)
-        {
-            states.RemoveAll(s => s.clip == clip);
         }
 
         public AnimationClip GetClip(string name)
@@ -109,11 +98,6 @@ namespace UnityEngine
             state.FadeTo(1f, fadeLength, false);
         }
 
-        public void CrossFade(string animation)
-        {
-            CrossFade(animation, 0.3f);
-        }
-
         public void Blend(string animation, float targetWeight, float fadeLength)
         {
             var state = this[animation];
@@ -125,33 +109,11 @@ namespace UnityEngine
             state.FadeTo(targetWeight, fadeLength, false);
         }
 
-        public void Blend(string animation, float targetWeight)
-        {
-            Blend(animation, targetWeight, 0.3f);
-        }
-
         public void Stop()
         {
             foreach (var state in states)
             {
                 state.Stop();
-            }
-        }
-
-        public void Stop(string name)
-        {
-            var state = this[name];
-            if (state != null)
-            {
-                state.Stop();
-            }
-        }
-
-        public void Rewind()
-        {
-            foreach (var state in states)
-            {
-                state.time = 0f;
             }
         }
 
@@ -245,10 +207,6 @@ namespace UnityEngine
         {
             get { return length > 0f ? speed / length : 0f; }
             set { speed = value * length; }
-        }
-
-        public void AddMixingTransform(Transform mix)
-        {
         }
 
         public void AddMixingTransform(Transform mix, bool recursive)

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Application (Unity is not part of this program): levels are the builders the host
-// registers (EngineHost.RegisterLevel); a load runs at the end of the frame, clearing the objects not kept
-// by DontDestroyOnLoad unless additive.
+// registers (EngineHost.RegisterLevel); a load runs at the end of the frame, clearing the level's objects
+// unless additive.
 namespace UnityEngine
 {
     public static class Application
@@ -17,11 +17,6 @@ namespace UnityEngine
         public static void LoadLevel(string name)
         {
             LoadLevelAsync(name);
-        }
-
-        public static void LoadLevel(int index)
-        {
-            LoadLevel(Engine.levelOrder[index]);
         }
 
         public static void LoadLevelAdditive(string name)

@@ -10,7 +10,6 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public int priority { get; set; } = 128;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool ignoreListenerPause { get; set; }
         public float time { get; set; }
@@ -26,11 +25,6 @@ namespace UnityEngine
         {
             isPlaying = false;
             time = 0f;
-        }
-
-        public void Pause()
-        {
-            isPlaying = false;
         }
 
         internal override void EngineEnable(bool enabled)

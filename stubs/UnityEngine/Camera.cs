@@ -91,11 +91,6 @@ namespace UnityEngine
             return transform.position + ray.direction * (position.z / direction.z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
         public Vector3 ScreenToViewportPoint(Vector3 position)
         {
             return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
@@ -138,19 +133,6 @@ namespace UnityEngine
             };
         }
 
-        public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
-        {
-            foreach (var plane in planes)
-            {
-                var n = plane.normal;
-                var farthest = bounds.center + Vector3.Scale(bounds.extents, new Vector3(Mathf.Sign(n.x), Mathf.Sign(n.y), Mathf.Sign(n.z)));
-                if (plane.GetDistanceToPoint(farthest) < 0f)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
     }
 
     /// <summary>

@@ -61,11 +61,6 @@ namespace UnityEngine
             return Intersect(ray, 0f, maxDistance, out hitInfo);
         }
 
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
-        }
-
         /// <summary>
         /// World points whose bounding box is the collider's bounds.
         /// </summary>

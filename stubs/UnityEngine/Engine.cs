@@ -30,7 +30,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string methodName;
             public float time;
-            public float repeatRate;
         }
 
         public static void Register(Object o)
@@ -240,7 +239,7 @@ namespace UnityEngine
                 var routine = result as IEnumerator;
                 if (routine != null)
                 {
-                    StartCoroutine(behaviour, routine, name);
+                    StartCoroutine(behaviour, routine);
                 }
             }
             catch (TargetInvocationException e)
@@ -306,9 +305,9 @@ namespace UnityEngine
             }
         }
 
-        public static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        public static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var coroutine = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var coroutine = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(coroutine);
             Advance(coroutine);
             return coroutine;
@@ -336,7 +335,7 @@ namespace UnityEngine
             var nested = yielded as IEnumerator;
             if (nested != null)
             {
-                yielded = StartCoroutine(coroutine.owner, nested, null);
+                yielded = StartCoroutine(coroutine.owner, nested);
             }
             var seconds = yielded as WaitForSeconds;
             coroutine.waitingFor = seconds != null ? (object)(Time.time + seconds.seconds) : yielded;
@@ -398,19 +397,9 @@ namespace UnityEngine
             }
         }
 
-        public static void AddInvoke(MonoBehaviour owner, string methodName, float time, float repeatRate)
+        public static void AddInvoke(MonoBehaviour owner, string methodName, float time)
         {
-            invokes.Add(new InvokeEntry { owner = owner, methodName = methodName, time = Time.time + time, repeatRate = repeatRate });
-        }
-
-        public static void CancelInvokes(MonoBehaviour owner, string methodName)
-        {
-            invokes.RemoveAll(i => i.owner == (object)owner && (methodName == null || i.methodName == methodName));
-        }
-
-        public static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return invokes.Any(i => i.owner == (object)owner && i.methodName == methodName);
+            invokes.Add(new InvokeEntry { owner = owner, methodName = methodName, time = Time.time + time });
         }
 
         private static void RunInvokes()
@@ -426,14 +415,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (entry.repeatRate > 0f)
-                {
-                    entry.time += entry.repeatRate;
-                }
-                else
-                {
-                    invokes.Remove(entry);
-                }
+                invokes.Remove(entry);
                 Call(entry.owner, entry.methodName, null);
             }
         }
@@ -526,7 +508,7 @@ namespace UnityEngine
             }
             if (!additive)
             {
-                foreach (var go in GameObjects().Where(g => g.transform.parent == null && !g.keptOnLoad && !g.isAsset).ToList())
+                foreach (var go in GameObjects().Where(g => g.transform.parent == null && !g.isAsset).ToList())
                 {
                     DestroyNow(go);
                 }

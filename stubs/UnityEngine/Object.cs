@@ -24,8 +24,6 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID()
         {
             return instanceId;
@@ -90,15 +88,6 @@ namespace UnityEngine
             if (obj)
             {
                 Engine.DestroyNow(obj);
-            }
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            var go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
-            if (go != null)
-            {
-                go.transform.root.gameObject.keptOnLoad = true;
             }
         }
 
@@ -176,16 +165,6 @@ namespace UnityEngine
         public MissingComponentException(string message) : base(message)
         {
         }
-    }
-
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSave = 4,
-        NotEditable = 8,
-        HideAndDontSave = 13
     }
 
     /// <summary>

@@ -52,11 +52,6 @@ namespace UnityEngine
             return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             return SphereCast(ray, 0f, out hitInfo, maxDistance, layerMask);
@@ -93,24 +88,9 @@ namespace UnityEngine
             return hits.ToArray();
         }
 
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
-        {
-            return SphereCastAll(ray, 0f, maxDistance, layerMask);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask)
-        {
-            return Raycast(start, end - start, (end - start).magnitude, layerMask);
-        }
-
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
             return Colliders(layerMask).Where(c => (c.ClosestPoint(position) - position).magnitude <= radius).ToArray();
-        }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius)
-        {
-            return OverlapSphere(position, radius, AllLayers);
         }
 
         public static bool CheckSphere(Vector3 position, float radius, int layerMask)
@@ -422,11 +402,6 @@ namespace UnityEngine
             angularVelocity += mode == ForceMode.Force || mode == ForceMode.Impulse ? torque / mass * (mode == ForceMode.Force ? Time.fixedDeltaTime : 1f) : torque * (mode == ForceMode.Acceleration ? Time.fixedDeltaTime : 1f);
         }
 
-        public void AddTorque(Vector3 torque)
-        {
-            AddTorque(torque, ForceMode.Force);
-        }
-
         public void AddRelativeTorque(Vector3 torque, ForceMode mode)
         {
             AddTorque(transform.TransformDirection(torque), mode);
@@ -452,21 +427,6 @@ namespace UnityEngine
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
         {
             AddExplosionForce(explosionForce, explosionPosition, explosionRadius, upwardsModifier, ForceMode.Force);
-        }
-
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
-        {
-            AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force);
-        }
-
-        public void MovePosition(Vector3 position)
-        {
-            transform.position = position;
-        }
-
-        public void MoveRotation(Quaternion rotation)
-        {
-            transform.rotation = rotation;
         }
 
         public void WakeUp()

@@ -13,11 +13,6 @@ namespace UnityEngine
             return values.ContainsKey(key);
         }
 
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
-        }
-
         public static void DeleteAll()
         {
             values.Clear();
@@ -37,28 +32,6 @@ namespace UnityEngine
         {
             object value;
             return values.TryGetValue(key, out value) && value is string ? (string)value : defaultValue;
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            values[key] = value;
-        }
-
-        public static int GetInt(string key, int defaultValue)
-        {
-            object value;
-            return values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            values[key] = value;
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object value;
-            return values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
         }
 
         public static void Save()

@@ -23,9 +23,6 @@ namespace UnityEngine
             get { return enabledValue; }
         }
 
-        public bool castShadows { get; set; } = true;
-        public bool receiveShadows { get; set; } = true;
-
         public Material sharedMaterial
         {
             get { return shared.Length > 0 ? shared[0] : null; }
@@ -132,7 +129,6 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         public bool autodestruct { get; set; }
-        public float time { get; set; } = 5f;
     }
 
     public class Material : Object
@@ -192,12 +188,6 @@ namespace UnityEngine
             properties[propertyName] = value;
         }
 
-        public float GetFloat(string propertyName)
-        {
-            object value;
-            return properties.TryGetValue(propertyName, out value) && value is float ? (float)value : 0f;
-        }
-
         public void SetVector(string propertyName, Vector4 vector)
         {
             properties[propertyName] = vector;
@@ -218,11 +208,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         internal readonly List<string> properties = new List<string> { "_Color", "_MainTex" };
-
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
     }
 
     public class Texture : Object
@@ -236,10 +221,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private Color[] pixels;
-
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true)
-        {
-        }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
@@ -267,11 +248,6 @@ namespace UnityEngine
             }
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        }
-
         public void Apply()
         {
         }
@@ -280,16 +256,10 @@ namespace UnityEngine
     public class MovieTexture : Texture
     {
         public bool isPlaying { get; private set; }
-        public bool loop { get; set; }
 
         public void Play()
         {
             isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
     }
 
@@ -388,8 +358,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-        public Color color { get; set; } = Color.white;
     }
 
     public class Projector : Behaviour
@@ -397,8 +365,6 @@ namespace UnityEngine
         public Material material { get; set; }
         public float orthographicSize { get; set; } = 10f;
         public float aspectRatio { get; set; } = 1f;
-        public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
         public float nearClipPlane { get; set; } = 0.1f;
         public float farClipPlane { get; set; } = 100f;
     }
@@ -413,9 +379,7 @@ namespace UnityEngine
     {
         public string text { get; set; }
         public float characterSize { get; set; } = 1f;
-        public int fontSize { get; set; }
         public bool richText { get; set; } = true;
-        public Color color { get; set; } = Color.white;
     }
 
     public class TextAsset : Object
@@ -460,11 +424,6 @@ namespace UnityEngine
             get { return playing; }
         }
 
-        public void Play()
-        {
-            playing = true;
-        }
-
         public void Stop()
         {
             playing = false;
@@ -490,9 +449,6 @@ namespace UnityEngine
 
         public struct CollisionEvent
         {
-            public Vector3 intersection { get; internal set; }
-            public Vector3 normal { get; internal set; }
-            public Vector3 velocity { get; internal set; }
             public Collider collider { get; internal set; }
         }
 
@@ -509,12 +465,6 @@ namespace UnityEngine
 
     public class GUISkin : Object
     {
-    }
-
-    public static class GUI
-    {
-        public static Color color { get; set; } = Color.white;
-        public static GUISkin skin { get; set; }
     }
 
     public static class GUILayout

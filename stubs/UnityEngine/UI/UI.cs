@@ -13,13 +13,11 @@ namespace UnityEngine.UI
     public class Text : Behaviour
     {
         public string text { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class Scrollbar : Behaviour
     {
         public float size { get; set; } = 1f;
-        public float value { get; set; }
     }
 
     public class ScrollRect : Behaviour
