@@ -189,14 +189,14 @@ public class CharacterTests : GameTest
     public void AGuardianOrderedToAttackAFarTargetHitsPreyInReachOnTheWay()
     {
         var root = CreaturesKit.Level(CreaturesKit.Guardian(10, false), CreaturesKit.Pest(0f));
-        EngineHost.Build(() => CreaturesKit.Sounds(SoundName.OrderAttack));
+        EngineHost.Build(() => Kit.Sounds(SoundName.OrderAttack));
         var guardian = Kit.Spawn(CharacterType.MimsGuardian, CreaturesKit.At(8, 4));
         var near = Kit.Spawn(CharacterType.Buggle, CreaturesKit.At(8, 5));
         var far = Kit.Spawn(CharacterType.Buggle, CreaturesKit.At(8, 13));
         EngineHost.Step(0.02f);
-        CreaturesKit.Click(guardian.BodyCenter);
+        Kit.Click(guardian.BodyCenter);
         EngineHost.SetKey(KeyCode.LeftControl, true);
-        CreaturesKit.Click(far.BodyCenter);
+        Kit.Click(far.BodyCenter);
         EngineHost.SetKey(KeyCode.LeftControl, false);
 
         Assert.IsType<AttackTargetMoveBehavior>(guardian.AgentAI.Behavior);

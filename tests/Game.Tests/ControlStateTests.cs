@@ -18,7 +18,7 @@ public class ControlStateTests : GameTest
                 Object.DestroyImmediate(prefab.GetComponent<CharacterSelectionAwareComponent>());
             }
             Kit.Characters(prefab);
-            GuiKit.Sounds(SoundName.ObjectSelect, SoundName.OrderError);
+            Kit.Sounds(SoundName.ObjectSelect, SoundName.OrderError);
         });
         var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(-3.5f, 0f, -3.5f));
         EngineHost.Run(0.5f);
@@ -27,7 +27,7 @@ public class ControlStateTests : GameTest
 
     private static void ClickOn(ICharacter character)
     {
-        GuiKit.Click(character.AgentRoot.transform.position + Vector3.up * 0.5f);
+        Kit.Click(character.AgentRoot.transform.position + Vector3.up * 0.5f);
     }
 
     [Fact]
@@ -41,7 +41,7 @@ public class ControlStateTests : GameTest
         Assert.Equal(GameCursor.Walk, root.CursorsManager.GetCursor());
 
         var target = new Vector3(2.5f, 0f, -1.5f);
-        GuiKit.Click(target);
+        Kit.Click(target);
         var order = Assert.IsType<GoToBehavior>(worker.AgentAI.Behavior);
         for (float t = 0f; t < 10f && worker.AgentAI.Behavior == order; t += 0.02f)
         {
@@ -59,16 +59,16 @@ public class ControlStateTests : GameTest
         ClickOn(worker);
 
         EngineHost.SetKey(KeyCode.LeftControl, true);
-        GuiKit.Click(new Vector3(-0.5f, 0f, -3.5f));
+        Kit.Click(new Vector3(-0.5f, 0f, -3.5f));
         EngineHost.SetKey(KeyCode.LeftControl, false);
         Assert.IsType<AttackMoveBehavior>(worker.AgentAI.Behavior);
 
         var behavior = worker.AgentAI.Behavior;
-        GuiKit.Click(new Vector3(4f, 3f, 4f));
+        Kit.Click(new Vector3(4f, 3f, 4f));
         Assert.True(GuiKit.Playing(SoundName.OrderError));
         Assert.Same(behavior, worker.AgentAI.Behavior);
 
-        GuiKit.Click(new Vector3(2.5f, 0f, -1.5f), 1);
+        Kit.Click(new Vector3(2.5f, 0f, -1.5f), 1);
         Assert.IsType<DefaultUserControlState>(root.UserControlState);
     }
 
@@ -89,7 +89,7 @@ public class ControlStateTests : GameTest
         ClickOn(worker);
         Assert.Equal(1, providers());
 
-        GuiKit.Click(new Vector3(2.5f, 0f, -1.5f));
+        Kit.Click(new Vector3(2.5f, 0f, -1.5f));
         Assert.Null(shown);
         Assert.Null(selected);
     }
@@ -105,10 +105,10 @@ public class ControlStateTests : GameTest
         GuiKit.Press(KeyCode.Escape);
         Assert.True(exit.activeSelf);
         Assert.Equal(0f, Time.timeScale);
-        GuiKit.Click(exit.transform);
+        Kit.Click(exit.transform);
         var dialog = Object.FindObjectOfType<DialogBoxManagerComponent>().dialogBox;
         Assert.Equal("Exit to the main menu?", dialog.textMesh.text);
-        GuiKit.Click(dialog.yesButton);
+        Kit.Click(dialog.yesButton);
 
         Assert.Equal("menuMain", Application.loadedLevelName);
         Assert.IsType<MainMenuUserControlState>(GameRoot.Instance.UserControlState);
@@ -130,21 +130,21 @@ public class ControlStateTests : GameTest
         var dialog = Object.FindObjectOfType<DialogBoxManagerComponent>().dialogBox;
         GuiKit.Press(KeyCode.Escape);
 
-        GuiKit.Click(GuiKit.Menu(GameGUIModels.InGameMenuRestartButton));
+        Kit.Click(GuiKit.Menu(GameGUIModels.InGameMenuRestartButton));
         Assert.Equal("Restart the level?", dialog.textMesh.text);
-        GuiKit.Click(dialog.noButton);
+        Kit.Click(dialog.noButton);
         Assert.Same(root, GameRoot.Instance);
         Assert.IsType<InGameMenuUserControlState>(root.UserControlState);
 
-        GuiKit.Click(GuiKit.Menu(GameGUIModels.InGameMenuControlsButton));
+        Kit.Click(GuiKit.Menu(GameGUIModels.InGameMenuControlsButton));
         Assert.IsType<ControlsInformationUserControlState>(root.UserControlState);
         var info = Object.FindObjectOfType<InfoWindowManagerComponent>().infoWindow;
         Assert.Equal("Restart the level?", info.fullText.textObject.text);
-        GuiKit.Click(info.okButton);
+        Kit.Click(info.okButton);
         Assert.IsType<InGameMenuUserControlState>(root.UserControlState);
         Assert.Equal(0f, Time.timeScale);
 
-        GuiKit.Click(GuiKit.Menu(GameGUIModels.InGameMenuResumeButton));
+        Kit.Click(GuiKit.Menu(GameGUIModels.InGameMenuResumeButton));
         Assert.IsType<DefaultUserControlState>(root.UserControlState);
         Assert.Equal(1f, Time.timeScale);
     }
@@ -160,17 +160,17 @@ public class ControlStateTests : GameTest
         });
         var root = GameRoot.Instance;
 
-        GuiKit.Click(GameObject.Find(GameGUIModels.ObjectivesInfoWindowOpen.ToString()).transform);
+        Kit.Click(GameObject.Find(GameGUIModels.ObjectivesInfoWindowOpen.ToString()).transform);
         Assert.IsType<ObjectivesWindowUserControlState>(root.UserControlState);
         Assert.True(root.IsGamePaused);
-        GuiKit.Click(Object.FindObjectOfType<ObjectivesWindowManagerComponent>().objectivesWindow.okButton);
+        Kit.Click(Object.FindObjectOfType<ObjectivesWindowManagerComponent>().objectivesWindow.okButton);
         Assert.IsType<DefaultUserControlState>(root.UserControlState);
         Assert.False(root.IsGamePaused);
 
-        GuiKit.Click(GameObject.Find(GameGUIModels.IslandInfoWindowOpen.ToString()).transform);
+        Kit.Click(GameObject.Find(GameGUIModels.IslandInfoWindowOpen.ToString()).transform);
         Assert.IsType<IslandInfoWindowUserControlState>(root.UserControlState);
         Assert.True(root.IsGamePaused);
-        GuiKit.Click(Object.FindObjectOfType<IslandInfoWindowManagerComponent>().islandInfoWindow.okButton);
+        Kit.Click(Object.FindObjectOfType<IslandInfoWindowManagerComponent>().islandInfoWindow.okButton);
         Assert.False(root.IsGamePaused);
     }
 

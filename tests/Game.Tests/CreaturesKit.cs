@@ -85,7 +85,7 @@ public static class CreaturesKit
         EngineHost.Build(() =>
         {
             Kit.Technologies(TechnologyName.TechnologyElectricity, TechnologyName.TechnologyVitality);
-            Sounds(SoundName.GeneratorWork, SoundName.HouseDoor);
+            Kit.Sounds(SoundName.GeneratorWork, SoundName.HouseDoor);
             new GameObject("BioMass").AddComponent<AddBioMassComponent>().bioMass = 100;
         });
         var silos = Structure<SilosStructureGeneratorComponent>("Silos");
@@ -115,7 +115,7 @@ public static class CreaturesKit
     /// </summary>
     public static ICollectibleObject ExtractorAndFruit(int x, int z, int fx, int fz)
     {
-        EngineHost.Build(() => Sounds(SoundName.ExtractorWork));
+        EngineHost.Build(() => Kit.Sounds(SoundName.ExtractorWork));
         var silos = Structure<SilosStructureGeneratorComponent>("Silos");
         silos.storageSpaceByLevel = new[] { 100 };
         Place<Silos>(silos.gameObject, 0, 0);
@@ -182,7 +182,7 @@ public static class CreaturesKit
         T creature = null;
         EngineHost.Build(() =>
         {
-            Sounds(CreatureSound);
+            Kit.Sounds(CreatureSound);
             creature = Rig(new GameObject(name).AddComponent<T>());
             creature.transform.position = position;
             typeof(T).GetField("deathPrefab").SetValue(creature, EngineHost.CreatePrefab(name + "Remains"));
@@ -261,29 +261,6 @@ public static class CreaturesKit
         child.transform.parent = parent.transform;
         child.transform.localPosition = Vector3.zero;
         return child;
-    }
-
-    /// <summary>
-    /// A left click where the main camera sees the point, as the player makes it.
-    /// </summary>
-    public static void Click(Vector3 point)
-    {
-        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(point));
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, true);
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, false);
-        EngineHost.Step(0.02f);
-    }
-
-    public static void Sounds(params SoundName[] names)
-    {
-        foreach (var name in names)
-        {
-            var sound = new GameObject(name.ToString()).AddComponent<RegisterSoundNameComponent>();
-            sound.soundName = name;
-            sound.audioClip = AudioClip.Create(name.ToString(), 4410, 1, 44100, false);
-        }
     }
 
     private static T Structure<T>(string name) where T : Component

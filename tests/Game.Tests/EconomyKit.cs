@@ -47,19 +47,6 @@ public static class EconomyKit
         return GameRoot.Instance.GridSystem.GetStructureAt(new Cell(x, z)) as T;
     }
 
-    /// <summary>
-    /// The level's sound registrations (a short clip for each name).
-    /// </summary>
-    public static void Sounds(params SoundName[] names)
-    {
-        foreach (var name in names)
-        {
-            var sound = new GameObject(name.ToString()).AddComponent<RegisterSoundNameComponent>();
-            sound.soundName = name;
-            sound.audioClip = AudioClip.Create(name.ToString(), 44100, 1, 44100, false);
-        }
-    }
-
     public static GameObject Extractor()
     {
         var generator = Prefab<ExtractorStructureGeneratorComponent>("Extractor");

@@ -14,7 +14,7 @@ public class EconomyTests : GameTest
         {
             Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker), Kit.Character(CharacterType.Chicken, AIType.Herd));
             Kit.Technologies(TechnologyName.TechnologyFarm, TechnologyName.TechnologyElectricity);
-            EconomyKit.Sounds(SoundName.ExtractorWork, SoundName.GeneratorWork, SoundName.CapsuleLaunch, SoundName.CapsuleLand,
+            Kit.Sounds(SoundName.ExtractorWork, SoundName.GeneratorWork, SoundName.CapsuleLaunch, SoundName.CapsuleLand,
                 SoundName.TransporterEngine, SoundName.TransportrStart, SoundName.TransporterLanding, SoundName.spaceport_door);
         });
         return root;

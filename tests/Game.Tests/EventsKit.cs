@@ -64,19 +64,6 @@ public static class EventsKit
     }
 
     /// <summary>
-    /// The player's click on a world point, through the mouse.
-    /// </summary>
-    public static void Click(Vector3 point)
-    {
-        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(point));
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, true);
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, false);
-        EngineHost.Step(0.02f);
-    }
-
-    /// <summary>
     /// Whether a point stands over the centre of a walkable cell.
     /// </summary>
     public static bool OnWalkableCell(Vector3 point)
@@ -221,7 +208,7 @@ public static class EventsKit
     /// </summary>
     public static GameRoot StartFreeMode()
     {
-        Click(GameObject.Find("Start").transform.position);
+        Kit.Click(GameObject.Find("Start").transform.position);
         EngineHost.Run(0.1f);
         return GameRoot.Instance;
     }

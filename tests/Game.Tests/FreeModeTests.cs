@@ -17,9 +17,9 @@ public class FreeModeTests : GameTest
         Assert.IsType<FreeGameModeStartUserControlState>(root.UserControlState);
         Assert.Equal("Tower", root.StructureSelector.CurrentStructure.name);
 
-        EventsKit.Click(new Vector3(4f, 3f, 4f));
+        Kit.Click(new Vector3(4f, 3f, 4f));
         Assert.Empty(root.StructuresCollection.GetStructuresCollection());
-        EventsKit.Click(EventsKit.TowerPoint);
+        Kit.Click(EventsKit.TowerPoint);
 
         Assert.Equal(EventsKit.TowerPoint, root.StructuresCollection.GetStructuresCollection().Single().GameObject.transform.position);
         Assert.IsType<DefaultUserControlState>(root.UserControlState);
@@ -45,7 +45,7 @@ public class FreeModeTests : GameTest
     {
         EventsKit.FreeMode();
         var root = EventsKit.StartFreeMode();
-        EventsKit.Click(EventsKit.TowerPoint);
+        Kit.Click(EventsKit.TowerPoint);
         var waves = Object.FindObjectOfType<WavesOfCharactersControllerComponent>();
 
         EngineHost.Run(1.5f);

@@ -93,20 +93,6 @@ public static class GuiKit
     }
 
     /// <summary>
-    /// Registers a clip for each sound, as a level's RegisterSoundNameComponents do.
-    /// </summary>
-    public static void Sounds(params SoundName[] names)
-    {
-        var sounds = new GameObject("Sounds");
-        foreach (var name in names)
-        {
-            var sound = sounds.AddComponent<RegisterSoundNameComponent>();
-            sound.soundName = name;
-            sound.audioClip = AudioClip.Create(name.ToString(), 44100, 1, 44100, false);
-        }
-    }
-
-    /// <summary>
     /// Whether a sound of the name is playing (the sound manager names its objects after the sound).
     /// </summary>
     public static bool Playing(SoundName name)
@@ -119,25 +105,6 @@ public static class GuiKit
         EngineHost.RegisterLevel("test", build);
         EngineHost.LoadLevel("test");
         EngineHost.Step(0.02f);
-    }
-
-    /// <summary>
-    /// A click where the main camera sees the point: the mouse moves there for a frame, then presses
-    /// for a frame and releases for a frame.
-    /// </summary>
-    public static void Click(Vector3 point, int button = 0)
-    {
-        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(point));
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(button, true);
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(button, false);
-        EngineHost.Step(0.02f);
-    }
-
-    public static void Click(Component control)
-    {
-        Click(control.transform.position);
     }
 
     public static void Press(KeyCode key)

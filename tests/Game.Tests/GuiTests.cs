@@ -31,7 +31,7 @@ public class GuiTests : GameTest
 
         model.EnabledBinding.Enabled = false;
         Assert.False(Open.Enabled);
-        GuiKit.Click(Open);
+        Kit.Click(Open);
         Assert.True(model.HoveredBinding.Hovered);
         Assert.IsType<DefaultUserControlState>(root.UserControlState);
         model.VisibleBinding.Visible = false;
@@ -77,12 +77,12 @@ public class GuiTests : GameTest
         var collapsed = GameRoot.Instance.GUIModelsManager.GetModel("OrdersMenu").GetBinding<IOnOffBinding>();
         EngineHost.Step(0.02f);
 
-        GuiKit.Click(worker.AgentRoot.transform.position + Vector3.up * 0.5f);
+        Kit.Click(worker.AgentRoot.transform.position + Vector3.up * 0.5f);
         Assert.True(collapsed.IsOn);
         Assert.Equal(new[] { true, true, true, true, true, false }, proxies.Select(p => p.ProxyGUIModel.IsBinded));
         Assert.Equal("Worker", proxies[3].GetComponent<TextMesh>().text);
 
-        GuiKit.Click(Cancel);
+        Kit.Click(Cancel);
         Assert.IsType<DefaultUserControlState>(GameRoot.Instance.UserControlState);
         Assert.False(collapsed.IsOn);
         Assert.All(proxies, p => Assert.False(p.ProxyGUIModel.IsBinded));
@@ -129,8 +129,8 @@ public class GuiTests : GameTest
         Assert.True(manager.IsDialogBoxVisible);
         Assert.Equal("Sure?", dialog.textMesh.text);
         Assert.False(dialog.noButton.gameObject.activeSelf);
-        GuiKit.Click(dialog.yesButton);
-        GuiKit.Click(dialog.yesButton);
+        Kit.Click(dialog.yesButton);
+        Kit.Click(dialog.yesButton);
 
         Assert.Equal(new[] { DialogBoxButtons.Yes }, answers);
         Assert.False(manager.IsDialogBoxVisible);
@@ -157,18 +157,18 @@ public class GuiTests : GameTest
         Assert.Equal("1/3", window.pageCounterTextMesh.text);
         Assert.False(window.previousButton.gameObject.activeSelf);
         Assert.Equal("Restart the level?", window.fullText.textObject.text);
-        GuiKit.Click(window.nextButton);
-        GuiKit.Click(window.nextButton);
+        Kit.Click(window.nextButton);
+        Kit.Click(window.nextButton);
         Assert.Equal("3/3", window.pageCounterTextMesh.text);
         Assert.False(window.nextButton.gameObject.activeSelf);
         Assert.True(window.previousButton.gameObject.activeSelf);
         Assert.True(window.partialTextGameObject.activeSelf && !window.fullTextGameObject.activeSelf);
-        GuiKit.Click(window.okButton);
+        Kit.Click(window.okButton);
         Assert.False(window.gameObject.activeSelf);
 
         GameRoot.Instance.GUIModelsManager.GetModel(GameGUIModels.IslandInfoWindowOpen).GetBinding<IActionBinding>().DoAction();
         Assert.True(GameRoot.Instance.IsGamePaused);
-        GuiKit.Click(Object.FindObjectOfType<IslandInfoWindowManagerComponent>().islandInfoWindow.okButton);
+        Kit.Click(Object.FindObjectOfType<IslandInfoWindowManagerComponent>().islandInfoWindow.okButton);
         Assert.False(GameRoot.Instance.IsGamePaused);
     }
 
@@ -211,7 +211,7 @@ public class GuiTests : GameTest
             .Select(m => GameRoot.Instance.GUIModelsManager.GetModel(m).GetBinding<IOnOffBinding>()).ToArray();
         Assert.Equal(new[] { true, false, false }, switches.Select(s => s.IsOn));
 
-        GuiKit.Click(new Vector3(3f, 3f, 3f));
+        Kit.Click(new Vector3(3f, 3f, 3f));
         Assert.Equal(2f, Time.timeScale);
         Assert.Equal(new[] { false, true, false }, switches.Select(s => s.IsOn));
         GuiKit.Press(KeyCode.Escape);
@@ -233,7 +233,7 @@ public class GuiTests : GameTest
 
         var selected = Enumerable.Range(0, 3).Select(i =>
         {
-            GuiKit.Click(new Vector3(3f, 3f, 3f));
+            Kit.Click(new Vector3(3f, 3f, 3f));
             return ((CharacterSelectedUserControlState)GameRoot.Instance.UserControlState).Character;
         }).ToArray();
         Assert.Equal(new[] { workers[0], workers[1], workers[0] }, selected);

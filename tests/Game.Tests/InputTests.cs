@@ -22,7 +22,7 @@ public class InputTests : GameTest
         Assert.Equal(1, actions());
         Assert.Equal(Ground.x, GameRoot.Instance.TerrainCursorObserver.Point.x, 1);
 
-        GuiKit.Click(Object.FindObjectOfType<GameGUIModelNameProviderComponent>().GetComponent<ControlComponent>());
+        Kit.Click(Object.FindObjectOfType<GameGUIModelNameProviderComponent>().GetComponent<ControlComponent>());
         Assert.IsType<InGameMenuUserControlState>(GameRoot.Instance.UserControlState);
         Assert.Equal(1, actions());
     }
@@ -34,16 +34,16 @@ public class InputTests : GameTest
         var actions = GuiKit.Count<PerformActionMessage>(MessangerMessage.PerformAction);
         var secondary = GuiKit.Count<PerformActionMessage>(MessangerMessage.PerformSecondaryAction);
 
-        GuiKit.Click(Ground, 1);
+        Kit.Click(Ground, 1);
         EngineHost.SetMouseButton(2, true);
-        GuiKit.Click(Ground, 1);
+        Kit.Click(Ground, 1);
         EngineHost.SetMouseButton(2, false);
         Assert.Equal(1, secondary());
 
         var locker = new GameObject("Lock").AddComponent<PerformingActionLockCutsceneActionComponent>();
         locker.supervisePerformActions = true;
         locker.Lock();
-        GuiKit.Click(Ground);
+        Kit.Click(Ground);
         Assert.Equal(0, actions());
     }
 
@@ -55,7 +55,7 @@ public class InputTests : GameTest
         GuiKit.Press(KeyCode.Escape);
         Assert.IsType<DefaultUserControlState>(root.UserControlState);
 
-        GuiKit.Click(Object.FindObjectOfType<DialogBoxComponent>().yesButton);
+        Kit.Click(Object.FindObjectOfType<DialogBoxComponent>().yesButton);
         GuiKit.Press(KeyCode.Escape);
         Assert.IsType<InGameMenuUserControlState>(root.UserControlState);
         Assert.Equal(0f, Time.timeScale);

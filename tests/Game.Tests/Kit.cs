@@ -97,4 +97,37 @@ public static class Kit
             new Vector3Wrapper(position), new QuaternionWrapper(Quaternion.identity), c => created = c));
         return created;
     }
+
+    /// <summary>
+    /// Registers a clip of a second for each sound, as a level's RegisterSoundNameComponents do.
+    /// </summary>
+    public static void Sounds(params SoundName[] names)
+    {
+        var sounds = new GameObject("Sounds");
+        foreach (var name in names)
+        {
+            var sound = sounds.AddComponent<RegisterSoundNameComponent>();
+            sound.soundName = name;
+            sound.audioClip = AudioClip.Create(name.ToString(), 44100, 1, 44100, false);
+        }
+    }
+
+    /// <summary>
+    /// The player's click where the main camera sees the point: the mouse moves there for a frame, then
+    /// the button is pressed for a frame and released for a frame.
+    /// </summary>
+    public static void Click(Vector3 point, int button = 0)
+    {
+        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(point));
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(button, true);
+        EngineHost.Step(0.02f);
+        EngineHost.SetMouseButton(button, false);
+        EngineHost.Step(0.02f);
+    }
+
+    public static void Click(Component target)
+    {
+        Click(target.transform.position);
+    }
 }

@@ -36,7 +36,7 @@ public class LevelTests : GameTest
         EngineHost.Step(0.02f);
         Assert.IsType<MainMenuUserControlState>(GameRoot.Instance.UserControlState);
 
-        MenuKit.Click(button);
+        Kit.Click(button);
         EngineHost.Step(0.02f);
 
         Assert.Equal(new[] { MenuKit.MainMenu, MenuKit.Loader, ExampleLevel.Name }, loaded);
@@ -116,8 +116,8 @@ public class LevelTests : GameTest
         Assert.Equal((1, true, 2), (first.renderer.sharedMaterials.Length, second.gameObject.activeSelf, second.renderer.sharedMaterials.Length));
         Assert.True(item.ItemEnabled);
 
-        MenuKit.Click(reset);
-        MenuKit.Click(Object.FindObjectOfType<DialogBoxComponent>().yesButton);
+        Kit.Click(reset);
+        Kit.Click(Object.FindObjectOfType<DialogBoxComponent>().yesButton);
         Assert.False(second.gameObject.activeSelf);
         Assert.False(item.ItemEnabled);
         Assert.DoesNotContain("level1", PlayerPrefs.GetString("LevelsStatus"));
@@ -164,10 +164,10 @@ public class LevelTests : GameTest
         EngineHost.LoadLevel(MenuKit.MainMenu);
         EngineHost.Step(0.02f);
 
-        MenuKit.Click(button);
+        Kit.Click(button);
         var dialog = Object.FindObjectOfType<DialogBoxComponent>();
         Assert.Equal("Restart the level?", dialog.textMesh.text);
-        MenuKit.Click(dialog.noButton);
+        Kit.Click(dialog.noButton);
         EngineHost.Step(0.02f);
 
         Assert.Equal(new[] { MenuKit.MainMenu, MenuKit.Loader, "level1" }, loaded);

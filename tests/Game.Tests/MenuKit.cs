@@ -36,18 +36,6 @@ public static class MenuKit
         return target.AddComponent<T>();
     }
 
-    /// <summary>
-    /// The player's part: the mouse over the object, one left click, a frame for each.
-    /// </summary>
-    public static void Click(Component target)
-    {
-        Hover(target);
-        EngineHost.SetMouseButton(0, true);
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, false);
-        EngineHost.Step(0.02f);
-    }
-
     public static void Hover(Component target)
     {
         EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(target.transform.position));

@@ -58,14 +58,14 @@ public class OptionsTests : GameTest
         Assert.Equal((5, false, "0", 1, 1f), (options.qualityLevelValue.GetValue(), options.vSyncValue.GetValue(), options.antiAliasingValue.GetValue(),
             options.difficultyLevelValue.GetValue(), options.volumeValue.GetValue()));
 
-        MenuKit.Click(options.resolutionValue.GetComponent<ResolutionSelectionComponent>().nextButton);
-        MenuKit.Click(options.qualityLevelValue.GetComponent<QualityLevelSelectionComponent>().previousButton);
-        MenuKit.Click(options.vSyncValue);
-        MenuKit.Click(options.antiAliasingValue.GetComponent<SimpleSelectionComponent>().nextButton);
-        MenuKit.Click(options.difficultyLevelValue.GetComponent<SimpleSelectionComponent>().nextButton);
+        Kit.Click(options.resolutionValue.GetComponent<ResolutionSelectionComponent>().nextButton);
+        Kit.Click(options.qualityLevelValue.GetComponent<QualityLevelSelectionComponent>().previousButton);
+        Kit.Click(options.vSyncValue);
+        Kit.Click(options.antiAliasingValue.GetComponent<SimpleSelectionComponent>().nextButton);
+        Kit.Click(options.difficultyLevelValue.GetComponent<SimpleSelectionComponent>().nextButton);
         MenuKit.Drag(options.volumeValue.GetComponent<SimpleSliderComponent>(), 0.75f);
         Assert.Equal(0.75f, sounds.Volume, 3);
-        MenuKit.Click(options.applyButton);
+        Kit.Click(options.applyButton);
 
         var saved = OptionsData.LoadOptionsDataFromPlayerPrefs();
         Assert.Equal((1280, 720, 4, true, 2, 2, 1f), (saved.Resolution.width, saved.Resolution.height, saved.QualityLevel, saved.VSync, saved.AntiAliasing,
@@ -73,9 +73,9 @@ public class OptionsTests : GameTest
         Assert.Equal(0.75f, saved.Volume, 3);
         Assert.Equal((1280, 4, 2), (Screen.width, QualitySettings.GetQualityLevel(), GameRoot.Instance.DifficultyLevelManager.DifficultyLevel));
 
-        MenuKit.Click(options.resolutionValue.GetComponent<ResolutionSelectionComponent>().nextButton);
+        Kit.Click(options.resolutionValue.GetComponent<ResolutionSelectionComponent>().nextButton);
         Assert.Equal(1920, ((Resolution)options.resolutionValue.GetValue()).width);
-        MenuKit.Click(options.resetButton);
+        Kit.Click(options.resetButton);
         Assert.Equal(1280, ((Resolution)options.resolutionValue.GetValue()).width);
     }
 
@@ -85,7 +85,7 @@ public class OptionsTests : GameTest
         EngineHost.SetScreenSize(1000, 700);
         var options = MenuWithOptions();
 
-        MenuKit.Click(options.applyButton);
+        Kit.Click(options.applyButton);
 
         Assert.Equal((1000, 700), (Screen.width, Screen.height));
     }

@@ -92,26 +92,13 @@ public class PathTests : GameTest
         EngineHost.Run(0.5f);
         worker.AgentAI.IsAutonomous.Value = false;
 
-        Click(worker.BodyCenter);
+        Kit.Click(worker.BodyCenter);
         Assert.IsType<CharacterSelectedUserControlState>(root.UserControlState);
         var target = new Vector3(4.5f, 0f, -5.5f);
-        Click(target);
+        Kit.Click(target);
         Assert.IsType<GoToBehavior>(worker.AgentAI.Behavior);
         EngineHost.Run(10f);
 
         Assert.True((worker.Position - target).magnitude < 0.3f, "worker at " + worker.Position);
-    }
-
-    /// <summary>
-    /// The player's click: the mouse over the point, the left button pressed for a frame and released.
-    /// </summary>
-    public static void Click(Vector3 worldPoint)
-    {
-        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(worldPoint));
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, true);
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, false);
-        EngineHost.Step(0.02f);
     }
 }

@@ -48,19 +48,6 @@ public static class ScriptingKit
         }
     }
 
-    /// <summary>
-    /// The player's left click on a world point, through the mouse.
-    /// </summary>
-    public static void Click(Vector3 point)
-    {
-        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(point));
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, true);
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, false);
-        EngineHost.Step(0.02f);
-    }
-
     public static Vector3 Flat(Vector3 v)
     {
         return new Vector3(v.x, 0f, v.z);

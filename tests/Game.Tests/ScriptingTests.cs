@@ -307,11 +307,11 @@ public class ScriptingTests : GameTest
             one.objectsToActivate.objects = new[] { light };
             one.objectsToDeactivate.objects = new[] { dark };
         });
-        Click(left.transform.position);
+        Kit.Click(left.transform.position);
         Assert.True(light.activeSelf && !dark.activeSelf && !gate.activeSelf);
-        Click(new Vector3(0f, 0f, -2f));
+        Kit.Click(new Vector3(0f, 0f, -2f));
         Assert.False(gate.activeSelf);
-        Click(right.transform.position);
+        Kit.Click(right.transform.position);
         Assert.True(gate.activeSelf);
     }
 
@@ -465,7 +465,7 @@ public class ScriptingTests : GameTest
         Assert.Equal(1f, balloon.localScale.y);
         Assert.True(GameRoot.Instance.UpgradesManager.GetUpgrade(TechnologyName.SkillFruitFreeze).IsUpgraded);
 
-        Click(new Vector3(0f, 0.5f, -4f));
+        Kit.Click(new Vector3(0f, 0.5f, -4f));
         Assert.True(sign.activeSelf);
     }
 

@@ -21,7 +21,7 @@ public class SoundTests : GameTest
             button.actionSound.baseVolume = 0.5f;
         });
 
-        MenuKit.Click(button);
+        Kit.Click(button);
 
         var sound = Assert.Single(MenuKit.Playing(SoundName.ButtonClick1));
         Assert.Equal("AudioSource(Clone)_ButtonClick1", sound.name);
@@ -108,7 +108,7 @@ public class SoundTests : GameTest
         MenuKit.Hover(button);
         Assert.Single(MenuKit.Playing(SoundName.ButtonClick2));
         Assert.Empty(MenuKit.Playing(SoundName.ButtonClick1));
-        MenuKit.Click(button);
+        Kit.Click(button);
         Assert.Single(MenuKit.Playing(SoundName.ButtonClick1));
 
         EngineHost.SetMousePosition(Vector3.zero);

@@ -51,12 +51,12 @@ public class SpellTests : GameTest
 
         Assert.True(TechKit.Press(root.GUIModelsManager.GetModel(SpellsGUIModels.Replenish.ToString())));
         Assert.IsType<SpellCastingUserControllState>(root.UserControlState);
-        TechKit.Click(worker.Position);
+        Kit.Click(worker.Position);
 
         Assert.Equal(status.HealthStatus.MaxHealth, status.HealthStatus.Health);
         Assert.Equal(6, root.ResourcesManager.PSIManager.CurrentAmmount.Value);
         Assert.True(UnityEngine.Object.FindObjectOfType<SpellGUIModelComponent>().CooldownState.IsRunning.Value);
-        TechKit.Click(worker.Position);
+        Kit.Click(worker.Position);
         Assert.Equal(1, casts);
     }
 
@@ -69,10 +69,10 @@ public class SpellTests : GameTest
         Messenger.AddListener<SpellCastedMessage>(MessangerMessage.SpellCasted, m => casts++);
         TechKit.Press(GameRoot.Instance.GUIModelsManager.GetModel(SpellsGUIModels.Replenish.ToString()));
 
-        TechKit.Click(new Vector3(5.5f, 0f, 5.5f));
+        Kit.Click(new Vector3(5.5f, 0f, 5.5f));
         Assert.Equal(0, casts);
         psi.Sub(7);
-        TechKit.Click(WorkerPosition);
+        Kit.Click(WorkerPosition);
         Assert.Equal(0, casts);
         Assert.Equal(3, psi.CurrentAmmount.Value);
     }
@@ -87,7 +87,7 @@ public class SpellTests : GameTest
         var far = Kit.Spawn(CharacterType.MimsWorker, new Vector3(-6.5f, 0f, 1.5f));
 
         TechKit.Press(GameRoot.Instance.GUIModelsManager.GetModel(SpellsGUIModels.Haste.ToString()));
-        TechKit.Click(worker.Position);
+        Kit.Click(worker.Position);
         EngineHost.Step(0.02f);
 
         Assert.Equal(1.5f, worker.CharacterModel.GetSpeedMultiplierForMovement());
@@ -123,7 +123,7 @@ public class SpellTests : GameTest
         Kit.Spawn(CharacterType.CarnivorousPlant, point + new Vector3(3f, 0f, 0f));
 
         TechKit.Press(GameRoot.Instance.GUIModelsManager.GetModel(SpellsGUIModels.Fantom.ToString()));
-        TechKit.Click(point);
+        Kit.Click(point);
         EngineHost.Step(0.02f);
 
         var fantom = GameRoot.Instance.ObjectsManager.CharactersManager.GetCharacters(c => c.CharacterType == CharacterType.MimsFantom).Single();

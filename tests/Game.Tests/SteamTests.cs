@@ -87,7 +87,7 @@ public class SteamTests : GameTest
         Assert.Equal("CrossPromoTrailer", movie.name);
         Assert.True(movie.isPlaying);
 
-        MenuKit.Click(trailer);
+        Kit.Click(trailer);
 
         Assert.Equal(Color.green, trailer.GetComponent<MeshRenderer>().material.color);
         Assert.Equal(new uint[] { 480 }, SteamHost.StorePagesOpened);

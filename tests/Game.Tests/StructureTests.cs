@@ -31,7 +31,7 @@ public class StructureTests : GameTest
         {
             StructuresKit.Price(hut, TechnologyName.House, 30);
             StructuresKit.PlacingButton(hut);
-            StructuresKit.Sounds(SoundName.ConstructionPlace);
+            Kit.Sounds(SoundName.ConstructionPlace);
         });
         root.ResourcesManager.PSIManager.Add(50);
         IStructure added = null;
@@ -65,7 +65,7 @@ public class StructureTests : GameTest
             StructuresKit.PlacingButton(hut);
             StructuresKit.PlacingButton(tent);
             StructuresKit.Place(tent, Other);
-            StructuresKit.Sounds(SoundName.OrderError);
+            Kit.Sounds(SoundName.OrderError);
         });
 
         root.GUIModelsManager.GetModel("Hut").GetBinding<IActionBinding>().DoAction();
@@ -192,7 +192,7 @@ public class StructureTests : GameTest
         var root = LoadedWith(() =>
         {
             StructuresKit.Place(yardPrefab, Free);
-            StructuresKit.Sounds(SoundName.ObjectSelect);
+            Kit.Sounds(SoundName.ObjectSelect);
         });
         EngineHost.Step(0.02f);
         IOrdersMenuModelProvider opened = null;
@@ -223,7 +223,7 @@ public class StructureTests : GameTest
     public void TheDesignerStatePlacesAnyStructureFreeAndDropsOtherObjects()
     {
         var tent = StructuresKit.Hut("Tent", canBePlacedOutsideRange: false);
-        var root = LoadedWith(() => StructuresKit.Sounds(SoundName.ConstructionPlace));
+        var root = LoadedWith(() => Kit.Sounds(SoundName.ConstructionPlace));
         root.UserControlState = new DesignerObjectPlacingUserControlState(1 << ExampleLevel.TerrainLayer);
 
         root.StructureSelector.ChangeStructure(tent, StructureOrientation.Angle0);

@@ -62,19 +62,6 @@ public static class StructuresKit
     }
 
     /// <summary>
-    /// Scene objects that register the clips of the given sounds.
-    /// </summary>
-    public static void Sounds(params SoundName[] names)
-    {
-        foreach (var name in names)
-        {
-            var sound = new GameObject("Sound" + name).AddComponent<RegisterSoundNameComponent>();
-            sound.soundName = name;
-            sound.audioClip = AudioClip.Create(name.ToString(), 4410, 1, 44100, false);
-        }
-    }
-
-    /// <summary>
     /// Whether a sound of that name is playing.
     /// </summary>
     public static bool IsPlaying(SoundName name)

@@ -119,19 +119,6 @@ public static class TechKit
     }
 
     /// <summary>
-    /// The player's left click at the screen point over the world point, through Input.
-    /// </summary>
-    public static void Click(Vector3 point)
-    {
-        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(point));
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, true);
-        EngineHost.Step(0.02f);
-        EngineHost.SetMouseButton(0, false);
-        EngineHost.Step(0.02f);
-    }
-
-    /// <summary>
     /// The player's click on a button of the structure's open orders menu; false when the button is disabled.
     /// </summary>
     public static bool Press(IStructure structure, Enum button)
