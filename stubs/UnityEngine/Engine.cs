@@ -171,7 +171,7 @@ namespace UnityEngine
             foreach (var component in before.Except(after).ToList())
             {
                 Disable(component);
-                StopCoroutines(component as MonoBehaviour, c => true);
+                StopCoroutines(component as MonoBehaviour);
             }
             foreach (var component in after.Except(before).ToList())
             {
@@ -251,11 +251,6 @@ namespace UnityEngine
                 Debug.LogException(e);
             }
             return true;
-        }
-
-        public static bool SendMessage(MonoBehaviour behaviour, string name, object argument)
-        {
-            return Call(behaviour, name, argument);
         }
 
         /// <summary>
@@ -384,13 +379,13 @@ namespace UnityEngine
             return !(waiting is WaitForEndOfFrame) && !(waiting is WaitForFixedUpdate);
         }
 
-        public static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        public static void StopCoroutines(MonoBehaviour owner)
         {
             if (owner == null)
             {
                 return;
             }
-            foreach (var coroutine in coroutines.Where(c => c.owner == (object)owner && which(c)).ToList())
+            foreach (var coroutine in coroutines.Where(c => c.owner == (object)owner).ToList())
             {
                 coroutine.done = true;
                 coroutines.Remove(coroutine);
@@ -453,7 +448,7 @@ namespace UnityEngine
                 {
                     c.destroyed = true;
                     c.gameObject.destroyed = true;
-                    StopCoroutines(c as MonoBehaviour, x => true);
+                    StopCoroutines(c as MonoBehaviour);
                 }
             }
             else if (component != null)
@@ -470,7 +465,7 @@ namespace UnityEngine
                 }
                 component.destroyed = true;
                 component.gameObject.components.Remove(component);
-                StopCoroutines(component as MonoBehaviour, x => true);
+                StopCoroutines(component as MonoBehaviour);
             }
             obj.destroyed = true;
             liveObjects.RemoveAll(o => o.destroyed);

@@ -209,7 +209,7 @@ namespace UnityEngine
             bool received = false;
             foreach (var behaviour in components.OfType<MonoBehaviour>().ToArray())
             {
-                received |= Engine.SendMessage(behaviour, methodName, value);
+                received |= Engine.Call(behaviour, methodName, value);
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
