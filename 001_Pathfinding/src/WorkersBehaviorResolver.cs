@@ -326,9 +326,9 @@ public class WorkersBehaviorResolver : DefaultBehaviorResolver
 
         // set reclaim if any
         IBehavior reclaimBehavior = agent.ReclaimBehavior();
-        // When the agent has a behavior to reclaim, the switch to collecting only counts as a
-        // success if the collect behavior found paths to both the item and the destination;
-        // otherwise the changer fails.
+        // When the agent has a behavior to reclaim, both run side by side until the collect
+        // behavior has found paths to both the item and the destination, and then it takes over;
+        // if the collect behavior fails first, the reclaimed behavior goes on alone.
         if (reclaimBehavior != null)
         {
             // check reclaimer validity
@@ -339,7 +339,7 @@ public class WorkersBehaviorResolver : DefaultBehaviorResolver
                 (prev, collect) => 
                     collect.PathToItemAndDestinationFound 
                         ? BehaviorChangerResult.BehaviorB 
-                        : BehaviorChangerResult.BehaviorA,
+                        : BehaviorChangerResult.Continue,
                 false,
                 true);
 
@@ -527,7 +527,7 @@ public class WorkersBehaviorResolver : DefaultBehaviorResolver
                 collectBehavior,
                 (prev, collect) => collect.PathToItemAndDestinationFound 
                     ? BehaviorChangerResult.BehaviorB 
-                    : BehaviorChangerResult.BehaviorA,
+                    : BehaviorChangerResult.Continue,
                 false,
                 true);
 
@@ -706,7 +706,7 @@ public class WorkersBehaviorResolver : DefaultBehaviorResolver
                 (prev, collect) =>
                     collect.PathToItemAndDestinationFound
                         ? BehaviorChangerResult.BehaviorB
-                        : BehaviorChangerResult.BehaviorA,
+                        : BehaviorChangerResult.Continue,
                 false,
                 true);
 

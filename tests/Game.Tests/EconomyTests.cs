@@ -61,6 +61,23 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
+    public void IdleWanderingWorkersCollectAFruitDroppedLater()
+    {
+        var root = Economy();
+        Kit.Spawn(CharacterType.MimsWorker, EconomyKit.At(4, 4));
+        Kit.Spawn(CharacterType.MimsWorker, EconomyKit.At(6, 4));
+        EngineHost.Run(2f);
+        EconomyKit.Place<Silos>(EconomyKit.Silos(100), 1, 14);
+        EconomyKit.Place<Extractor>(EconomyKit.Extractor(), 4, 10);
+        var fruit = EconomyKit.Drop(EconomyKit.Collectible(CollectibleType.BioFruit, 10), EconomyKit.At(7, 5));
+
+        EngineHost.Run(15f);
+
+        Assert.Equal(10, root.ResourcesManager.BioMassStorageManager.CurrentAmmount.Value);
+        Assert.True(fruit.IsDestroyed);
+    }
+
+    [Fact]
     public void TheKnivesTakeOnlyBiomassFruitWhileOnAndUpToTheStorage()
     {
         var root = Economy();
