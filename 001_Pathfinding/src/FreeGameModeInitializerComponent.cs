@@ -595,8 +595,8 @@ public class FreeGameModeInitializerComponent : MonoBehaviour
         if (data.LoseConditionsSettings.TimeToEndEnabled)
         {
             var loseSubCondition = this.CreateObjectForSubCondition<TimeEndedVictorySubConditionComponent>(loseSubConditionsGameObject.transform, this.victoryConditionComponent);
-            loseSubCondition.signalOnce = true;
             loseSubCondition.signalConditionAs = ObjectiveState.Failed;
+            loseSubCondition.signalConditionUnresolvedAs = ObjectiveState.Victory;
             loseSubCondition.minutes = data.LoseConditionsSettings.TimeToEnd;
             loseSubCondition.formatKey = this.timeToEndLoseConditionFormatKey;
             loseSubCondition.priority = priority--;

@@ -150,7 +150,7 @@ public static class EventsKit
             lose.islandOverrunEnabled = Widget(false);
     }
 
-    private static ISimpleValueComponent Widget(object value)
+    public static ISimpleValueComponent Widget(object value)
     {
         var widget = new GameObject("Widget").AddComponent<SimpleValueComponent>();
         widget.Value = value;

@@ -35,6 +35,26 @@ public class FreeModeTests : GameTest
         Assert.Equal(new[] { "CharactersCountVictorySubCondition", "TimeEndedVictorySubCondition" }, Children("SubConditionsLose"));
     }
 
+    [Fact]
+    public void AFreeGameWithALoseTimeIsWonByReachingItsGems()
+    {
+        EventsKit.FreeMode();
+        var settings = Object.FindObjectOfType<FreeGameModeDataCreatorComponent>().victoryConditionSettings;
+        settings.gemsCount.SetValue(60);
+        settings.wavesFinishedEnabled = EventsKit.Widget(false);
+        var root = EventsKit.StartFreeMode();
+        var ended = new System.Collections.Generic.List<ObjectiveState>();
+        Messenger.AddListener<GameEndedMessage>(MessangerMessage.GameEnded, m => ended.Add(m.VictoryConditionState));
+        Kit.Click(EventsKit.TowerPoint);
+        EngineHost.Run(1f);
+        Assert.Empty(ended);
+
+        root.ResourcesManager.GemsStorageManager.Add(30);
+        EngineHost.Run(0.1f);
+
+        Assert.Equal(new[] { ObjectiveState.Victory }, ended);
+    }
+
     private static string[] Children(string name)
     {
         return GameObject.Find(name).transform.Cast<Transform>().Select(t => t.name).ToArray();
