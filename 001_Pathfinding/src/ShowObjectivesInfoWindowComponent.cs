@@ -1,13 +1,17 @@
 using UnityEngine;
 using System;
+using System.Collections;
 
 public class ShowObjectivesInfoWindowComponent : MonoBehaviour
 {
     /// <summary>
-    /// Opens the objectives info window at Start by triggering its GUI model action.
+    /// Opens the objectives info window one frame after Start by triggering its GUI model action, so
+    /// the objectives text is built in a running frame before the window pauses the game.
     /// </summary>
-    void Start()
+    IEnumerator Start()
     {
+        yield return null;
+
         GUIModel guiModel;
 
         // Lookup key is the enum member's name, so renaming the member breaks the lookup.

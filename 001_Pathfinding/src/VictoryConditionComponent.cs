@@ -257,8 +257,9 @@ public class VictoryConditionComponent : MonoBehaviour, IObjective
 
 		SortObjectivesByPriorityDescending();
 
-		UpdateVictoryConditionsObjectivesText();
-		UpdateVictoryState();
+		// As in AddSubCondition, the next running LateUpdate rebuilds the text and state; a level
+		// being torn down never gets there, so its remaining goals are not judged alone.
+		initialized = false;
 	}
 	void SortObjectivesByPriorityDescending()
 	{

@@ -81,6 +81,39 @@ public class VictoryTests : GameTest
     }
 
     [Fact]
+    public void LeavingALevelBeforeItsClockEndsDoesNotWinIt()
+    {
+        var root = Load(v =>
+        {
+            EventsKit.SubCondition<TimeEndedVictorySubConditionComponent>(v).seconds = 20;
+            EventsKit.SubCondition<GemsCountVictorySubConditionComponent>(v).targetGems = 5;
+        });
+        root.ResourcesManager.GemsStorageManager.Add(5);
+        EngineHost.Run(1f);
+        Assert.Empty(ended);
+
+        LevelLoader.LoadLevel(ExampleLevel.Name);
+        EngineHost.Step(0.02f);
+
+        Assert.Empty(ended);
+    }
+
+    [Fact]
+    public void ObjectivesShownAtLevelStartHoldTheObjectivesText()
+    {
+        var root = Load(v =>
+        {
+            EventsKit.SubCondition<GemsCountVictorySubConditionComponent>(v).targetGems = 25;
+            new GameObject("ShowObjectives").AddComponent<ShowObjectivesInfoWindowComponent>();
+        });
+        EngineHost.Step(0.02f);
+
+        Assert.IsType<ObjectivesWindowUserControlState>(root.UserControlState);
+        var window = Object.FindObjectOfType<ObjectivesWindowManagerComponent>().objectivesWindow;
+        Assert.Contains("0 from 25", (string)window.fullText.GetValue() + window.partialText.GetValue());
+    }
+
+    [Fact]
     public void EachSubConditionFollowsItsOwnSource()
     {
         GameObject door = null;
