@@ -98,17 +98,16 @@ public class CreepRegionComponent : MonoBehaviour {
 		MaxCell 			= grid.GetCellAtPointUnsafe(regionBounds.max);
 
 
-		// The local arrays span MinCell up to MaxCell minus one, so the row and column holding
-		// MaxCell are never creepable.
-		int xCellsCount 	= MaxCell.x - MinCell.x;
-		int zCellsCount		= MaxCell.z - MinCell.z;
+		// The local arrays span MinCell up to MaxCell, both included.
+		int xCellsCount 	= MaxCell.x - MinCell.x + 1;
+		int zCellsCount		= MaxCell.z - MinCell.z + 1;
 
 		CreepableCells 		= new ValidityMask(xCellsCount, zCellsCount, CellState.Unused, new Cell(0, 0));
 		CreepObjectsData 	= new CreepObjectData[xCellsCount, zCellsCount];
 
 		//Calculates all proper cells
-		for(int z = MinCell.z; z < MaxCell.z; z++) {
-			for(int x = MinCell.x; x < MaxCell.x; x++) {
+		for(int z = MinCell.z; z <= MaxCell.z; z++) {
+			for(int x = MinCell.x; x <= MaxCell.x; x++) {
 				Cell cell = new Cell(x,z);
 				if(IsCellInsideRegion(cell)) {
 					// Cells outside the polygon stay Unused, so only in-region cells with a grid

@@ -94,10 +94,10 @@ public class GenerateObjectsInsidePolylineComponent : MonoBehaviour {
             Cell polylineBoundsMinCell = terrainGrid.GetCellAtPointUnsafe(polylineBounds.min);
             Cell polylineBoundsMaxCell = terrainGrid.GetCellAtPointUnsafe(polylineBounds.max);
 
-            // These are counts of cells between the min cell and max cell of the bounds; each cell
-            // is used at most once because the shuffled indexes never repeat.
-            int widthCount = polylineBoundsMaxCell.x - polylineBoundsMinCell.x;
-            int heightCount = polylineBoundsMaxCell.z - polylineBoundsMinCell.z;
+            // These are counts of cells from the min cell to the max cell of the bounds, both
+            // included; each cell is used at most once because the shuffled indexes never repeat.
+            int widthCount = polylineBoundsMaxCell.x - polylineBoundsMinCell.x + 1;
+            int heightCount = polylineBoundsMaxCell.z - polylineBoundsMinCell.z + 1;
 
             int[] cellIndexes = new int[widthCount * heightCount];
 

@@ -340,6 +340,25 @@ public class ForcesTests : GameTest
     }
 
     [Fact]
+    public void ACreepRegionCuttingThroughCellsCreepsItsLastRowAndColumnToo()
+    {
+        CreepRegionComponent creep = null;
+        Level(() =>
+        {
+            var field = new GameObject("Field").AddComponent<PolyLineComponent>();
+            field.positions = new[] { new Vector3(-6f, 0f, -6f), new Vector3(-3.2f, 0f, -6f), new Vector3(-3.2f, 0f, -2.2f), new Vector3(-6f, 0f, -2.2f) };
+            creep = field.gameObject.AddComponent<CreepRegionComponent>();
+            creep.polyLine = field;
+            creep.creepPrefabs = new[] { EngineHost.CreatePrefab("Moss") };
+            creep.startFullyCreeped = true;
+            creep.timeToCreepNeighbours = AnimationCurve.Linear(0f, 0.3f, 1f, 0.3f);
+        });
+        EngineHost.Step(0.02f);
+
+        Assert.Equal(12, creep.CreepedCellsCount);
+    }
+
+    [Fact]
     public void ShadeWandersCapturesASoulAndRecoversFromDamageInsteadOfLosingHealth()
     {
         var shadePrefab = Kit.Character(CharacterType.Shade, AIType.Predator);

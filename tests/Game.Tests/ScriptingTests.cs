@@ -413,6 +413,21 @@ public class ScriptingTests : GameTest
     }
 
     [Fact]
+    public void APolylineCuttingThroughCellsFillsItsLastRowAndColumnToo()
+    {
+        Level(() =>
+        {
+            var field = new GameObject("Field").AddComponent<PolyLineComponent>();
+            field.positions = new[] { new Vector3(-6f, 0f, -6f), new Vector3(-3.2f, 0f, -6f), new Vector3(-3.2f, 0f, -2.2f), new Vector3(-6f, 0f, -2.2f) };
+            var stones = field.gameObject.AddComponent<GenerateObjectsInsidePolylineComponent>();
+            stones.polyLine = field;
+            stones.objectsPrefabs = new[] { new GenerateObjectsInsidePolylineComponent.ObjectToSpawn { prefab = EngineHost.CreatePrefab("Pebble") } };
+        });
+
+        Assert.Equal(12, Count("Pebble"));
+    }
+
+    [Fact]
     public void SetComponentsSwitchObjectsLightsParticlesScaleAndUpgrades()
     {
         GameObject on = null, off = null, sign = null;
