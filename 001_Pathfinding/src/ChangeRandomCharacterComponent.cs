@@ -57,11 +57,12 @@ public class ChangeRandomCharacterComponent : MonoBehaviour
             throw new NullReferenceException("changeIntoThisPrefab");
         }
 
-        // When no enabled character matches, the component removes itself at once, Update never
-        // runs, and CharacterToChangeData stays null.
+        // When no enabled character matches, the component is disabled and removes itself at once,
+        // so Update never runs while CharacterToChangeData stays null.
         List<ICharacter> characters = GameRoot.Instance.ObjectsManager.CharactersManager.GetCharacters(x => x.Enabled && this.targetPredicate.Result(x));
         if (characters.Count == 0)
         {
+            this.enabled = false;
             ObjectUtils.Destroy(this.gameObject);
             return;
         }

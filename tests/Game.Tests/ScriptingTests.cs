@@ -428,6 +428,29 @@ public class ScriptingTests : GameTest
     }
 
     [Fact]
+    public void ARandomChangerTurnsItsTargetAndGoesQuietlyWithoutOne()
+    {
+        Level(() => { });
+        var worker = Kit.Spawn(CharacterType.MimsWorker, EconomyKit.At(4, 4));
+        var potion = EngineHost.CreatePrefab("Potion");
+        EngineHost.Build(() =>
+        {
+            foreach (var type in new[] { CharacterType.Rabbit, CharacterType.MimsWorker })
+            {
+                var changer = new GameObject("Change" + type).AddComponent<ChangeRandomCharacterComponent>();
+                changer.targetPredicate = new CharacterPredicatesCollection { predicates = new[] { new CharacterPredicate { characterTypes = new[] { type } } } };
+                changer.changeIntoThisPrefab = potion;
+                changer.changeEffect = EngineHost.CreatePrefab("Sparkle");
+            }
+        });
+        EngineHost.Run(1f);
+
+        Assert.Null(GameObject.Find("ChangeRabbit"));
+        Assert.True(worker.IsDestroyed);
+        Assert.Equal(1, Count("Potion"));
+    }
+
+    [Fact]
     public void SetComponentsSwitchObjectsLightsParticlesScaleAndUpgrades()
     {
         GameObject on = null, off = null, sign = null;
