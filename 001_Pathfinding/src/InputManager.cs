@@ -94,8 +94,12 @@ public class InputManager : IInputManager
     public void InitiatePerformAction()
     {
         // The cursor observer is refreshed first, so handlers and listeners see the cell under the
-        // cursor as it is at the moment of the click.
-        GameRoot.Instance.TerrainCursorObserver.Update();
+        // cursor as it is at the moment of the click. Scenes without terrain (menus, the loader)
+        // have no cursor observer.
+        if (GameRoot.Instance.TerrainCursorObserver != null)
+        {
+            GameRoot.Instance.TerrainCursorObserver.Update();
+        }
 
         if (PerformingAction != null)
         {
@@ -119,7 +123,10 @@ public class InputManager : IInputManager
     /// </summary>
     public void InitiatePerformSecondaryAction()
     {
-        GameRoot.Instance.TerrainCursorObserver.Update();
+        if (GameRoot.Instance.TerrainCursorObserver != null)
+        {
+            GameRoot.Instance.TerrainCursorObserver.Update();
+        }
 
         if (PerformingSecondaryAction != null)
         {
@@ -140,7 +147,10 @@ public class InputManager : IInputManager
     /// </summary>
     public void InitiateCancelAction()
     {
-        GameRoot.Instance.TerrainCursorObserver.Update();
+        if (GameRoot.Instance.TerrainCursorObserver != null)
+        {
+            GameRoot.Instance.TerrainCursorObserver.Update();
+        }
 
         if (PerformingCancelAction != null)
         {

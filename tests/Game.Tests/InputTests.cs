@@ -28,6 +28,25 @@ public class InputTests : GameTest
     }
 
     [Fact]
+    public void AClickAndEscapeInAMenuWithoutTerrainReachTheGame()
+    {
+        EngineHost.RegisterLevel(MenuKit.MainMenu, MenuKit.Menu(() => { }));
+        EngineHost.LoadLevel(MenuKit.MainMenu);
+        EngineHost.Step(0.02f);
+        var actions = GuiKit.Count<PerformActionMessage>(MessangerMessage.PerformAction);
+        var cancels = GuiKit.Count<CancelActionMessage>(MessangerMessage.CancelAction);
+
+        Kit.Click(new Vector3(3f, 2f, 0f));
+        EngineHost.SetKey(GameRoot.Instance.Config.CancelKeys[0], true);
+        EngineHost.Step(0.02f);
+        EngineHost.SetKey(GameRoot.Instance.Config.CancelKeys[0], false);
+        EngineHost.Step(0.02f);
+
+        Assert.Equal(1, actions());
+        Assert.Equal(1, cancels());
+    }
+
+    [Fact]
     public void SecondaryActionNeedsTheMiddleButtonUpAndALockCancelsTheAction()
     {
         Loaded();
