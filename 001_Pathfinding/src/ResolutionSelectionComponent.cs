@@ -79,6 +79,7 @@ public class ResolutionSelectionComponent : ISimpleValueComponent
     {
         previousButton.Clicked += this.PreviousButton_Clicked;
         nextButton.Clicked += this.NextButton_Clicked;
+        UpdateDisplay();
     }
 
     protected override object OnGetValue ()

@@ -80,6 +80,16 @@ public class OptionsTests : GameTest
     }
 
     [Fact]
+    public void TheResolutionRowShowsTheSavedFirstResolutionAtStart()
+    {
+        PlayerPrefs.SetString("OptionsData", Saved.Replace("<width>1280</width><height>720</height>", "<width>800</width><height>600</height>"));
+        var resolution = MenuWithOptions().resolutionValue.GetComponent<ResolutionSelectionComponent>();
+
+        Assert.Equal("800 600", resolution.currentItemPosition.GetComponentInChildren<TextMesh>().text);
+        Assert.False(resolution.previousButton.IsButtonEnabled.Value);
+    }
+
+    [Fact]
     public void ApplyKeepsAWindowSizeThatIsNotAmongTheScreensResolutions()
     {
         EngineHost.SetScreenSize(1000, 700);
