@@ -79,9 +79,9 @@ public class CreditsComponent : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each enable clears leftover lines and restarts from the first line.
+	/// Closing the credits clears their lines, so the next enable restarts from the first line.
 	/// </summary>
-	private void OnEnable ()
+	private void OnDisable ()
 	{
 		foreach (var data in SpawnedTextDataList) {
 			ObjectUtils.Destroy (data.TextObject);

@@ -224,7 +224,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void CreditsSendALineEveryIntervalAlongTheCurveAndLoop()
+    public void CreditsSendALineEveryIntervalAlongTheCurveLoopAndGoWhenClosed()
     {
         Loaded();
         CreditsComponent credits = null;
@@ -249,6 +249,9 @@ public class LevelTests : GameTest
         Time.timeScale = 0f;
         EngineHost.Run(1f);
         Assert.Equal(new[] { "C", "D", "A", "B" }, Lines());
+        credits.gameObject.SetActive(false);
+        EngineHost.Step(0.02f);
+        Assert.Empty(Lines());
     }
 
     private static string[] Contents(GameRoot root)
