@@ -68,6 +68,8 @@ public class LevelSelectionObjectStateControllerComponent : MonoBehaviour {
 			// Builds from the stored base array, so repeated updates never stack the extra
 			// material more than once.
 			renderer.sharedMaterials = ArrayTools.PushLast(BaseMaterialsArray, currentLevelAdditionalMaterial);
+		} else {
+			renderer.sharedMaterials = BaseMaterialsArray;
 		}
 	}
 	#endregion

@@ -118,7 +118,7 @@ public class LevelTests : GameTest
 
         Kit.Click(reset);
         Kit.Click(Object.FindObjectOfType<DialogBoxComponent>().yesButton);
-        Assert.False(second.gameObject.activeSelf);
+        Assert.Equal((false, 1, 2), (second.gameObject.activeSelf, second.renderer.sharedMaterials.Length, first.renderer.sharedMaterials.Length));
         Assert.False(item.ItemEnabled);
         Assert.DoesNotContain("level1", PlayerPrefs.GetString("LevelsStatus"));
     }
