@@ -91,4 +91,19 @@ namespace Pathfinding
             return node.Walkable && (!constrainArea || (int)node.Area == area) && (tags >> (int)node.Tag & 1) != 0;
         }
     }
+
+    /// <summary>A path's default constraint: once the start node is found, the end node is sought in its area.</summary>
+    public class PathNNConstraint : NNConstraint
+    {
+        public static new PathNNConstraint Default
+        {
+            get { return new PathNNConstraint(); }
+        }
+
+        public void SetStart(GraphNode node)
+        {
+            constrainArea = true;
+            area = (int)node.Area;
+        }
+    }
 }

@@ -36,8 +36,8 @@ namespace Pathfinding
         /// <summary>The requested points, moved into the start and end nodes' cells when they lay outside them.</summary>
         public Vector3 startPoint;
         public Vector3 endPoint;
-        /// <summary>Picks the start and end nodes; its tags are set to enabledTags.</summary>
-        public NNConstraint nnConstraint = NNConstraint.Default;
+        /// <summary>Picks the start and end nodes; its tags are set to enabledTags. By default the end node lies in the start node's area.</summary>
+        public NNConstraint nnConstraint = PathNNConstraint.Default;
 
         public static ABPath Construct(Vector3 start, Vector3 end, OnPathDelegate callback)
         {
@@ -53,7 +53,12 @@ namespace Pathfinding
             }
             NNConstraint constraint = nnConstraint ?? NNConstraint.Default;
             constraint.tags = enabledTags;
-            NNInfo start = graph.GetNearest(originalStartPoint, constraint), end = graph.GetNearest(originalEndPoint, constraint);
+            NNInfo start = graph.GetNearest(originalStartPoint, constraint);
+            if (start.node != null && constraint is PathNNConstraint)
+            {
+                ((PathNNConstraint)constraint).SetStart(start.node);
+            }
+            NNInfo end = graph.GetNearest(originalEndPoint, constraint);
             startPoint = start.clampedPosition;
             endPoint = end.clampedPosition;
             if (start.node == null || end.node == null || start.node.Area != end.node.Area

@@ -101,4 +101,25 @@ public class PathTests : GameTest
 
         Assert.True((worker.Position - target).magnitude < 0.3f, "worker at " + worker.Position);
     }
+
+    [Fact]
+    public void AWorkerOrderedIntoAClosedPenStopsOutsideIt()
+    {
+        var root = LoadedWithWalls();
+        EngineHost.Build(() => Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker)));
+        var worker = Kit.Spawn(CharacterType.MimsWorker, new Vector3(3.5f, 0f, -1.5f));
+        EngineHost.Run(0.5f);
+        worker.AgentAI.IsAutonomous.Value = false;
+        Camera.main.transform.position = new Vector3(4.5f, 14f, -3f);
+        Camera.main.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+
+        Kit.Click(worker.BodyCenter);
+        var target = new Vector3(5.5f, 0f, -4.5f);
+        Kit.Click(target);
+        Assert.IsType<GoToBehavior>(worker.AgentAI.Behavior);
+        EngineHost.Run(6f);
+
+        Assert.IsNotType<GoToBehavior>(worker.AgentAI.Behavior);
+        Assert.True((worker.Position - target).magnitude > 0.9f, "worker at " + worker.Position);
+    }
 }
