@@ -404,19 +404,29 @@ namespace UnityEngine
     /// <summary>
     /// Keeps its settings and whether it plays; it emits nothing, so it holds no particles.
     /// </summary>
+    /// <summary>
+    /// A plain simulation: while playing and emitting, particles are born at emissionRate and live
+    /// startLifetime seconds. Those born in a frame fly along the system's forward as far as startSpeed
+    /// carries them in that time; where the line meets a collider (not a trigger), each is a collision
+    /// event with it, and OnParticleCollision(its object) is sent to the system's own object.
+    /// </summary>
     public class ParticleSystem : Component
     {
         private bool playing = true;
+        private readonly List<float> ages = new List<float>();
+        private readonly List<Collider> collisions = new List<Collider>();
+        private float toEmit;
 
         public float emissionRate { get; set; } = 10f;
         public bool enableEmission { get; set; } = true;
         public float playbackSpeed { get; set; } = 1f;
         public float startSpeed { get; set; } = 5f;
+        public float startLifetime { get; set; } = 5f;
         public bool loop { get; set; } = true;
 
         public int particleCount
         {
-            get { return 0; }
+            get { return ages.Count; }
         }
 
         public bool isPlaying
@@ -434,22 +444,51 @@ namespace UnityEngine
             Stop();
         }
 
-        /// <summary>
-        /// No particles are emitted, so none collide.
-        /// </summary>
         public int safeCollisionEventSize
         {
-            get { return 0; }
+            get { return collisions.Count; }
         }
 
         public int GetCollisionEvents(GameObject go, CollisionEvent[] collisionEvents)
         {
-            return 0;
+            int count = 0;
+            foreach (var collider in collisions.Where(c => c.gameObject == go).Take(collisionEvents.Length))
+            {
+                collisionEvents[count++] = new CollisionEvent { collider = collider };
+            }
+            return count;
         }
 
         public struct CollisionEvent
         {
             public Collider collider { get; internal set; }
+        }
+
+        internal override void EngineUpdate(float deltaTime)
+        {
+            collisions.Clear();
+            ages.RemoveAll(age => age + deltaTime >= startLifetime);
+            for (int i = 0; i < ages.Count; i++)
+            {
+                ages[i] += deltaTime;
+            }
+            if (!playing || !enableEmission)
+            {
+                toEmit = 0f;
+                return;
+            }
+            toEmit += emissionRate * deltaTime;
+            int born = (int)toEmit;
+            toEmit -= born;
+            ages.AddRange(Enumerable.Repeat(0f, born));
+            var hit = Physics.SphereCastAll(new Ray(transform.position, transform.forward), 0f, startSpeed * startLifetime, Physics.AllLayers)
+                .Where(h => !h.collider.isTrigger).OrderBy(h => h.distance).FirstOrDefault();
+            if (born == 0 || hit.collider == null)
+            {
+                return;
+            }
+            collisions.AddRange(Enumerable.Repeat(hit.collider, born));
+            Engine.Message(gameObject, "OnParticleCollision", hit.collider.gameObject);
         }
 
         public bool IsAlive()

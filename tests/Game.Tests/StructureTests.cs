@@ -2,7 +2,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J9 placing structures (player and level), J10 building them with a worker and demolishing them.
+/// J9 placing structures (player and level), J10 building them with a worker and demolishing them, and a
+/// defence tower firing.
 /// </summary>
 public class StructureTests : GameTest
 {
@@ -239,5 +240,59 @@ public class StructureTests : GameTest
         Assert.True(Vector3.Distance(root.TerrainGrid.GetCellCenterPointUnsafe(Other) + Vector3.up, stone.transform.position) < 0.1f);
         Assert.Null(root.GridSystem.GetStructureAt(Other));
         Assert.IsType<DesignerObjectPlacingUserControlState>(root.UserControlState);
+    }
+
+    /// <summary>
+    /// A defence tower upgraded to a flame thrower, its flame a particle system on the barrel.
+    /// </summary>
+    private static GameObject FlameTower()
+    {
+        var generator = EconomyKit.Prefab<DefenceTowerStructureGeneratorComponent>("DefenceTower");
+        var prefab = generator.gameObject;
+        var flame = generator.flameThrowerData;
+        flame.flameThrower = EconomyKit.Child("FlameThrower", prefab, new Vector3(0f, 1f, 0f));
+        flame.flameThrowerBarrel = EconomyKit.Child("Barrel", flame.flameThrower.gameObject, new Vector3(0f, 0f, 0.5f));
+        flame.flameThrowerBarrel.gameObject.AddComponent<ParticleSystem>();
+        flame.particleCollisionEvent = flame.flameThrowerBarrel.gameObject.AddComponent<ParticleCollisionWithCharacterEventComponent>();
+        var fear = generator.fearTowerData;
+        fear.fearTower = fear.effectPosition = EconomyKit.Child("Fear", prefab, Vector3.zero);
+        fear.effectPrefab = EngineHost.CreatePrefab("Fright");
+        fear.animation = prefab.AddComponent<Animation>();
+        fear.effectAnimation = Kit.Clip("fear", 1f);
+        var slow = generator.slowTowerData;
+        slow.slowTower = slow.effectPosition = EconomyKit.Child("Slow", prefab, Vector3.zero);
+        slow.effectPrefab = slow.projectilePrefab = EngineHost.CreatePrefab("Slime");
+        generator.notificationPosition = prefab.transform;
+        generator.charactersLayer = 1 << Kit.CharactersLayer;
+        generator.targetsPredicate.predicates = new[] { new CharacterPredicate { characterTypes = new[] { CharacterType.Bear } } };
+        return prefab;
+    }
+
+    [Fact]
+    public void AFlameTowerBurnsItsBiomassAndTheBearInRange()
+    {
+        var root = LoadedWith(() =>
+        {
+            Kit.Characters(CreaturesKit.Bear());
+            Kit.Sounds(SoundName.UpgradeStarted, SoundName.UpgradeCompleted);
+            foreach (var mode in new[] { TechnologyName.DefenceTowerFear, TechnologyName.DefenceTowerSlow, TechnologyName.DefenceTowerFlame })
+            {
+                TechKit.Data(mode, 0f, 1f);
+                TechKit.Prerequisites(mode);
+            }
+        });
+        var tower = EconomyKit.Place<DefenceTower>(FlameTower(), 8, 8);
+        Assert.True(TechKit.Press(tower, DefenceTowerMenuGUIModels.FlameTowerUpgrade));
+        EngineHost.Run(1.5f);
+        Assert.Equal(1, tower.Level);
+        root.ResourcesManager.BioMassStorageManager.AddStorageSpace(10);
+        root.ResourcesManager.BioMassStorageManager.Add(6);
+        var bear = Kit.Spawn(CharacterType.Bear, EconomyKit.At(8, 12));
+        bear.AgentAI.IsAutonomous.Value = false;
+
+        EngineHost.Run(8f);
+
+        Assert.Equal(0, root.ResourcesManager.BioMassStorageManager.CurrentAmmount.Value);
+        Assert.True(bear.CharacterModel.Health < 80f, "bear at " + bear.CharacterModel.Health);
     }
 }
