@@ -17,6 +17,7 @@ namespace UnityEngine
 
         private static readonly HashSet<Pair> triggerPairs = new HashSet<Pair>();
         private static readonly HashSet<Pair> collisionPairs = new HashSet<Pair>();
+        private static readonly HashSet<int> ignoredLayerPairs = new HashSet<int>();
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
@@ -34,6 +35,31 @@ namespace UnityEngine
             {
                 return a.GetInstanceID() * 397 ^ b.GetInstanceID();
             }
+        }
+
+        /// <summary>
+        /// The project's layer collision matrix: colliders on the two layers neither touch nor trigger.
+        /// </summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore)
+            {
+                ignoredLayerPairs.Add(LayerPair(layer1, layer2));
+            }
+            else
+            {
+                ignoredLayerPairs.Remove(LayerPair(layer1, layer2));
+            }
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+        {
+            return ignoredLayerPairs.Contains(LayerPair(layer1, layer2));
+        }
+
+        private static int LayerPair(int layer1, int layer2)
+        {
+            return Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
         }
 
         private static IEnumerable<Collider> Colliders(int layerMask)
@@ -215,7 +241,7 @@ namespace UnityEngine
                 foreach (var second in colliders)
                 {
                     var secondBody = second.attachedRigidbody;
-                    if (first == second || firstBody == secondBody)
+                    if (first == second || firstBody == secondBody || GetIgnoreLayerCollision(first.gameObject.layer, second.gameObject.layer))
                     {
                         continue;
                     }
@@ -325,6 +351,7 @@ namespace UnityEngine
             gravity = new Vector3(0f, -9.81f, 0f);
             triggerPairs.Clear();
             collisionPairs.Clear();
+            ignoredLayerPairs.Clear();
         }
     }
 

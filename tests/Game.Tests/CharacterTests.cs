@@ -205,6 +205,38 @@ public class CharacterTests : GameTest
     }
 
     /// <summary>
+    /// The project's layer matrix keeps sensing triggers and projectiles apart, so the venom leaves the
+    /// spider's own sensing region and reaches the worker in it.
+    /// </summary>
+    [Fact]
+    public void AHugeSpiderSpitsVenomOutOfItsSensingRegionAtAWorker()
+    {
+        const int SensingLayer = 11, ProjectilesLayer = 12;
+        Physics.IgnoreLayerCollision(SensingLayer, ProjectilesLayer);
+        CreaturesKit.Level(CreaturesKit.Worker());
+        var venom = EngineHost.CreatePrefab("Venom");
+        venom.layer = ProjectilesLayer;
+        venom.AddComponent<SphereCollider>().radius = 0.1f;
+        venom.AddComponent<Rigidbody>().useGravity = false;
+        venom.AddComponent<ProjectileObjectComponent>().targetCharacters.predicates = new[] { new CharacterPredicate { aiTypes = new[] { AIType.Worker } } };
+        CreaturesKit.Creature<HugeSpiderComponent>("HugeSpider", CreaturesKit.At(8, 4), spider =>
+        {
+            spider.attackSource.localPosition = new Vector3(0f, 0.5f, 1f);
+            spider.spiderAttacks = new[] { new HugeSpiderComponent.SpiderAttack { attackObjectPrefab = venom, attackClip = Kit.Clip("spit", 0.5f),
+                attackMode = LookAtCharactersInTriggerComponent.TrackingMode.Closest } };
+            var sensing = spider.headLookAt.charactersSensingTriggerEvents;
+            sensing.gameObject.layer = SensingLayer;
+            sensing.GetComponent<BoxCollider>().size = new Vector3(12f, 2f, 12f);
+        });
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(8, 8));
+        worker.AgentAI.IsAutonomous.Value = false;
+
+        EngineHost.Run(6f);
+
+        Assert.True(worker.CharacterModel.Health < 100f);
+    }
+
+    /// <summary>
     /// Damage reaches each creature through its body segment; the spider dies though nobody is near it.
     /// </summary>
     [Theory]
