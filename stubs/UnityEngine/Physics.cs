@@ -171,6 +171,13 @@ namespace UnityEngine
             {
                 return false;
             }
+            if (distance <= 1e-6f && !second.Segment(out _, out _, out _))
+            {
+                // The centre has sunk into a box: out through its nearest face.
+                BoxContact(new Bounds(p, Vector3.zero), second.bounds, 0f, out normal, out depth, out point);
+                depth += r;
+                return true;
+            }
             normal = distance > 1e-6f ? offset / distance : (p - second.bounds.center).normalized;
             if (normal == Vector3.zero)
             {

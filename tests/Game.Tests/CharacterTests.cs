@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -234,6 +235,41 @@ public class CharacterTests : GameTest
         EngineHost.Run(6f);
 
         Assert.True(worker.CharacterModel.Health < 100f);
+    }
+
+    [Fact]
+    public void AnEvilPlantsFastSeedsLandOnTheGroundAndDoNotSinkIntoIt()
+    {
+        var plantPrefab = CreaturesKit.EvilPlant();
+        var model = plantPrefab.GetComponent<AnimalModelComponent>();
+        model.mouth = new GameObject("Mouth").transform;
+        model.mouth.parent = plantPrefab.transform;
+        model.mouth.localPosition = new Vector3(0f, 1f, 0f);
+        var seed = EngineHost.CreatePrefab("Seed");
+        seed.AddComponent<SphereCollider>().radius = 0.05f;
+        seed.AddComponent<Rigidbody>();
+        plantPrefab.GetComponent<EvilPlantCharacterComponent>().spitObjectPrefab = seed;
+        plantPrefab.GetComponent<EvilPlantCharacterComponent>().dropWalkableMask = new Pathfinding.TagMask(1, 1);
+        CreaturesKit.Level(plantPrefab);
+        var plant = Kit.Spawn(CharacterType.CarnivorousPlant, CreaturesKit.At(8, 8));
+        EngineHost.Step(0.02f);
+
+        for (int i = 0; i < 4; i++)
+        {
+            plant.AgentRoot.GetComponent<EvilPlantCharacterComponent>().SpitObject();
+        }
+        var lowest = new Dictionary<Rigidbody, float>();
+        for (int i = 0; i < 500; i++)
+        {
+            EngineHost.Step(0.02f);
+            foreach (var body in Object.FindObjectsOfType<Rigidbody>().Where(b => b.name == "Seed(Clone)" && Mathf.Abs(b.position.x) < 9.5f && Mathf.Abs(b.position.z) < 9.5f))
+            {
+                lowest[body] = Mathf.Min(body.position.y, lowest.TryGetValue(body, out var y) ? y : body.position.y);
+            }
+        }
+
+        Assert.Equal(4, lowest.Count);
+        Assert.All(lowest.Values, y => Assert.True(y > 0f, "a seed sank to " + y));
     }
 
     /// <summary>
