@@ -562,7 +562,7 @@ namespace UnityEngine
             ProcessDestroyQueue();
             foreach (var load in pendingLoads.ToList())
             {
-                if (load.allowSceneActivation)
+                if (load.allowSceneActivation && Time.frameCount >= load.firstFrame)
                 {
                     pendingLoads.Remove(load);
                     LoadLevel(load.levelName, load.additive);

@@ -22,7 +22,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void ALevelButtonLoadsTheLoaderThenTheLevel()
+    public void ALevelButtonLoadsTheLoaderWhichShowsItsProgressThenTheLevel()
     {
         OnClickLoadSceneWithLoaderComponent button = null;
         Register(MenuKit.MainMenu, MenuKit.Menu(() =>
@@ -30,15 +30,18 @@ public class LevelTests : GameTest
             button = MenuKit.Button<OnClickLoadSceneWithLoaderComponent>("Level1", Vector3.zero);
             button.levelToLoad = ExampleLevel.Name;
         }));
-        Register(MenuKit.Loader, MenuKit.LoaderScene(false, false));
+        Register(MenuKit.Loader, MenuKit.LoaderScene(false, true));
         Register(ExampleLevel.Name, ExampleLevel.Build);
         EngineHost.LoadLevel(MenuKit.MainMenu);
         EngineHost.Step(0.02f);
         Assert.IsType<MainMenuUserControlState>(GameRoot.Instance.UserControlState);
 
         Kit.Click(button);
+        var progress = Object.FindObjectOfType<LoadLevelProgressComponent>().textMesh;
+        EngineHost.Step(0.02f);
         EngineHost.Step(0.02f);
 
+        Assert.Contains("90", progress.text);
         Assert.Equal(new[] { MenuKit.MainMenu, MenuKit.Loader, ExampleLevel.Name }, loaded);
         Assert.Equal(ExampleLevel.Name, LevelLoader.Level);
         Assert.Empty(LevelLoader.Arguments);
