@@ -75,7 +75,7 @@ public class ConstructionGhostComponent : MonoBehaviour {
 	
 	private void Start()
 	{
-		// SoundName.none turns off the looping construction sound. OnDestroy stops the sound if it
+		// SoundName._none turns off the looping construction sound. OnDestroy stops the sound if it
 		// was started.
 		if(constructionSoundInfoData.soundName != SoundName._none)
 		{

@@ -22,7 +22,9 @@ public class LoadLevelProgressComponent : MonoBehaviour {
 			throw new NullReferenceException("loadLevelComponent");
 		}
 		// A localized text, when found, replaces the inspector format; {0:P} shows 0.5 as 50%.
-		if (GameRoot.Instance.TextManager.ContainsKey(PredefinedText.LoadingProgress)) format = GameRoot.Instance.TextManager.GetText(PredefinedText.LoadingProgress);
+		if (GameRoot.Instance.TextManager.ContainsKey(PredefinedText.LoadingProgress)) {
+			format = GameRoot.Instance.TextManager.GetText(PredefinedText.LoadingProgress);
+		}
 	}
 
 	private void Start() {

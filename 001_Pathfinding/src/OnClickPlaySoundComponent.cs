@@ -7,7 +7,7 @@ public class OnClickPlaySoundComponent : MonoBehaviour {
 	public SoundInfo ActionSoundInfo { get; set; }
 	
 	void Awake() {
-		// With Sound.None no SoundInfo is built, so a click stays silent.
+		// With SoundName._none no SoundInfo is built, so a click stays silent.
 		if(actionSound.soundName != SoundName._none) {
 			this.ActionSoundInfo = new SoundInfo(actionSound, true);
 		}

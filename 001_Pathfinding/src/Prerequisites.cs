@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// IsFulfilled is the AND of every condition's IsFulfilled and is recomputed on each condition
@@ -48,7 +49,7 @@ public class Prerequisites : IPrerequisites
     /// </summary>
     public ICost[] FindCosts()
     {
-        var costs = new System.Collections.Generic.List<ICost>();
+        var costs = new List<ICost>();
         foreach (ICondition condition in Conditions)
         {
             ICost cost = condition as ICost;

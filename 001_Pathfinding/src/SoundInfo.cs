@@ -15,7 +15,7 @@ public class SoundInfo : ISoundInfo
 	
 	public SoundInfo (SoundName soundName, AudioSourceType audioSourceType) : this()
 	{
-		// _unknown is rejected so every public path yields a named sound.
+		// _none is rejected so every public path yields a named sound.
 		if (soundName == SoundName._none)
 		{
 			throw new GameException("SoundName cannot be: " + soundName);

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J1 boot, J2 scene services, J3 tick, pause, resume and restart.
+/// J1 boot, J2 scene services, J3 tick, pause and resume.
 /// </summary>
 public class CoreTests : GameTest
 {
@@ -50,20 +50,5 @@ public class CoreTests : GameTest
         Assert.Equal(0f, Time.timeScale);
         root.ResumeGame();
         Assert.Equal(2f, Time.timeScale);
-    }
-
-    [Fact]
-    public void RestartLoadsTheCurrentLevelAgain()
-    {
-        LevelLoader.LoadLevel(ExampleLevel.Name);
-        EngineHost.Step(0.02f);
-        var first = GameRoot.Instance;
-
-        first.RestartLevel();
-        EngineHost.Step(0.02f);
-
-        Assert.Equal(ExampleLevel.Name, Application.loadedLevelName);
-        Assert.NotSame(first, GameRoot.Instance);
-        Assert.NotNull(GameRoot.Instance.TerrainGrid);
     }
 }

@@ -180,7 +180,8 @@ public class LevelTests : GameTest
     [Fact]
     public void ALevelSavedOnTabLoadsIntoANewLevelWithTheSameObjects()
     {
-        var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "i14-LevelData.xml");
+        var folder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), nameof(ALevelSavedOnTabLoadsIntoANewLevelWithTheSameObjects)));
+        var file = System.IO.Path.Combine(folder.FullName, "LevelData.xml");
         GameObject hut = null;
         Action content = () =>
         {
@@ -219,7 +220,7 @@ public class LevelTests : GameTest
         EngineHost.LoadLevel("loaded");
         EngineHost.Run(0.04f);
 
-        System.IO.File.Delete(file);
+        folder.Delete(true);
         Assert.Equal(saved, Contents(GameRoot.Instance));
         Assert.True(saved.Length == 3, string.Join("|", saved));
         Assert.Throws<GameException>(() => GameRoot.Instance.LevelDataSerializersManager.Deserialize(
