@@ -44,7 +44,7 @@ namespace Pathfinding
     public class GraphUpdateObject
     {
         public Bounds bounds;
-        /// <summary>Redo the physics tests (ground and obstacles) before the other changes.</summary>
+        /// <summary>Redo the physics test (the ground) before the other changes.</summary>
         public bool updatePhysics = true;
         public bool modifyWalkability;
         public bool setWalkability;

@@ -32,11 +32,6 @@ namespace Pathfinding
         /// <summary>Ground layers: a node is walkable only where a ray cast down from fromHeight above the grid hits them. 0 skips the test (flat grid).</summary>
         public LayerMask heightMask;
         public float fromHeight = 100f;
-        /// <summary>Obstacle layers: a node is unwalkable where they overlap a capsule (or a sphere, when not taller than wide) standing on it. 0 skips the test.</summary>
-        public LayerMask collisionMask;
-        /// <summary>In world units; below nodeSize, so an obstacle that only touches a cell's edge leaves the node walkable.</summary>
-        public float collisionDiameter = 0.9f;
-        public float collisionHeight = 2f;
 
         public GridNode[] nodes = new GridNode[0];
 
@@ -72,14 +67,6 @@ namespace Pathfinding
                 {
                     p.y = hit.point.y;
                 }
-            }
-            if (node.Walkable && collisionMask.value != 0)
-            {
-                float r = collisionDiameter / 2f;
-                Vector3 bottom = p + Vector3.up * (r + 0.01f);
-                node.Walkable = collisionHeight > collisionDiameter
-                    ? !Physics.CheckCapsule(bottom, p + Vector3.up * (collisionHeight - r), r, collisionMask.value)
-                    : !Physics.CheckSphere(bottom, r, collisionMask.value);
             }
             node.position = (Int3)p;
         }

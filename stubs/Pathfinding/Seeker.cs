@@ -68,12 +68,10 @@ namespace Pathfinding
     public class TagMask
     {
         public int tagsChange;
-        public int tagsSet;
 
         public TagMask(int change, int set)
         {
             tagsChange = change;
-            tagsSet = set;
         }
 
         /// <summary>Copies the values of another TagMask.</summary>
@@ -81,7 +79,6 @@ namespace Pathfinding
         {
             TagMask mask = (TagMask)other;
             tagsChange = mask.tagsChange;
-            tagsSet = mask.tagsSet;
         }
     }
 }

@@ -39,9 +39,7 @@ namespace Steamworks
 
     public enum EOverlayToStoreFlag
     {
-        k_EOverlayToStoreFlag_None = 0,
-        k_EOverlayToStoreFlag_AddToCart = 1,
-        k_EOverlayToStoreFlag_AddToCartAndShow = 2
+        k_EOverlayToStoreFlag_None = 0
     }
 
     public static class SteamAPI

@@ -157,7 +157,6 @@ namespace UnityEngine
 
     public class AnimationState
     {
-        private readonly Animation owner;
         private WrapMode wrap;
         private float timeValue;
         internal float targetWeight;
@@ -166,7 +165,6 @@ namespace UnityEngine
 
         internal AnimationState(Animation owner, AnimationClip clip, string name)
         {
-            this.owner = owner;
             this.clip = clip;
             this.name = name;
             wrap = clip.wrapMode != WrapMode.Default ? clip.wrapMode : owner.wrapMode;

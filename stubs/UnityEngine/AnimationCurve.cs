@@ -3,12 +3,11 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>How a curve or an animation continues past its ends.</summary>
+    /// <summary>How an animation continues past its ends.</summary>
     public enum WrapMode
     {
         Default = 0,
         Once = 1,
-        Clamp = 1,
         Loop = 2,
         PingPong = 4,
         ClampForever = 8
@@ -33,15 +32,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keys joined by cubic Hermite segments; preWrapMode/postWrapMode decide the value outside the keys.</summary>
+    /// <summary>Keys joined by cubic Hermite segments; outside the keys the value is the nearest end key's.</summary>
     public class AnimationCurve
     {
         private Keyframe[] m_Keys;
 
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
-        public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
 
         /// <summary>A copy of the keys, sorted by time; setting it replaces them all.</summary>
         public Keyframe[] keys
@@ -80,27 +76,11 @@ namespace UnityEngine
             if (count == 0) return 0f;
             Keyframe first = m_Keys[0], last = m_Keys[count - 1];
             if (count == 1) return first.value;
-            float span = last.time - first.time;
-            if (time < first.time)
-            {
-                if (!Wraps(preWrapMode) || span <= 0f) return first.value;
-                time = Wrap(preWrapMode, time, first.time, span);
-            }
-            else if (time > last.time)
-            {
-                if (!Wraps(postWrapMode) || span <= 0f) return last.value;
-                time = Wrap(postWrapMode, time, first.time, span);
-            }
+            if (time < first.time) return first.value;
+            if (time > last.time) return last.value;
             int i = 0;
             while (i < count - 2 && time > m_Keys[i + 1].time) i++;
             return Hermite(m_Keys[i], m_Keys[i + 1], time);
-        }
-
-        private static bool Wraps(WrapMode mode) { return mode == WrapMode.Loop || mode == WrapMode.PingPong; }
-
-        private static float Wrap(WrapMode mode, float time, float start, float span)
-        {
-            return start + (mode == WrapMode.Loop ? Mathf.Repeat(time - start, span) : Mathf.PingPong(time - start, span));
         }
 
         private static float Hermite(Keyframe k0, Keyframe k1, float time)

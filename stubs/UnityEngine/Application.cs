@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public static class Application
     {
-        public static int loadedLevel { get; internal set; }
         public static string loadedLevelName { get; internal set; }
         public static bool isEditor
         {
@@ -45,7 +44,6 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            loadedLevel = 0;
             loadedLevelName = null;
             isQuitting = false;
         }

@@ -136,7 +136,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Raises OnMouseEnter/Over/Exit/Down/Drag/Up/UpAsButton on the object whose collider is first under the
+    /// Raises OnMouseEnter/Over/Exit/Down/Up on the object whose collider is first under the
     /// mouse, cameras of higher depth first.
     /// </summary>
     internal static class MouseEvents
@@ -174,19 +174,11 @@ namespace UnityEngine
                 pressed = hovered;
                 Engine.Message(pressed, "OnMouseDown", null);
             }
-            else if (Input.GetMouseButton(0) && pressed != null)
-            {
-                Engine.Message(pressed, "OnMouseDrag", null);
-            }
             if (Input.GetMouseButtonUp(0) && pressed != null)
             {
                 var released = pressed;
                 pressed = null;
                 Engine.Message(released, "OnMouseUp", null);
-                if (released == hovered)
-                {
-                    Engine.Message(released, "OnMouseUpAsButton", null);
-                }
             }
         }
     }

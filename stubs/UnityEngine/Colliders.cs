@@ -1,5 +1,5 @@
-// Stand-in for Unity's colliders and LayerMask (Unity is not part of this program): box, sphere, capsule and
-// mesh colliders with world bounds, ray tests and closest points, plain geometry for Physics.cs.
+// Stand-in for Unity's colliders and LayerMask (Unity is not part of this program): box, sphere and capsule
+// colliders with world bounds, ray tests and closest points, plain geometry for Physics.cs.
 using System;
 using System.Collections.Generic;
 
@@ -218,17 +218,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// Collides as the box of its mesh's bounds.
-    /// </summary>
-    public class MeshCollider : BoxCollider
-    {
-        public Mesh sharedMesh { get; set; }
-
-        internal override Vector3 LocalCenter { get { return sharedMesh != null ? sharedMesh.bounds.center : Vector3.zero; } }
-        internal override Vector3 LocalSize { get { return sharedMesh != null ? sharedMesh.bounds.size : Vector3.zero; } }
-    }
-
     public class SphereCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -370,11 +359,6 @@ namespace UnityEngine
         public Rigidbody rigidbody
         {
             get { return collider != null ? collider.attachedRigidbody : null; }
-        }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
         }
     }
 }

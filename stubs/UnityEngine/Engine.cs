@@ -22,7 +22,6 @@ namespace UnityEngine
         private static float fixedAccumulator;
 
         internal static readonly Dictionary<string, Action> levels = new Dictionary<string, Action>();
-        internal static readonly List<string> levelOrder = new List<string>();
         internal static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
 
         private sealed class InvokeEntry
@@ -376,7 +375,7 @@ namespace UnityEngine
             {
                 return ((AsyncOperation)waiting).isDone;
             }
-            return !(waiting is WaitForEndOfFrame) && !(waiting is WaitForFixedUpdate);
+            return !(waiting is WaitForEndOfFrame);
         }
 
         public static void StopCoroutines(MonoBehaviour owner)
@@ -509,16 +508,10 @@ namespace UnityEngine
                 }
                 coroutines.RemoveAll(c => c.owner.destroyed);
                 Application.loadedLevelName = name;
-                Application.loadedLevel = levelOrder.IndexOf(name);
-                Time.timeSinceLevelLoad = 0f;
             }
             using (DeferWaking())
             {
                 build();
-            }
-            foreach (var go in GameObjects().ToList())
-            {
-                Message(go, "OnLevelWasLoaded", levelOrder.IndexOf(name));
             }
         }
 
@@ -529,10 +522,9 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.unscaledDeltaTime = deltaTime;
-            Time.realtimeSinceStartup += deltaTime;
-            Time.deltaTime = Mathf.Min(deltaTime, Time.maximumDeltaTime) * Time.timeScale;
+            // A frame counts for at most a third of a second (Unity's default maximumDeltaTime).
+            Time.deltaTime = Mathf.Min(deltaTime, 0.3333333f) * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.timeSinceLevelLoad += Time.deltaTime;
             Input.BeginFrame();
 
             RunStarts();
@@ -541,11 +533,9 @@ namespace UnityEngine
             while (fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 CallAll("FixedUpdate");
                 Physics.Simulate(Time.fixedDeltaTime);
-                ResumeCoroutines(c => c.waitingFor is WaitForFixedUpdate);
                 Time.deltaTime = frameDelta;
             }
 
@@ -593,7 +583,6 @@ namespace UnityEngine
             invokes.Clear();
             destroyQueue.Clear();
             levels.Clear();
-            levelOrder.Clear();
             pendingLoads.Clear();
             deferDepth = 0;
             fixedAccumulator = 0f;

@@ -42,15 +42,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Registers a level under its name; the order of registration gives the levels' indices.
+        /// Registers a level under its name.
         /// </summary>
         public static void RegisterLevel(string name, Action build)
         {
             Engine.levels[name] = build;
-            if (!Engine.levelOrder.Contains(name))
-            {
-                Engine.levelOrder.Add(name);
-            }
         }
 
         /// <summary>
@@ -133,7 +129,6 @@ namespace UnityEngine
             Physics.Reset();
             Screen.Reset();
             AudioListener.pause = false;
-            AudioListener.volume = 1f;
             Random.seed = 0;
             log.Clear();
         }

@@ -121,7 +121,6 @@ namespace UnityEngine
         None = 0,
         Tab = 9,
         Escape = 27,
-        Space = 32,
         A = 97, C = 99, D = 100, E = 101, F = 102, Q = 113, R = 114, S = 115, T = 116, W = 119, X = 120, Z = 122,
         Delete = 127,
         KeypadMinus = 269,

@@ -73,9 +73,6 @@ namespace UnityEngine
         /// <summary>Loops t into [0, length].</summary>
         public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
 
-        /// <summary>Moves t back and forth between 0 and length.</summary>
-        public static float PingPong(float t, float length) { return length - Math.Abs(Repeat(t, length * 2f) - length); }
-
         /// <summary>Shortest difference between two angles in degrees, in (-180, 180].</summary>
         public static float DeltaAngle(float current, float target)
         {

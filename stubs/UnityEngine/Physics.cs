@@ -119,22 +119,6 @@ namespace UnityEngine
             return Colliders(layerMask).Where(c => (c.ClosestPoint(position) - position).magnitude <= radius).ToArray();
         }
 
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask)
-        {
-            return OverlapSphere(position, radius, layerMask).Length > 0;
-        }
-
-        public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask)
-        {
-            return Colliders(layerMask).Any(c =>
-            {
-                var p = Collider.ClosestOnSegment(start, end, c.bounds.center);
-                var q = c.ClosestPoint(p);
-                p = Collider.ClosestOnSegment(start, end, q);
-                return (c.ClosestPoint(p) - p).magnitude <= radius;
-            });
-        }
-
         /// <summary>
         /// How far the first collider sinks into the second: the direction to push the first out of the
         /// second (from the second towards the first) and the depth; false when they don't touch.
@@ -267,7 +251,7 @@ namespace UnityEngine
                         }
                         continue;
                     }
-                    if ((firstBody.isKinematic && (secondBody == null || secondBody.isKinematic)) || !firstBody.detectCollisions)
+                    if (firstBody.isKinematic && (secondBody == null || secondBody.isKinematic))
                     {
                         continue;
                     }
@@ -287,7 +271,7 @@ namespace UnityEngine
                     {
                         secondBody.PushOut(-normal, depth);
                     }
-                    contacts[new Pair { a = first, b = second }] = new ContactPoint { point = point, normal = normal, thisCollider = first, otherCollider = second };
+                    contacts[new Pair { a = first, b = second }] = new ContactPoint { point = point, normal = normal };
                 }
             }
 
@@ -315,7 +299,7 @@ namespace UnityEngine
             {
                 string message = collisionPairs.Contains(entry.Key) ? "OnCollisionStay" : "OnCollisionEnter";
                 var contact = entry.Value;
-                var reversed = new ContactPoint { point = contact.point, normal = -contact.normal, thisCollider = contact.otherCollider, otherCollider = contact.thisCollider };
+                var reversed = new ContactPoint { point = contact.point, normal = -contact.normal };
                 SendBoth(entry.Key, message, new Collision(entry.Key.b, entry.Key.a, contact), new Collision(entry.Key.a, entry.Key.b, reversed));
             }
             foreach (var pair in collisionPairs.Where(p => !contacts.ContainsKey(p)).ToList())
@@ -367,13 +351,8 @@ namespace UnityEngine
         private Vector3 acceleration;
 
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-        public float maxAngularVelocity { get; set; } = 7f;
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
-        public bool detectCollisions { get; set; } = true;
-        public bool freezeRotation { get; set; }
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public RigidbodyConstraints constraints { get; set; }
@@ -476,16 +455,12 @@ namespace UnityEngine
             }
             var v = velocity + ((useGravity ? Physics.gravity : Vector3.zero) + acceleration) * dt;
             acceleration = Vector3.zero;
-            v *= 1f / (1f + drag * dt);
             v = Freeze(v, RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
             velocity = v;
             transform.position += v * dt;
             var w = Freeze(angularVelocity, RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
-            if (freezeRotation)
-            {
-                w = Vector3.zero;
-            }
-            w = Vector3.ClampMagnitude(w * (1f / (1f + angularDrag * dt)), maxAngularVelocity);
+            // Unity's default angular drag (0.05) and maximum angular velocity (7).
+            w = Vector3.ClampMagnitude(w * (1f / (1f + 0.05f * dt)), 7f);
             angularVelocity = w;
             if (w.sqrMagnitude > 1e-12f)
             {
@@ -601,8 +576,6 @@ namespace UnityEngine
     {
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
     }
 
     public enum ForceMode
@@ -623,7 +596,6 @@ namespace UnityEngine
         FreezeRotationX = 16,
         FreezeRotationY = 32,
         FreezeRotationZ = 64,
-        FreezePosition = 14,
         FreezeRotation = 112,
         FreezeAll = 126
     }
@@ -631,14 +603,11 @@ namespace UnityEngine
     public enum CollisionDetectionMode
     {
         Discrete = 0,
-        Continuous = 1,
-        ContinuousDynamic = 2
+        Continuous = 1
     }
 
     public enum ConfigurableJointMotion
     {
-        Locked = 0,
-        Limited = 1,
-        Free = 2
+        Locked = 0
     }
 }

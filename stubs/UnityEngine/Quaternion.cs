@@ -194,10 +194,6 @@ namespace UnityEngine
                 v.z + q.w * tz + q.x * ty - q.y * tx);
         }
 
-        /// <summary>True when the rotations are (almost) the same quaternion.</summary>
-        public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 1f - 1E-06f; }
-        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
         public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
         public override bool Equals(object other) { return other is Quaternion q && Equals(q); }
         public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }

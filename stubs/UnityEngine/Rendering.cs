@@ -266,8 +266,7 @@ namespace UnityEngine
     public enum FilterMode
     {
         Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
+        Bilinear = 1
     }
 
     public enum TextureWrapMode
@@ -394,11 +393,6 @@ namespace UnityEngine
         }
 
         public string text { get; private set; }
-
-        public byte[] bytes
-        {
-            get { return System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
-        }
     }
 
     /// <summary>
@@ -427,11 +421,6 @@ namespace UnityEngine
         public int particleCount
         {
             get { return ages.Count; }
-        }
-
-        public bool isPlaying
-        {
-            get { return playing; }
         }
 
         public void Stop()

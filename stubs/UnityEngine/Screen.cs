@@ -1,5 +1,5 @@
 // Stand-in for Unity's Screen, Cursor, QualitySettings and RenderSettings (Unity is not part of this
-// program): they keep the values the game sets and answer what it asks.
+// program): they keep the values the game sets and answer what it asks; no cursor is drawn, so none is kept.
 using System.Linq;
 
 namespace UnityEngine
@@ -47,18 +47,14 @@ namespace UnityEngine
 
     public static class Cursor
     {
-        internal static Texture2D texture;
-
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
         {
-            Cursor.texture = texture;
         }
     }
 
     public enum CursorMode
     {
-        Auto = 0,
-        ForceSoftware = 1
+        Auto = 0
     }
 
     public static class QualitySettings

@@ -25,11 +25,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root
-        {
-            get { return parentValue == null ? this : parentValue.root; }
-        }
-
         public int childCount
         {
             get { return children.Count; }
