@@ -396,9 +396,6 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps its settings and whether it plays; it emits nothing, so it holds no particles.
-    /// </summary>
-    /// <summary>
     /// A plain simulation: while playing and emitting, particles are born at emissionRate and live
     /// startLifetime seconds. Those born in a frame fly along the system's forward as far as startSpeed
     /// carries them in that time; where the line meets a collider (not a trigger), each is a collision
