@@ -453,11 +453,11 @@ namespace UnityEngine
         internal override void EngineUpdate(float deltaTime)
         {
             collisions.Clear();
-            ages.RemoveAll(age => age + deltaTime >= startLifetime);
             for (int i = 0; i < ages.Count; i++)
             {
                 ages[i] += deltaTime;
             }
+            ages.RemoveAll(age => age >= startLifetime);
             if (!playing || !enableEmission)
             {
                 toEmit = 0f;
@@ -466,10 +466,14 @@ namespace UnityEngine
             toEmit += emissionRate * deltaTime;
             int born = (int)toEmit;
             toEmit -= born;
+            if (born == 0)
+            {
+                return;
+            }
             ages.AddRange(Enumerable.Repeat(0f, born));
             var hit = Physics.SphereCastAll(new Ray(transform.position, transform.forward), 0f, startSpeed * startLifetime, Physics.AllLayers)
                 .Where(h => !h.collider.isTrigger).OrderBy(h => h.distance).FirstOrDefault();
-            if (born == 0 || hit.collider == null)
+            if (hit.collider == null)
             {
                 return;
             }
