@@ -94,12 +94,8 @@ public class InputManager : IInputManager
     public void InitiatePerformAction()
     {
         // The cursor observer is refreshed first, so handlers and listeners see the cell under the
-        // cursor as it is at the moment of the click. Scenes without terrain (menus, the loader)
-        // have no cursor observer.
-        if (GameRoot.Instance.TerrainCursorObserver != null)
-        {
-            GameRoot.Instance.TerrainCursorObserver.Update();
-        }
+        // cursor as it is at the moment of the click.
+        UpdateTerrainCursorObserver();
 
         if (PerformingAction != null)
         {
@@ -119,14 +115,22 @@ public class InputManager : IInputManager
     }
 
     /// <summary>
-    /// Initiates the perform secondary action.
+    /// Scenes without terrain (menus, the loader) have no cursor observer to refresh.
     /// </summary>
-    public void InitiatePerformSecondaryAction()
+    private void UpdateTerrainCursorObserver()
     {
         if (GameRoot.Instance.TerrainCursorObserver != null)
         {
             GameRoot.Instance.TerrainCursorObserver.Update();
         }
+    }
+
+    /// <summary>
+    /// Initiates the perform secondary action.
+    /// </summary>
+    public void InitiatePerformSecondaryAction()
+    {
+        UpdateTerrainCursorObserver();
 
         if (PerformingSecondaryAction != null)
         {
@@ -147,10 +151,7 @@ public class InputManager : IInputManager
     /// </summary>
     public void InitiateCancelAction()
     {
-        if (GameRoot.Instance.TerrainCursorObserver != null)
-        {
-            GameRoot.Instance.TerrainCursorObserver.Update();
-        }
+        UpdateTerrainCursorObserver();
 
         if (PerformingCancelAction != null)
         {
