@@ -985,10 +985,14 @@ public class AnimalModelComponent : BaseDestroyableMonoBehaviour,
             scaleTransform = ModelObjectTransform;
         }
 
-        // When soundSource is assigned, SoundSourcePosition is never set here.
+        // When soundSource is assigned, sounds are positioned at it; otherwise at the model.
         if (soundSource == null)
         {
             SoundSourcePosition = new Vector3Transform(ModelObjectTransform);
+        }
+        else
+        {
+            SoundSourcePosition = new Vector3Transform(soundSource);
         }
 
         CollisionEventsComponent collisionEvents = characterCollider.transform.gameObject.AddComponent<CollisionEventsComponent>();
