@@ -49,9 +49,9 @@ public class AutoCollisionDetectionModeComponent : MonoBehaviour
         // Uses world-space bounds, so changing scale after Awake does not update the threshold.
         Vector3 bounds = targetCollider.bounds.size;
 
-        // Uses the largest dimension of the bounds.
-        this.SqrThresholdSpeed = Mathf.Max(bounds.x, bounds.y, bounds.z);
-        // For example, a largest extent of 2 and a fixed step of 0.02 gives 4 / 0.02 = 200,
+        // Uses the smallest dimension of the bounds.
+        this.SqrThresholdSpeed = Mathf.Min(bounds.x, bounds.y, bounds.z);
+        // For example, a smallest extent of 2 and a fixed step of 0.02 gives 4 / 0.02 = 200,
         // compared with the squared speed.
         this.SqrThresholdSpeed = this.SqrThresholdSpeed * this.SqrThresholdSpeed / Time.fixedDeltaTime;
     }
