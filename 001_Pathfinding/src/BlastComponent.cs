@@ -61,6 +61,7 @@ public class BlastComponent : MonoBehaviour
         blastSpellData.Damage = 0;
 
         List<BlastSpellTargetComponent> blastedObjects = new List<BlastSpellTargetComponent>();
+        List<BlastSpellTargetComponent> immuneObjects = new List<BlastSpellTargetComponent>();
 
         Collider[] colliders = PhysicsUtils.OverlapSphereFix(explosionPosition, this.range, this.targetLayer.value);
         for (int i = 0; i < colliders.Length; i++)
@@ -70,7 +71,7 @@ public class BlastComponent : MonoBehaviour
 
             BlastSpellTargetComponent blastImmuneComponent = ObjectUtils.FindComponentUp<BlastSpellTargetComponent>(colliders[i].transform);
                 
-            bool addExplosionForce = true; 
+            bool addExplosionForce = blastImmuneComponent == null || !immuneObjects.Contains(blastImmuneComponent);
             // Each target with several colliders is damaged once, at the first collider found.
             if (blastImmuneComponent != null && !blastedObjects.Contains(blastImmuneComponent))
             {
@@ -83,6 +84,10 @@ public class BlastComponent : MonoBehaviour
                 blastSpellData.Damage = damage;
                 // A target that returns true from Blast gets no physics push.
                 addExplosionForce = !blastImmuneComponent.BlastSpellTarget.Blast(blastSpellData);
+                if (!addExplosionForce)
+                {
+                    immuneObjects.Add(blastImmuneComponent);
+                }
             }
 
             if (addExplosionForce && rigidbody != null && !rigidbody.isKinematic)
