@@ -36,12 +36,13 @@ public class BoleanLogicCondition : ICondition
         }
 
         this.IsFulfilledB = isFulfilledB;
+        this.IsFulfilledB.ValueChanged += IsFulfilledAB_ValueChanged;
         this.IsFulfilled = new ValueObject<bool>(this, true);
         UpdateIsFulfilled();
     }
 
     /// <summary>
-    /// Runs whenever input A reports a value change.
+    /// Runs whenever input A or input B reports a value change.
     /// </summary>
     void IsFulfilledAB_ValueChanged(object sender, ValueChangedEventArgs<bool> args)
     {
@@ -54,12 +55,15 @@ public class BoleanLogicCondition : ICondition
         {
             case BoleanOperator.And:
                 bool isAnd = IsFulfilledA.Value && IsFulfilledB.Value;
+                ((ValueObject<bool>)IsFulfilled).SetByPassReadOnly(isAnd);
                 break;
             case BoleanOperator.Or:
                 bool isOr =IsFulfilledA.Value || IsFulfilledB.Value;
+                ((ValueObject<bool>)IsFulfilled).SetByPassReadOnly(isOr);
                 break;
             case BoleanOperator.Xor:
                 bool isXor = IsFulfilledA.Value ^ IsFulfilledB.Value;
+                ((ValueObject<bool>)IsFulfilled).SetByPassReadOnly(isXor);
                 break;
         }
     }
