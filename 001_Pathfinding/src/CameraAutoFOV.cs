@@ -40,10 +40,10 @@ public class CameraAutoFOV : MonoBehaviour
 			objectsInView, out hFOV, out vFOV))
 		{
 			var aspectRatio = Camera.aspect;
-			// The horizontal angle is turned into a vertical one by dividing by the aspect, so the
-			// larger of the two needs wins. Example: hFOV 80 at aspect 2 gives 40, and a vFOV of
-			// 30 gives 40.
-			var vFovHorizontal = hFOV / aspectRatio;
+			// The horizontal angle is turned into a vertical one by dividing the tangent of its half
+			// angle by the aspect, so the larger of the two needs wins. Example: hFOV 80 at aspect 2
+			// gives about 45.5, and a vFOV of 30 gives about 45.5.
+			var vFovHorizontal = 2.0f * Mathf.Atan(Mathf.Tan(hFOV * 0.5f * Mathf.Deg2Rad) / aspectRatio) * Mathf.Rad2Deg;
 			Camera.fieldOfView = Mathf.Max(vFovHorizontal, vFOV);
 		}
 	}
