@@ -23,8 +23,8 @@ public class ChaseAttackBehavior : Behavior {
 
 		SensesAI = agentAI as ISensesAI;
 
-		// This cast is not checked, unlike the other three, yet OnUpdate uses WebSkillAI without a
-		// null test.
+		// This cast is not checked, unlike the other three, so OnUpdate tests WebSkillAI for
+		// null.
 		WebSkillAI = agentAI as IWebSkillAI;
 
 		if (MovementAI == null)
@@ -106,7 +106,7 @@ public class ChaseAttackBehavior : Behavior {
 			AttackAI.AttackDistance + AttackTarget.Size / 2.0f,
 			AttackAI.AttackDistance + AttackTarget.Size / 2.0f, attackTargetOccluded))
 			return BehaviorResult.failed;
-		if (WebSkillAI.WebSkillEnabled &&
+		if (WebSkillAI != null && WebSkillAI.WebSkillEnabled &&
 			WebSkillAI.IsWebSkillAttackTargetInDistance(AttackTarget) &&
 			!WebSkillAI.IsWebSkillAttackTargetOccluded(AttackTarget) &&
 			WebSkillAI.IsWebSkillPointInAngle(attackTargetPosition) &&
