@@ -64,9 +64,9 @@ public class CollapseWhenNoVisibleChildrenContainerComponent : ContainerComponen
         AnimationUtils.AddAnimationClipWhenDifferentOrMissing(animation, showAnim);
 
         showAnimState = animation[showAnim.name];
-        showAnim.wrapMode = WrapMode.Once;
+        showAnimState.wrapMode = WrapMode.Once;
         // Counting show as already played means the first state update will only play hide, which
-        // matches IsCollapsed being set to true below.
+        // happens when IsCollapsed is computed as true below.
         lastAnimationPlayed = showAnimState;
 
 
@@ -83,7 +83,7 @@ public class CollapseWhenNoVisibleChildrenContainerComponent : ContainerComponen
             child.OnVisibleChanged += ChildControl_OnVisibleChanged;
         }
 
-        IsCollapsed = true;
+        ChildControl_OnVisibleChanged(this, null);
     }
 
     void ChildControl_OnVisibleChanged(object sender, OnVisibleChangedControlEventArgs e)
