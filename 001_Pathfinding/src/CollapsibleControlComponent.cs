@@ -44,7 +44,7 @@ public class CollapsibleControlComponent : BaseGUIModelBasedControlComponent {
 		
 		AnimationUtils.AddAnimationClipWhenDifferentOrMissing( animation, showAnim );
 		showAnimState = animation[showAnim.name];
-		showAnim.wrapMode = WrapMode.Once;
+		showAnimState.wrapMode = WrapMode.Once;
 		lastAnimationPlayed = showAnimState;
 		
 		AnimationUtils.AddAnimationClipWhenDifferentOrMissing( animation, hideAnim );
