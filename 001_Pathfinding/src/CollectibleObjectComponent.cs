@@ -68,10 +68,10 @@ public class CollectibleObjectComponent: MonoBehaviour {
     }
 
     /// <summary>
-    /// Assumes Awake created a model. For any other type CollectibleObject stays null.
+    /// Does nothing when Awake created no model. For any other type CollectibleObject stays null.
     /// </summary>
     void Update() {
-        if (!CollectibleObject.IsDestroyed) {
+        if (CollectibleObject != null && !CollectibleObject.IsDestroyed) {
             CollectibleObject.Update(Time.deltaTime);
         }
     }
