@@ -56,9 +56,9 @@ public class CollisionEventsComponent : MonoBehaviour {
     }
 
     private void OnCollisionStay(Collision collisionInfo) {
-        // Raises enter for contacts that began while unseen, such as after re-enabling, without
-        // adding them to collidersInside.
-        if (!collidersInside.Contains(collisionInfo.collider) && CollisionEnter != null) {
+        // Raises enter for contacts that began while unseen, such as after re-enabling, and
+        // adds them to collidersInside.
+        if (collidersInside.Add(collisionInfo.collider) && CollisionEnter != null) {
             CollisionEnter(this, new CollisionEnterEventArgs(new ProxyCollision(collisionInfo)));
         }
         // Stay is raised at most once per collider between FixedUpdates.
@@ -71,9 +71,9 @@ public class CollisionEventsComponent : MonoBehaviour {
     }
 
     private void FixedUpdate() {
-        // Destroyed colliders compare equal to null in Unity and are dropped here, so no exit is
-        // raised for them.
-        collidersInside.RemoveWhere(x => x == null);
+        // Destroyed colliders compare equal to null in Unity and are never confirmed, so exit is
+        // raised for them below.
+        collidersInsideThisFrame.RemoveWhere(x => x == null);
         if (collidersInside.Count > 0) {
             exitingColliders.Clear();
             foreach (var item in collidersInside) {
@@ -87,9 +87,9 @@ public class CollisionEventsComponent : MonoBehaviour {
             collision.Contacts = new ContactPoint[0];
             foreach (var item in exitingColliders) {
                 collision.Collider = item;
-                collision.GameObject = item.gameObject;
-                collision.Rigidbody = item.rigidbody;
-                collision.Transform = item.transform;
+                collision.GameObject = item != null ? item.gameObject : null;
+                collision.Rigidbody = item != null ? item.rigidbody : null;
+                collision.Transform = item != null ? item.transform : null;
                 OnCollisionExit(collision);
             }
         }
