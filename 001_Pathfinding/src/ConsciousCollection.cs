@@ -136,7 +136,7 @@ public class ConsciousCollection<T> : System.Collections.ObjectModel.Collection<
 		// Inserts a copy first and then removes the original. When the copy lands at or before
 		// oldIndex, the original shifts up by one. Example: moving from 3 to 1 inserts at 1, then
 		// removes at 4.
-		this.Items.Insert(newIndex, this.Items[oldIndex]);
+		this.Items.Insert(newIndex > oldIndex ? newIndex + 1 : newIndex, this.Items[oldIndex]);
 
 		if(newIndex <= oldIndex)
 			++oldIndex;   // the element is moved one index "ahead" in the collection
