@@ -92,12 +92,12 @@ public class ConstructSpecifiedBehavior : Behavior {
 
     /// <summary>
     /// Cells are only released on a live, placed site. An engaged cell is disengaged only if
-    /// building had started.
+    /// the agent had arrived at it.
     /// </summary>
     protected override void OnEnd() {
         if (DestinationConstructionYard != null && !DestinationConstructionYard.IsDestroyed && DestinationConstructionYard.IsPlaced) {
             DestinationConstructionYard.ReleaseCell((Cell)DestinationCell);
-            if (isBuilding) {
+            if (isBuilding || isRotating) {
                 DestinationConstructionYard.DisengageCell((Cell)DestinationCell);
             }
         }
