@@ -98,6 +98,11 @@ public class ControlComponent : BaseDestroyableMonoBehaviour, IControl
         // the new one.
         set
         {
+            if (parent == value)
+            {
+                return;
+            }
+
             if (parent != null)
             {
                 parent.RemoveChild(this);
