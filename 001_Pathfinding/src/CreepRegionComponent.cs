@@ -276,6 +276,7 @@ public class CreepRegionComponent : MonoBehaviour {
 		if(creepedCellsCount == 0 || !gameObject.activeInHierarchy) {
 
 			DimnishCurrentCreepSound ();
+			CurrentCreepSoundSettings = null;
 
 		} else {
 
