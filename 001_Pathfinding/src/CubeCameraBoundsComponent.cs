@@ -33,39 +33,41 @@ public class CubeCameraBoundsComponent : ICameraBoundsComponent
 			
 			if (!Outside)
 			{
-				// Mathf.Min with a single argument returns that value, so each matching axis
-				// overwrites the ratio rather than taking the smallest one.
+				// Mathf.Min keeps the smallest ratio over every matching axis.
 				if (shift.x != 0.0f && position.x > center.x + size.x * 0.5f)
-					ratio = Mathf.Min((center.x + size.x * 0.5f - oldPosition.x) / (oldPosition.x + position.x));
+					ratio = Mathf.Min(ratio, (center.x + size.x * 0.5f - oldPosition.x) / shift.x);
 				if (shift.x != 0.0f && position.x < center.x - size.x * 0.5f)
-					ratio = Mathf.Min((center.x - size.x * 0.5f - oldPosition.x) / (oldPosition.x + position.x));
+					ratio = Mathf.Min(ratio, (center.x - size.x * 0.5f - oldPosition.x) / shift.x);
 				
 				if (shift.y != 0.0f && position.y > center.y + size.y * 0.5f)
-					ratio = Mathf.Min((center.y + size.y * 0.5f - oldPosition.y) / (oldPosition.y + position.y));
+					ratio = Mathf.Min(ratio, (center.y + size.y * 0.5f - oldPosition.y) / shift.y);
 				if (shift.y != 0.0f && position.y < center.y - size.y * 0.5f)
-					ratio = Mathf.Min((center.y - size.y * 0.5f - oldPosition.y) / (oldPosition.y + position.y));
+					ratio = Mathf.Min(ratio, (center.y - size.y * 0.5f - oldPosition.y) / shift.y);
 				
 				if (shift.z != 0.0f && position.z > center.z + size.z * 0.5f)
-					ratio = Mathf.Min((center.z + size.z * 0.5f - oldPosition.z) / (oldPosition.z + position.z));
+					ratio = Mathf.Min(ratio, (center.z + size.z * 0.5f - oldPosition.z) / shift.z);
 				if (shift.z != 0.0f && position.z < center.z - size.z * 0.5f)
-					ratio = Mathf.Min((center.z - size.z * 0.5f - oldPosition.z) / (oldPosition.z + position.z));
+					ratio = Mathf.Min(ratio, (center.z - size.z * 0.5f - oldPosition.z) / shift.z);
 			}
 			else
 			{
-				if (shift.x != 0.0f && position.x < center.x + size.x * 0.5f)
-					ratio = Mathf.Min((center.x + size.x * 0.5f - oldPosition.x) / (oldPosition.x + position.x));
-				if (shift.x != 0.0f && position.x > center.x - size.x * 0.5f)
-					ratio = Mathf.Min((center.x - size.x * 0.5f - oldPosition.x) / (oldPosition.x + position.x));
+				// The camera meets the box at the last face plane it crosses, so the largest ratio
+				// is kept.
+				ratio = 0.0f;
+				if (shift.x != 0.0f && oldPosition.x >= center.x + size.x * 0.5f && position.x < center.x + size.x * 0.5f)
+					ratio = Mathf.Max(ratio, (center.x + size.x * 0.5f - oldPosition.x) / shift.x);
+				if (shift.x != 0.0f && oldPosition.x <= center.x - size.x * 0.5f && position.x > center.x - size.x * 0.5f)
+					ratio = Mathf.Max(ratio, (center.x - size.x * 0.5f - oldPosition.x) / shift.x);
 				
-				if (shift.y != 0.0f && position.y < center.y + size.y * 0.5f)
-					ratio = Mathf.Min((center.y + size.y * 0.5f - oldPosition.y) / (oldPosition.y + position.y));
-				if (shift.y != 0.0f && position.y > center.y - size.y * 0.5f)
-					ratio = Mathf.Min((center.y - size.y * 0.5f - oldPosition.y) / (oldPosition.y + position.y));
+				if (shift.y != 0.0f && oldPosition.y >= center.y + size.y * 0.5f && position.y < center.y + size.y * 0.5f)
+					ratio = Mathf.Max(ratio, (center.y + size.y * 0.5f - oldPosition.y) / shift.y);
+				if (shift.y != 0.0f && oldPosition.y <= center.y - size.y * 0.5f && position.y > center.y - size.y * 0.5f)
+					ratio = Mathf.Max(ratio, (center.y - size.y * 0.5f - oldPosition.y) / shift.y);
 				
-				if (shift.z != 0.0f && position.z < center.z + size.z * 0.5f)
-					ratio = Mathf.Min((center.z + size.z * 0.5f - oldPosition.z) / (oldPosition.z + position.z));
-				if (shift.z != 0.0f && position.z > center.z - size.z * 0.5f)
-					ratio = Mathf.Min((center.z - size.z * 0.5f - oldPosition.z) / (oldPosition.z + position.z));
+				if (shift.z != 0.0f && oldPosition.z >= center.z + size.z * 0.5f && position.z < center.z + size.z * 0.5f)
+					ratio = Mathf.Max(ratio, (center.z + size.z * 0.5f - oldPosition.z) / shift.z);
+				if (shift.z != 0.0f && oldPosition.z <= center.z - size.z * 0.5f && position.z > center.z - size.z * 0.5f)
+					ratio = Mathf.Max(ratio, (center.z - size.z * 0.5f - oldPosition.z) / shift.z);
 			}
 			// The shift is scaled by the ratio, so the move keeps its direction but gets shorter.
 			position = oldPosition + shift * ratio;
