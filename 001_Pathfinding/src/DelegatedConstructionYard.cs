@@ -184,9 +184,9 @@ public class DelegatedConstructionYard : Structure, IConstructionYard
     /// <returns></returns>
     public ICharacter[] GetRegisteringCharacters(bool excludeEngaged)
     {
-        // The array size assumes every engaged pair is also a registered pair. Example: 3
-        // registered and 1 engaged gives an array of 2.
-        ICharacter[] characters = new ICharacter[excludeEngaged ? RegisteringCharacters.Count - engagedCells.Count : RegisteringCharacters.Count];
+        // The array is sized for every registrant and, when excluding engaged ones, trimmed to
+        // the entries that pass the filter.
+        ICharacter[] characters = new ICharacter[RegisteringCharacters.Count];
         if (excludeEngaged)
         {
             int index = 0;
@@ -202,6 +202,8 @@ public class DelegatedConstructionYard : Structure, IConstructionYard
                     index++;
                 }
             }
+
+            Array.Resize(ref characters, index);
         }
         else
         {
