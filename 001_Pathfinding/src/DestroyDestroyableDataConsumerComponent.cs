@@ -8,6 +8,8 @@ public class DestroyDestroyableDataConsumerComponent : IDataConsumerComponent {
 
     public float delay;
 
+    private float remaining;
+
     private IDestroyable Destroyable {
         get;
         set;
@@ -24,6 +26,7 @@ public class DestroyDestroyableDataConsumerComponent : IDataConsumerComponent {
         
         // Returns true only when the object was destroyed right away; a delayed destroy returns
         // false.
+        remaining = delay;
         if (delay <= 0f) {
             return DestroyObject();
         }
@@ -33,8 +36,8 @@ public class DestroyDestroyableDataConsumerComponent : IDataConsumerComponent {
     private void FixedUpdate() {
         if (Destroyable != null) {
             // The countdown uses fixed steps and only runs while a target is held.
-            delay -= Time.fixedDeltaTime;
-            if (delay <= 0f) {
+            remaining -= Time.fixedDeltaTime;
+            if (remaining <= 0f) {
                 DestroyObject();
             }
         }
