@@ -41,13 +41,15 @@ public class DialogBoxManagerComponent : MonoBehaviour, IDialogBoxManager
     private void DialogBox_YesClicked(object sender, EventArgs args)
     {
         // The receiver is cleared after a click, so each Show delivers at most one result.
-        if (this.CurrentReceiver != null) this.CurrentReceiver(DialogBoxButtons.Yes);
+        var receiver = this.CurrentReceiver;
         this.CurrentReceiver = null;
+        if (receiver != null) receiver(DialogBoxButtons.Yes);
     }
 
     private void DialogBox_NoClicked(object sender, EventArgs args)
     {
-        if (this.CurrentReceiver != null) this.CurrentReceiver(DialogBoxButtons.No);
+        var receiver = this.CurrentReceiver;
         this.CurrentReceiver = null;
+        if (receiver != null) receiver(DialogBoxButtons.No);
     }
 }
