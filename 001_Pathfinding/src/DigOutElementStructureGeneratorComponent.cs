@@ -127,7 +127,7 @@ public class DigOutElementStructureGeneratorComponent : ControlableConstructionY
 			}
 		}
 
-		if(!Completed)
+		if(!Completed || elementToDig.position != highPosition.position)
 		{
 			UpdateDigging();
 		}
