@@ -1260,9 +1260,12 @@ public class DragonComponent : BaseDestroyableMonoBehaviour, IHealth, IStamina
 
             // Demolish runs once, at the set point of the animation, and is skipped if the
             // structure was already destroyed meanwhile.
-            if ((TargetedStructure != null) && (DestroyStructureAnimState.normalizedTime >= destroyStructureInAnimationPosition) && (TargetedStructure != null) && !TargetedStructure.IsDestroyed)
+            if ((TargetedStructure != null) && (DestroyStructureAnimState.normalizedTime >= destroyStructureInAnimationPosition))
             {
-                TargetedStructure.Demolish();
+                if (!TargetedStructure.IsDestroyed)
+                {
+                    TargetedStructure.Demolish();
+                }
                 TargetedStructure = null;
             }
 
