@@ -578,7 +578,10 @@ public class EvilWormComponent : BaseDestroyableMonoBehaviour, IHealth
 		CurrentTime += dTime;
 		// The idle duration follows the curve over total lifetime; with the default curve it
 		// shrinks from 60 s at time 0 to 10 s at 300 s, then scales by difficulty.
-		IdleInterval.IntervalValue = idleDuration.Evaluate(CurrentTime) * CurrentDifficultyLevelData.idleDurationRatio;
+		if (!idleTimeOverridden)
+		{
+			IdleInterval.IntervalValue = idleDuration.Evaluate(CurrentTime) * CurrentDifficultyLevelData.idleDurationRatio;
+		}
 
 		float totalSlowValue = 0f;
 		int numSlowEffects = 0;
@@ -718,6 +721,7 @@ public class EvilWormComponent : BaseDestroyableMonoBehaviour, IHealth
 		if (IdlingInterrupted || IdleInterval.Update(dTime) > 0)
 		{
 			IdlingInterrupted = false;
+			idleTimeOverridden = false;
 			CurrentState = EvilEarthwormState.HidingIntoHole;
 			// Each new excursion from the cave starts with a fresh count of prevented attacks.
 			CurrentPreventedAttacksAfterIdling = 0;
@@ -1080,9 +1084,11 @@ public class EvilWormComponent : BaseDestroyableMonoBehaviour, IHealth
 		return charactersWithinRange[Random.Range(0, charactersWithinRange.Count)];
 	}
 
+	bool idleTimeOverridden = false;
 	public void SetIdleTime(float idleTime)
 	{
 		IdleInterval.IntervalValue = idleTime;
+		idleTimeOverridden = true;
 	}
 
 	protected override void OnDestroyInDestroyable()
