@@ -112,6 +112,7 @@ public class FatBigStatueComponent : MonoBehaviour
 			StructureOrientation structureOrientation = Structure.StructureOrientation;
 			
 			Structure.Destroy();
+			Structure = null;
 			
 			PlaceNewStructure(cell, structureOrientation);
 		}
