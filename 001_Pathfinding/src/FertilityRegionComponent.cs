@@ -42,6 +42,10 @@ public class FertilityRegionComponent : MonoBehaviour {
 		return false;
 	}
 
+	private void OnDestroy () {
+		Messenger.RemoveListener<StructureAddedMessage>(MessangerMessage.StructureAdded, Messanger_StructureAdded);
+	}
+
 	private void Messanger_StructureAdded (StructureAddedMessage message)
 	{
 		FruitPlantComponent fruitPlant = ObjectUtils.FindComponentDown<FruitPlantComponent>(message.Structure.GameObject.transform);
