@@ -64,6 +64,9 @@ public class FireComponent : MonoBehaviour, IGrowthSpellTarget {
             foreach(var particleEffect in allParticleEffects) {
                 particleEffect.enableEmission = false;
             }
+            fireTrigger.TriggerEnter -= FireTrigger_TriggerEnter;
+            fireTrigger.TriggerExit -= FireTrigger_TriggerExit;
+            enabled = false;
         }
     }
 
