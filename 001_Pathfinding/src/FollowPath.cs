@@ -253,7 +253,7 @@ public class FollowPath
 			}
 		}
 
-		return startIndex;
+		return vects.Length - 1;
 	}
 
 	float timeToRepath;
