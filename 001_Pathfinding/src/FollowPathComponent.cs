@@ -37,6 +37,7 @@ public class FollowPathComponent : MonoBehaviour {
 
     public void Start () {
         tr = transform;
+        seeker = GetComponent<Seeker>();
         // Random.value is in [0,1], so first searches are spread over one repathRate and agents
         // don't all search on the same frame.
         StartCoroutine (FirstRepath(Random.value*repathRate));
