@@ -143,6 +143,8 @@ public class FruitPlantComponent : BaseDestroyableMonoBehaviour, IBurnSpellTarge
 
 		if (soundSource == null)
 			SoundSourcePosition = new Vector3Transform(ModelObjectTransform);
+		else
+			SoundSourcePosition = new Vector3Transform(soundSource);
 
 		AnimationUtils.AddAnimationClipWhenDifferent(ModelObjectAnimation, growth);
 		growthAnim											= ModelObjectAnimation[growth.name];
@@ -583,7 +585,7 @@ public class FruitPlantComponent : BaseDestroyableMonoBehaviour, IBurnSpellTarge
 		{
 			Explode();
 		}
-		else
+		else if(releaseAnim != null)
 		{
 			// Reached whenever a release clip exists, waiting for it to be fully blended and far
 			// enough along.
