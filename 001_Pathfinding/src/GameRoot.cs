@@ -418,7 +418,10 @@ public class GameRoot
     {
         // The pre-pause scale is kept so a slowed or sped-up game resumes at that same speed
         // rather than at 1.
-        preservedTimeScale = Time.timeScale;
+        if ( !IsGamePaused )
+        {
+            preservedTimeScale = Time.timeScale;
+        }
         Time.timeScale = 0;
 
         // SoundManager can still be null if this is called while the constructor is running, hence
