@@ -65,6 +65,11 @@ public class GateStructureGeneratorComponent : StructureGeneratorComponent
 		ForceGateState(isInitialyOpen);
 	}
 	
+	private void OnDestroy()
+	{
+		Messenger.RemoveListener<NamedConditionMessage>(MessangerMessage.NamedConditionCompleted, Messenger_NamedConditionCompleted);
+	}
+	
 	private void Messenger_NamedConditionCompleted(NamedConditionMessage message)
 	{
 		// Both checks run; if both names match, the gate opens and then closes.
