@@ -58,7 +58,7 @@ public class GemToMine : DelegatedConstructionYard
 
         List<Cell> spotCells = new List<Cell>();
         List<Quaternion> spotCellsOrientation = new List<Quaternion>();
-        foreach (SpotData spot in MiningSpotsData)
+        foreach (SpotData spot in MiningSpotsData ?? new SpotData[0])
         {
             Cell spotCell;
             // Spots outside the grid and spots that fall on a cell already used are skipped. The
@@ -207,7 +207,8 @@ public class GemToMine : DelegatedConstructionYard
     /// </summary>
     private CellsGraphs OnGetConstructionCells()
     {
-        return MiningCellsGraphs;
+        // Without spot data the cells around the placement mask are used, as in OnHasFreeCells.
+        return MiningSpotsData != null ? MiningCellsGraphs : CellsAroundPlacementMaskGraph;
     }
     #endregion
 
