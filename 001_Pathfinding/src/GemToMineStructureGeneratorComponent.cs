@@ -276,7 +276,10 @@ public class GemToMineStructureGeneratorComponent : StructureGeneratorComponent
 		{
 			outerShell.SetActive(true);
 			
-			GemToMine.CanBeMined.Value = false;
+			if (GemToMine != null)
+			{
+				GemToMine.CanBeMined.Value = false;
+			}
 		}
 
 		// Change outer shell alpha
