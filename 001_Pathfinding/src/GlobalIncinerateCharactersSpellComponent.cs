@@ -89,14 +89,15 @@ public class GlobalIncinerateCharactersSpellComponent : BaseSpellComponent
 				continue;
 			}
 
-			// A character lost before its effect spawned is dropped. Once the effect exists, the
-			// entry stays until the rule above removes it.
+			// A character lost before its effect spawned is dropped. Once the effect exists, its burn
+			// is given up and the entry stays until the rule above removes it.
 			if(IncineratedCharactersDataList[i].Character.IsDestroyed || !IncineratedCharactersDataList[i].Character.Enabled)
 			{
 				if (!IncineratedCharactersDataList [i].EffectSpawned) {
 					IncineratedCharactersDataList.RemoveAt (i);
 					continue;
 				}
+				IncineratedCharactersDataList [i].Incinerated = true;
 			}
 
 			// Moves the effect with the character every frame.
