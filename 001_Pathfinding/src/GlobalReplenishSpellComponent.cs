@@ -83,14 +83,15 @@ public class GlobalReplenishSpellComponent : BaseSpellComponent
 				continue;
 			}
 
-			// A character lost before its effect spawned is dropped. Once the effect exists, the
-			// entry stays until the rule above removes it.
+			// A character lost before its effect spawned is dropped. Once the effect exists, its heal
+			// is given up and the entry stays until the rule above removes it.
 			if(ReplenishedCharactersDataList[i].Character.IsDestroyed || !ReplenishedCharactersDataList[i].Character.Enabled)
 			{
 				if (!ReplenishedCharactersDataList [i].EffectSpawned) {
 					ReplenishedCharactersDataList.RemoveAt (i);
 					continue;
 				}
+				ReplenishedCharactersDataList [i].Replenished = true;
 			}
 
 			if(!ReplenishedCharactersDataList [i].Character.IsDestroyed && ReplenishedCharactersDataList [i].Effect != null) {
