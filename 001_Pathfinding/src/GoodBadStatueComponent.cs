@@ -572,6 +572,13 @@ public class GoodBadStatueComponent : BaseDestroyableMonoBehaviour, IWorkTarget
     {
         base.OnDestroyInDestroyable();
 
+        for (int i = PrayingCharacters.Count - 1; i >= 0; i--)
+        {
+            ICharacter character = PrayingCharacters[i];
+            if (character != null)
+                PrayingCharacters.Remove(character);
+        }
+
         GameObject.Destroy(this.gameObject);
     }
 
