@@ -79,6 +79,7 @@ public class HouseStructureGeneratorComponent : StructureGeneratorComponent
 		roomStateAnims = new AnimationState[roomStates.Length];
 		for (int i = 0; i < roomStates.Length; i++)
 		{
+			AnimationUtils.AddAnimationClipWhenDifferentOrMissing(animationObject, roomStates[i]);
 			roomStateAnims[i] = animationObject[roomStates[i].name];
 			roomStateAnims[i].blendMode = AnimationBlendMode.Additive;
 			roomStateAnims[i].wrapMode = WrapMode.PingPong;
@@ -155,6 +156,8 @@ public class HouseStructureGeneratorComponent : StructureGeneratorComponent
 
 		roomStateAnims[args.RoomIndex].normalizedTime = Mathf.Clamp01(roomStateAnims[args.RoomIndex].normalizedTime);
 		roomStateAnims[args.RoomIndex].normalizedSpeed = -3;
+
+		ClearSittingSocket(args.RoomIndex);
 	}
 
 	void FixedUpdate()
