@@ -187,7 +187,7 @@ public class PolylineInterpolatedVector3 : IInterpolatedVector3
 			// When all vertices coincide, Length is 0, l / Length is NaN and never >= k, so the
 			// loop falls through to the l == 0 check.
 			float offset = l / Length;
-			if(offset >= k)
+			if(offset >= k && SegmentsLengths[i] > 0f)
 			{
 				// Fraction within segment i. Example: segments 2 and 2 with k = 0.75 stop at l =
 				// 4, giving 1 − (4 − 3)/2 = 0.5, the middle of the second segment. A k below 0
