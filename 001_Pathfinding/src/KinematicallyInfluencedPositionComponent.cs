@@ -16,6 +16,8 @@ public class KinematicallyInfluencedPositionComponent : MonoBehaviour
 
 	private float cumulatedTime = 0f;
 
+	private Vector3 appliedOffset = Vector3.zero;
+
 	private void Awake()
 	{
 		Transform = transform;
@@ -32,10 +34,12 @@ public class KinematicallyInfluencedPositionComponent : MonoBehaviour
 
 		cumulatedTime += Time.deltaTime;
 
-		// Full displacement since Awake, added to the position every frame, so movement
-		// accumulates on top of it rather than following the formula exactly.
+		// Full displacement since Awake; only the change since the last frame is applied,
+		// so movement follows the formula exactly.
 		Vector3 shift = ResultedInitialVelocity * cumulatedTime + acceleration * 0.5f * cumulatedTime * cumulatedTime;
 
-		Transform.position += shift + positionShift;
+		Vector3 offset = shift + positionShift;
+		Transform.position += offset - appliedOffset;
+		appliedOffset = offset;
 	}
 }
