@@ -59,11 +59,14 @@ internal class LeakDetector
 		var type = root.GetType();
 
 		// The identity hash is used so an overridden GetHashCode is ignored. Distinct objects
-		// sharing a hash code are merged into one entry.
+		// sharing a hash code are stored under the next free key.
 		var hashCode = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(root);
 
 		ObjectInfo info;
-		if(uniqueObjects.TryGetValue(hashCode, out info))
+		while(uniqueObjects.TryGetValue(hashCode, out info) && !object.ReferenceEquals(info.Object, root))
+			hashCode = unchecked(hashCode + 1);
+
+		if(info != null)
 		{
 			info.IncreasReferencesCount();
 
