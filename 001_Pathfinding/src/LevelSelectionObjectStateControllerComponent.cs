@@ -35,6 +35,10 @@ public class LevelSelectionObjectStateControllerComponent : MonoBehaviour {
 		UpdateVisibility();
 	}
 
+	private void OnDestroy() {
+		GameRoot.Instance.LevelsStatusesManager.LevelsStatusesChanged -= LevelsStatusesManager_LevelsStatusesChanged;
+	}
+
 	#endregion
 
 	#region MyMethods
