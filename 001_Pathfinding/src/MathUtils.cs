@@ -832,7 +832,7 @@ public static class MathUtils
 			// окружностей, вторая сторона – расстоянию между центрами окружностей,
 			// а гипотенуза относится к внешним (от меньшей окружности) или к
 			// внутренним (между окружностями) касательным."
-			float sqrt = Mathf.Sqrt(sqrDist12 + (radius2-radius1)*(radius2-radius1));
+			float sqrt = Mathf.Sqrt(sqrDist12 - (radius2-radius1)*(radius2-radius1));
 			
 			float k = sqrt / radiusDiff21 ;
 			
