@@ -34,10 +34,10 @@ public class Navigator
     }
 
     /// <summary>
-    /// Clears movement when the value changes to false.
+    /// Clears movement when the value changes to true.
     /// </summary>
     private void IsStopped_ValueChanged( object sender, ValueChangedEventArgs<bool> args ) {
-        if( !args.Value ) {
+        if( args.Value ) {
             this.MovementAI.StopMovement();            
             this.followPathState = null;
             this.isStraightPathSet = false;
