@@ -71,9 +71,9 @@ public class NavigatorTMP
     /// <param name="args"></param>
     void IsStopped_ValueChanged(object sender, ValueChangedEventArgs<bool> args)
     {
-        // Runs when IsStopped turns false: movement is halted and both modes are cleared, so the
+        // Runs when IsStopped turns true: movement is halted and both modes are cleared, so the
         // next Update chooses straight walk or path from scratch.
-        if (args.Value == false)
+        if (args.Value == true)
         {
             this.MovementAI.StopMovement();
             followPathState = null;
