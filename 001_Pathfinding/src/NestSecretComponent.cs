@@ -104,7 +104,9 @@ public class NestSecretComponent : MonoBehaviour {
 
         foreach(var spawnedTarget in SpawnedTargets) {
 
-            spawnedTarget.gameObject.Destroy();
+            if(spawnedTarget != null) {
+                spawnedTarget.gameObject.Destroy();
+            }
         }
     }
 }
