@@ -110,9 +110,11 @@ public class OnCharacterStatusGoToComponent : MonoBehaviour {
         }
 
         if(message.Value) {
-            ObservedCharacters.Add(message.Character, new ObservedCharacterData(message.Character, CalculateTimeToActivate()));
+            if(ObservedCharacters.ContainsKey(message.Character) == false) {
+                ObservedCharacters.Add(message.Character, new ObservedCharacterData(message.Character, CalculateTimeToActivate()));
+            }
         }
-        else {
+        else if((onWounded && !message.Character.CharacterModel.IsHealthy) == false) {
             ObservedCharacters.Remove(message.Character);
         }
     }
@@ -124,9 +126,11 @@ public class OnCharacterStatusGoToComponent : MonoBehaviour {
         }
 
         if(message.Value == false) {
-            ObservedCharacters.Add(message.Character, new ObservedCharacterData(message.Character, CalculateTimeToActivate()));
+            if(ObservedCharacters.ContainsKey(message.Character) == false) {
+                ObservedCharacters.Add(message.Character, new ObservedCharacterData(message.Character, CalculateTimeToActivate()));
+            }
         }
-        else {
+        else if((onExhausted && message.Character.CharacterModel.IsExhausted) == false) {
             ObservedCharacters.Remove(message.Character);
         }
     }
