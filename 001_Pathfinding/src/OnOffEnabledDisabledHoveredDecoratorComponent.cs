@@ -69,8 +69,8 @@ public class OnOffEnabledDisabledHoveredDecoratorComponent : MonoBehaviour
             return;
         }
 
-        // This reads OnOffBinding even when Start found no binding, so the object needs one.
-        var isOn = OnOffBinding.IsOn;
+        // When Start found no binding, the off variant is used.
+        var isOn = OnOffBinding != null && OnOffBinding.IsOn;
         var isEnabled = Control.Enabled;
         var isHovered = Control.IsHovered;
 
