@@ -86,16 +86,16 @@ public class OnOffProgressingEnabledDisabledHoveredDecoratorComponent : MonoBeha
             return;
         }
 
-        var isOn = OnOffBinding.IsOn;
-        // Both bindings are read without null checks, so this component needs an on/off binding
-        // and a progress binding.
-        var progress = ProgressBinding.Progress;
+        // Without an on/off binding the off variant is used, and without a progress binding the
+        // progress counts as finished.
+        var isOn = OnOffBinding != null && OnOffBinding.IsOn;
+        var progress = ProgressBinding != null ? ProgressBinding.Progress : 1;
         var isEnabled = Control.Enabled;
         var isHovered = Control.IsHovered;
 
-        // Progress outside 0 to 1 means nothing is in progress, and the normal state logic
-        // applies.
-        if (progress >= 0 && progress <= 1)
+        // Progress outside 0 to 1, or exactly 1, means nothing is in progress, and the normal
+        // state logic applies.
+        if (progress >= 0 && progress < 1)
         {
             Material material;
 
@@ -108,16 +108,14 @@ public class OnOffProgressingEnabledDisabledHoveredDecoratorComponent : MonoBeha
                 material = onProgressingMaterials.GetMaterial(isOn);
             }
 
+            renderer.sharedMaterial = material;
+
             if (ProgressBinding != null)
             {
-                // This writes the shader property on a shared material asset, which affects every
-                // object that uses it.
-                material.SetFloat(progressPropertyName, ProgressBinding.Progress);
+                // Reading renderer.material gives this renderer its own copy, so the shared asset
+                // is untouched.
+                renderer.material.SetFloat(progressPropertyName, ProgressBinding.Progress);
             }
-
-            // Assigning renderer.material gives this renderer its own copy, while the other
-            // branches assign shared materials.
-            renderer.material = material;
 
             return;
         }
