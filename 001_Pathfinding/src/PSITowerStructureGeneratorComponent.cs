@@ -426,6 +426,10 @@ public class PSITowerStructureGeneratorComponent : StructureGeneratorComponent<P
         }
         private void SetEffectEmmision(float value)
         {
+            if (this.PSIGenerationEffect == null)
+            {
+                return;
+            }
             ParticleSystem pSys = ObjectUtils.FindComponentDown<ParticleSystem>(this.PSIGenerationEffect.transform);
             if (pSys != null)
             {
