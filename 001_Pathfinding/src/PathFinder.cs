@@ -281,7 +281,7 @@ public class PathFinder
 
             // Each modifier gets the previous one's output converted to the input it needs; the
             // first one starts from ModifierData.All.
-            ModifierData converted = ModifierConverter.Convert(path, prevMods, mod.output);
+            ModifierData converted = ModifierConverter.Convert(path, prevMods, mod.input);
 
             if (converted == ModifierData.None)
             {
