@@ -139,6 +139,11 @@ public class PathFindersCollection<T>
                 this.DestinationPoints.RemoveAt(i);
             }
         }
+
+        if (this.isReadyCheck())
+        {
+            this.isReady.SetByPassReadOnly(true);
+        }
     }
 
     /// <summary>
