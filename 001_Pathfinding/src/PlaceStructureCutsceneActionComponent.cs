@@ -39,9 +39,9 @@ public class PlaceStructureCutsceneActionComponent : ICutsceneActionComponent
     {
         base.OnCleanUp();
 
-        // The structure is destroyed on cleanup whether or not destroyOnCleanUp is set; a
+        // The structure is destroyed on cleanup only when destroyOnCleanUp is set; a
         // structure destroyed in play is skipped.
-        if(Structure != null && !Structure.IsDestroyed)
+        if(destroyOnCleanUp && Structure != null && !Structure.IsDestroyed)
         {
             Structure.Destroy();
         }
