@@ -68,7 +68,6 @@ public class PlacingSpecificStructureOnSpecificPlaceOnlyCutsceneActionComponent 
             Controller.IsPaused = true;
         }
 
-        if (placementIndicatorPrefab != null)
         {
             StructurePrebuildDataProviderComponent structurePrebuildDataProvider =
                 ObjectUtils.SafeGetComponent<StructurePrebuildDataProviderComponent>(structure);
@@ -91,15 +90,18 @@ public class PlacingSpecificStructureOnSpecificPlaceOnlyCutsceneActionComponent 
             // whatever order the mask gives them in.
             Array.Sort(this.RealPlacementCellsSorted);
 
-            this.PlacementIndicators = new GameObject[this.RealPlacementCellsSorted.Length];
-
-            for(int i = 0; i < this.PlacementIndicators.Length; i++)
+            if (placementIndicatorPrefab != null)
             {
-                Vector3 placementIndicatorPosition;
+                this.PlacementIndicators = new GameObject[this.RealPlacementCellsSorted.Length];
 
-                GameRoot.Instance.TerrainGrid.GetCellCenterPoint(this.RealPlacementCellsSorted[i], out placementIndicatorPosition);
+                for(int i = 0; i < this.PlacementIndicators.Length; i++)
+                {
+                    Vector3 placementIndicatorPosition;
 
-                PlacementIndicators[i] = Instantiate(placementIndicatorPrefab, placementIndicatorPosition, Quaternion.identity) as GameObject;
+                    GameRoot.Instance.TerrainGrid.GetCellCenterPoint(this.RealPlacementCellsSorted[i], out placementIndicatorPosition);
+
+                    PlacementIndicators[i] = Instantiate(placementIndicatorPrefab, placementIndicatorPosition, Quaternion.identity) as GameObject;
+                }
             }
         }
 
@@ -172,7 +174,7 @@ public class PlacingSpecificStructureOnSpecificPlaceOnlyCutsceneActionComponent 
 
     /// <summary>
     /// Compares the footprint at the tested cell with the target footprint.
-    /// RealPlacementCellsSorted exists only when an indicator prefab was set.
+    /// RealPlacementCellsSorted is set in OnDoAction.
     /// </summary>
     private bool IsPlacingAreaCorrect(Cell testedCell, StructureOrientation structureOrientation)
     {
