@@ -154,7 +154,7 @@ public class PlaneCameraComponent : MonoBehaviour {
 			eulerAngles.y += Time.deltaTime * maxRotateSpeed * rotateSpeedRatio * rotationDeltaAccumulator;
 		
 		if( bWillSmoothDecraseSpeed )
-			eulerAngles.y += Time.deltaTime * maxRotateSpeed * rotateSpeedRatio * -rotationDeltaAccumulator;
+			eulerAngles.y += Time.deltaTime * maxRotateSpeed * rotateSpeedRatio * rotationDeltaAccumulator;
 		
 		//same as other direction
 		bWillSmoothIncreaseSpeed = false;
@@ -228,7 +228,7 @@ public class PlaneCameraComponent : MonoBehaviour {
 			eulerAngles.x += Time.deltaTime * maxPitchSpeed * pitchSpeedRatio * -this.pitchDeltaAccumulator;
 					
 		if( bWillSmoothDecraseSpeed )
-			eulerAngles.x += Time.deltaTime * maxPitchSpeed * pitchSpeedRatio * this.pitchDeltaAccumulator;
+			eulerAngles.x += Time.deltaTime * maxPitchSpeed * pitchSpeedRatio * -this.pitchDeltaAccumulator;
 		
 	
 		// Pitch is clamped to minPitch..maxPitch. Yaw (y) is left unclamped.
