@@ -93,21 +93,22 @@ public class ProgressingDisabledHoveredEnabledDecoratorComponent : MonoBehaviour
             return;
         }
 
-        // With no binding, progress defaults to 1, which falls inside 0 to 1, so the progress
-        // material is always shown.
+        // A progress of exactly 1 counts as finished, so with no binding (progress 1) the
+        // disabled, hovered and enabled states apply.
         var progress = ProgressBinding != null ? ProgressBinding.Progress : 1;
         var isEnabled = Control.Enabled;
         var isHovered = Control.IsHovered;
 
-        if (progress >= 0 && progress <= 1)
+        if (progress >= 0 && progress < 1)
         {
+            renderer.sharedMaterial = onProgressingMaterial;
+
             if (ProgressBinding != null)
             {
-                // The progress value goes into the shader property before the material is applied.
-                onProgressingMaterial.SetFloat(progressPropertyName, ProgressBinding.Progress);
+                // Reading renderer.material gives this renderer its own copy, so the shared asset
+                // is untouched.
+                renderer.material.SetFloat(progressPropertyName, ProgressBinding.Progress);
             }
-
-            renderer.material = onProgressingMaterial;
 
             return;
         }
