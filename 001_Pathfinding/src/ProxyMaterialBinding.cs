@@ -33,9 +33,8 @@ public class ProxyMaterialBinding : ProxyBinding<IMaterialBinding>, IMaterialBin
     {
         get
         {
-            // There is no null guard here, unlike the other proxies, so this must only be read
-            // while a binding is set.
-            return this.BindingObject.Material;
+            // Returns null while no binding is set.
+            return this.BindingObject != null ? this.BindingObject.Material : null;
         }
     }
 
@@ -67,7 +66,7 @@ public class ProxyMaterialBinding : ProxyBinding<IMaterialBinding>, IMaterialBin
         }
 
         // After base, Material reads from the new binding. Propagation reads it, so setting a null
-        // binding throws at that point.
+        // binding propagates a null material.
         base.OnSetBinding(newBinding);
         
         //Propagate initial values
