@@ -726,6 +726,7 @@ public class RaycastCameraComponent: MonoBehaviour
         RaycastHit[] raycastHits = Physics.SphereCastAll(raycastFrom,outerRadius,
             Vector3.down,raycastDistance,
             obstaclesLayers);
+        System.Array.Sort(raycastHits, (a, b) => a.distance.CompareTo(b.distance));
         bool hitWithoutRigidBodyFound = false;
         for(int i = 0; i < raycastHits.Length;i++)
         {
