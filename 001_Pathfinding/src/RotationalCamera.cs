@@ -188,7 +188,7 @@ public class RotationalCamera: MonoBehaviour
 			dstAngles.y += Time.deltaTime * maxRotateSpeed * rotateSpeedRatio * (rotationDeltaAccumulator);
 		}
 		if (needTurnLeft) {
-			dstAngles.y += Time.deltaTime * maxRotateSpeed * rotateSpeedRatio * (-rotationDeltaAccumulator);
+			dstAngles.y += Time.deltaTime * maxRotateSpeed * rotateSpeedRatio * (rotationDeltaAccumulator);
 		}
 		
 		bool needTurnUp = false;
@@ -253,7 +253,7 @@ public class RotationalCamera: MonoBehaviour
 			dstAngles.x += Time.deltaTime * maxPitchSpeed * pitchSpeedRatio * (-pitchDeltaAccumulator);
 		}
 		if (needTurndown) {
-			dstAngles.x += Time.deltaTime * maxPitchSpeed * pitchSpeedRatio * (pitchDeltaAccumulator);
+			dstAngles.x += Time.deltaTime * maxPitchSpeed * pitchSpeedRatio * (-pitchDeltaAccumulator);
 		}
 		
 		gameObject.transform.localEulerAngles = ClampRotation(dstAngles);
