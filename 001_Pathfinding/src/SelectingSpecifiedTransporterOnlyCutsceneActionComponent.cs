@@ -38,11 +38,11 @@ public class SelectingSpecifiedTransporterOnlyCutsceneActionComponent : ICutscen
 			throw new GameException("No structure to select at: " + selectionCell + " or structure is not a ISpaceport");
 		}
 		
-		// Controller is stored only in this branch. Cleanup returns early when Controller is null,
-		// so with waitUntilSelected false the input handlers and the indicator are never removed.
+		// Controller is stored on every run, so cleanup always removes the input handlers and the
+		// indicator. The cutscene is paused only when waitUntilSelected is set.
+		this.Controller = controller;
 		if (waitUntilSelected)
 		{
-			this.Controller = controller;
 			this.Controller.IsPaused = true;
 		}
 		
@@ -131,7 +131,10 @@ public class SelectingSpecifiedTransporterOnlyCutsceneActionComponent : ICutscen
 		
 		// Unpausing lets the cutscene move on to its next steps once the transporter has been
 		// selected.
-		this.Controller.IsPaused = false;
+		if (waitUntilSelected)
+		{
+			this.Controller.IsPaused = false;
+		}
 		this.Controller = null;
 		
 		if (this.SelectionIndicator != null)
