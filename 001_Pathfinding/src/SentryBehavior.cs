@@ -152,7 +152,7 @@ public class SentryBehavior : Behavior
         }
 
         // The web skill is tried independently of the normal attack on the same update.
-        if (WebSkillAI.WebSkillEnabled 
+        if (WebSkillAI != null && WebSkillAI.WebSkillEnabled 
             && WebSkillAI.IsWebSkillAttackTargetInDistance(AttackTarget) 
             && !WebSkillAI.IsWebSkillAttackTargetOccluded(AttackTarget)
             && WebSkillAI.IsWebSkillPointInAngle(AttackTarget.Position.Vector3)
