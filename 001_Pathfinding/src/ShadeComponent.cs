@@ -297,6 +297,7 @@ public class ShadeComponent : MonoBehaviour
 				if (!this.CapturedSoulsDestination.IsAvailable) {
 					this.CurrentAIState = AIState.Wander;
 					recoveringAI = null;
+					this.Character.Enabled = true;
 					
 					// Pending recovery is cleared so the same damage does not put the enemy
 					// straight back into recovering.
@@ -451,8 +452,8 @@ public class ShadeComponent : MonoBehaviour
 		var currentPosition = transform.position;
 		var destinationVect = destination - currentPosition;
 		// The point behind the start is a vector of length equal to the distance, pointing
-		// backward from the world origin.
-		catmullRomPoints[0] = -transform.forward * destinationVect.magnitude;
+		// backward from the current position.
+		catmullRomPoints[0] = currentPosition - transform.forward * destinationVect.magnitude;
 		catmullRomPoints[1] = currentPosition;
 		catmullRomPoints[2] = destination;
 		// Extending past the destination by the same vector gives the spline a straight exit
