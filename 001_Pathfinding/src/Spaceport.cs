@@ -432,7 +432,7 @@ public class Spaceport : Structure, ISpaceport
             ordersMenuModel.Add( new UpgradeButtonOrdersMenuItem( SpaceportMenuGUIModelNames.TransporterCapacityL3, TechnologyName.TransporterCapacityL3 ) );
         }
 
-        if( upgradesManager.TransporterCapacityL3.IsUpgraded == true )
+        if( upgradesManager.TransporterCapacityL3.IsUpgraded == true & upgradesManager.TransporterCapacityL4.IsUpgraded == false )
         {
             ordersMenuModel.Add( new UpgradeButtonOrdersMenuItem( SpaceportMenuGUIModelNames.TransporterCapacityL4, TechnologyName.TransporterCapacityL4 ) );
         }
@@ -443,7 +443,7 @@ public class Spaceport : Structure, ISpaceport
             ordersMenuModel.Add( new UpgradeButtonOrdersMenuItem( SpaceportMenuGUIModelNames.TransporterSpeedL2, TechnologyName.TransporterSpeedL2 ) );
         }
         
-        if( upgradesManager.TransporterSpeedL2.IsUpgraded == true )
+        if( upgradesManager.TransporterSpeedL2.IsUpgraded == true & upgradesManager.TransporterSpeedL3.IsUpgraded == false )
         {
             ordersMenuModel.Add( new UpgradeButtonOrdersMenuItem( SpaceportMenuGUIModelNames.TransporterSpeedL3, TechnologyName.TransporterSpeedL3 ) );
         }
