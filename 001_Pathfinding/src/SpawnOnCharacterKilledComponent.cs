@@ -36,8 +36,13 @@ public class SpawnOnCharacterKilledComponent : MonoBehaviour
             throw new GameException("specifiedTransform has to be set when using TransformMode.Specified");
         }
 
-        // Nothing in this class removes this listener.
+        // This listener is removed in OnDestroy.
         Messenger.AddListener<CharacterDiesMessage>(MessangerMessage.CharacterDies, CharacterDies);
+    }
+
+    private void OnDestroy()
+    {
+        Messenger.RemoveListener<CharacterDiesMessage>(MessangerMessage.CharacterDies, CharacterDies);
     }
 
     #endregion
