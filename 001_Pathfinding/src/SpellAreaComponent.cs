@@ -71,6 +71,16 @@ public class SpellAreaComponent : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        Messenger.RemoveListener<PointChangedMessage>(MessangerMessage.TerrainPointChanged, TerrainPointChanged);
+        Messenger.RemoveListener<SetStateMessage<bool>>(MessangerMessage.SpellCastingAreaSetState, SpellCastingState);
+        Messenger.RemoveListener<SetValueMessage<float>>(MessangerMessage.SpellCastingAreaSetRange, SpellCastingRange);
+        Messenger.RemoveListener<SetValueMessage<bool>>(MessangerMessage.SpellCastingAreaSetValidity, SpellCastingValidity);
+        Messenger.RemoveListener<SetValueMessage<float>>(MessangerMessage.SpellCastingAreaSetProgress, SpellCastingProgress);
+        Messenger.RemoveListener<SetValueMessage<bool>>(MessangerMessage.SpellCastingAreaSetIsManaSufficient, SpellCastingIsManaSufficient);
+    }
+
 
     void TerrainPointChanged(PointChangedMessage message)
     {
@@ -85,7 +95,7 @@ public class SpellAreaComponent : MonoBehaviour
 
         // If new message comes and SpellCastingAreaComponent is already on screen
         // we should update its position (etc.) as well
-        if (isVisible)
+        if (isVisible || gameObject.activeSelf)
         {
             Refresh();
         }
