@@ -69,7 +69,7 @@ public static class StructureUtils
 			int angle = ( int )rotation.eulerAngles.y;
 			angle = ( int )MathUtils.AngleNormalized( angle );
 			angle += 45;
-			return ( StructureOrientation )( angle / 90 );
+			return ( StructureOrientation )( ( angle / 90 ) % 4 );
 		}
 
 	#endregion
