@@ -45,9 +45,9 @@ public class TechLab : Structure, ITechLab
 		// Subscribe before setting the initial visibility so a change that comes later is not
 		// missed.
 		EnergyStorage.ElectricityPresence.IsPresentChanged += EnergyIsPresent_ValueChanged;
-		// Initial visibility comes straight from the presence flag, while later changes call Show
-		// when power is absent and Hide when it is present.
-		ElectricityNotification.SetVisibility( EnergyStorage.ElectricityPresence.IsPresent );
+		// Initial visibility is the inverse of the presence flag, matching later changes that call
+		// Show when power is absent and Hide when it is present.
+		ElectricityNotification.SetVisibility( !EnergyStorage.ElectricityPresence.IsPresent );
 	}
 
 
