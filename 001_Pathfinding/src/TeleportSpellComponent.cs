@@ -97,10 +97,16 @@ public class TeleportSpellComponent : RangedSpellComponent
         foreach (var teleportData in charactersToTeleport)
         {
             var character = teleportData.Character;
-            // Destroyed or disabled characters keep their TeleportData and stay immobilized; only
-            // teleported ones are released.
-            if (character.IsDestroyed || !character.Enabled)
+            // Destroyed characters keep their TeleportData; disabled ones are released without
+            // being teleported.
+            if (character.IsDestroyed)
             {
+                continue;
+            }
+            if (!character.Enabled)
+            {
+                teleportData.Mobilize();
+                character.RemoveAssociatedData(typeof(TeleportData));
                 continue;
             }
 
