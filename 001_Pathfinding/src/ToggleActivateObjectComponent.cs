@@ -24,10 +24,9 @@ public class ToggleActivateObjectComponent : MonoBehaviour {
 
     //根据标记切换激活/非激活状态
     private void UpdateToggleState() {
-        // onFalseObjects is indexed by onTrueObjects' length, so it must be at least as long or it
-        // throws. Entries past that length are never toggled.
-        for (int i = 0; i < onTrueObjects.Length;i++ ) {
-            if (onTrueObjects[i] != null) {
+        // Both groups are walked up to the longer length; each index is toggled only where that group has an entry.
+        for (int i = 0; i < Mathf.Max(onTrueObjects.Length, onFalseObjects.Length);i++ ) {
+            if (i < onTrueObjects.Length && onTrueObjects[i] != null) {
                 onTrueObjects[i].SetActive(toggleState);
                 var camera = ObjectUtils.FindComponentDown<Camera>(onTrueObjects[i].transform);
                 // 处理该物体下的相机
@@ -47,7 +46,7 @@ public class ToggleActivateObjectComponent : MonoBehaviour {
             }
             // This runs after the true object of the same index, so with equal counts the false
             // side's camera can overwrite the main camera just set.
-            if (onFalseObjects[i] != null) {
+            if (i < onFalseObjects.Length && onFalseObjects[i] != null) {
                 onFalseObjects[i].SetActive(!toggleState);
                 var camera = ObjectUtils.FindComponentDown<Camera>(onFalseObjects[i].transform);
                 // 处理该物体下的相机
