@@ -223,8 +223,8 @@ public class ToolTipComponent : IToolTipComponent
 
         technologyName = toolTipData.TechnologyName;
 
-        // Conditions are appended, not replaced, so each call adds this data's conditions to those
-        // kept from earlier calls.
+        // Conditions are replaced, so each call keeps only this data's conditions.
+        AdditionalConditions.Clear();
         AdditionalConditions.AddRange(toolTipData.AdditionalConditions);
 
         // Drop the old subscriptions before adding new ones so no condition raises UpdateToolTip
