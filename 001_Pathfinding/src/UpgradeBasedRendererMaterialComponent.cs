@@ -54,6 +54,19 @@ public class UpgradeBasedRendererMaterialComponent : MonoBehaviour
         UpdateTarget();
     }
 
+    private void OnDestroy()
+    {
+        if (Upgrades == null)
+        {
+            return;
+        }
+
+        foreach (var upgrade in Upgrades)
+        {
+            upgrade.IsUpgradedChanged -= Upgrade_IsUpgradedChanged;
+        }
+    }
+
     #endregion
 
     private void Upgrade_IsUpgradedChanged(object sender, ValueChangedEventArgs<bool> args)
