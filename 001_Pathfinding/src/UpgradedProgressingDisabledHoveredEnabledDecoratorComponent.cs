@@ -122,14 +122,16 @@ public class UpgradedProgressingDisabledHoveredEnabledDecoratorComponent : MonoB
             return;
         }
 
-        // A progress of exactly 1.0 still counts as progressing, so with no progress binding
-        // (progress 1) this branch always wins over disabled, hovered and enabled.
-        if (progress >= 0.0f && progress <= 1.0f)
+        // A progress of exactly 1.0 counts as finished, so with no progress binding
+        // (progress 1) the disabled, hovered and enabled states apply.
+        if (progress >= 0.0f && progress < 1.0f)
         {
-            if(ProgressBinding != null)
-                onProgressingMaterial.SetFloat(progressPropertyName, ProgressBinding.Progress);
+             renderer.sharedMaterial = onProgressingMaterial;
 
-             renderer.material = onProgressingMaterial;
+            // Reading renderer.material gives this renderer its own copy, so the shared asset is
+            // untouched.
+            if(ProgressBinding != null)
+                renderer.material.SetFloat(progressPropertyName, ProgressBinding.Progress);
         }
 
         else if (!enabled)
