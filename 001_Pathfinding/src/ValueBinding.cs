@@ -21,9 +21,9 @@ public class ValueBinding<T> : IValueBinding<T>
 		}
 		set
 		{
-			// Calls Equals on the incoming value, so assigning null when T is a reference type
-			// throws here.
-			if(value.Equals(val))
+			// Compares with the default equality comparer, so assigning null when T is a reference type
+			// is handled here.
+			if(System.Collections.Generic.EqualityComparer<T>.Default.Equals(value, val))
 			{
 				return;
 			}
