@@ -96,7 +96,7 @@ public class WanderBehavior : Behavior
 
         // Smoothing turns at most 45 degrees per second, reaching the target in about one second.
         angle = Mathf.SmoothDampAngle(angle, targetAngle, ref angleChangeVelocity, angleChangeTime, maxAngleChangeSpeed, dTime);
-        float properAngle = targetAngle;
+        float properAngle = angle;
         
         // Walkability is probed every 0.3 s, or again 0.1 s after the probe changed the heading.
         timeLeftToUpdateProperDirectionAngle -= dTime;
