@@ -113,6 +113,7 @@ public class WavesOfCharactersControllerComponent : MonoBehaviour
             // A zero interval releases every remaining character at once, instead of counting
             // timer ticks.
             int charactersToSpawnCount = NextCharacterInterval.IntervalValue == 0 ? this.CharactersToSpawn.Length : NextCharacterInterval.Update(dTime);
+            charactersToSpawnCount = Math.Min(charactersToSpawnCount, this.CharactersToSpawn.Length - SpawnedCharactersCount);
 
             if (charactersToSpawnCount > 0)
             {
@@ -120,8 +121,7 @@ public class WavesOfCharactersControllerComponent : MonoBehaviour
 
                 for (int i = 0; i < charactersToSpawnCount; i++)
                 {
-                    // The number of characters taken here is not clamped to what remains, so
-                    // charactersToSpawnCount must never exceed the characters left in the wave.
+                    // charactersToSpawnCount is clamped above to the characters left in the wave.
                     charactersToSpawn.Add(CharactersToSpawn[SpawnedCharactersCount]);
                     SpawnedCharactersCount++;
                 }
@@ -317,10 +317,15 @@ public class WavesOfCharactersControllerComponent : MonoBehaviour
                 CurrentCharactersWaves.RemoveAt(i);
 
                 // Only the event raised in the wave's final frame is watched. WavesDropped
-                // increases once that drop event is destroyed, not when the wave is removed.
+                // increases once that drop event is destroyed; a wave that raised no event in
+                // that frame counts as dropped when it is removed.
                 if (lastGameEvent != null)
                 {
                     lastGameEvent.Destroyed += LastGameEventInWave_Destroyed;
+                }
+                else
+                {
+                    WavesDropped++;
                 }
             }
         }
