@@ -14,7 +14,7 @@ public class CameraFacing : MonoBehaviour
 	{
 		Transform = transform;
 		Camera = Camera.main;
-		CameraTransform = Camera.transform;
+		CameraTransform = Camera != null ? Camera.transform : null;
 		
 		// The handler is never unsubscribed, so the manager keeps a reference to this component
 		// after it is destroyed.
