@@ -34,7 +34,7 @@ public class OnOffAnimationBasedControlComponent : BaseGUIModelBasedControlCompo
 		
 		AnimationUtils.AddAnimationClipWhenDifferentOrMissing( animation, onAnim );
 		onAnimState = animation[onAnim.name];
-		onAnim.wrapMode = WrapMode.Once;
+		onAnimState.wrapMode = WrapMode.Once;
 		
 		AnimationUtils.AddAnimationClipWhenDifferentOrMissing( animation, offAnim );
 		offAnimState = animation[offAnim.name];
