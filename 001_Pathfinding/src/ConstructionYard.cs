@@ -273,9 +273,9 @@ public class ConstructionYard : Structure, IWorkTarget, IConstructionYard
 
     public ICharacter[] GetRegisteringCharacters(bool excludeEngaged)
     {
-        // The excluded size assumes every engaged pair also appears among the registrations;
-        // otherwise the array is too small or ends in nulls.
-        ICharacter[] characterArray = new ICharacter[(excludeEngaged ? (RegisteringCharacters.Count - engagedCells.Count) : RegisteringCharacters.Count)];
+        // The array is sized for every registrant and, when excluding engaged ones, trimmed to
+        // the entries that pass the filter.
+        ICharacter[] characterArray = new ICharacter[RegisteringCharacters.Count];
         if (excludeEngaged)
         {
             int i = 0;
@@ -289,6 +289,8 @@ public class ConstructionYard : Structure, IWorkTarget, IConstructionYard
                     ++i;
                 }
             }
+
+            Array.Resize(ref characterArray, i);
         }
         else
         {
