@@ -52,12 +52,14 @@ public class ObjectivesWindowManagerComponent : MonoBehaviour, IObjectivesWindow
 
     private void ObjectivesWindow_OkClicked(object sender, EventArgs args)
     {
-        if (this.CurrentReceiver != null)
-        {
-            this.CurrentReceiver();
-        }
-        // Cleared after the call so each Show gets at most one callback.
+        // Cleared before the call, so a second OK click without a new Show calls nothing and a
+        // receiver that calls Show again keeps its new receiver.
+        var receiver = this.CurrentReceiver;
         this.CurrentReceiver = null;
+        if (receiver != null)
+        {
+            receiver();
+        }
     }
 
     #endregion
