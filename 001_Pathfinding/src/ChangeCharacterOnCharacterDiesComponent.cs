@@ -42,6 +42,11 @@ public class ChangeCharacterOnCharacterDiesComponent : MonoBehaviour
         Messenger.AddListener<CharacterDiesMessage>(MessangerMessage.CharacterDies, CharacterDies);
     }
 
+    private void OnDestroy()
+    {
+        Messenger.RemoveListener<CharacterDiesMessage>(MessangerMessage.CharacterDies, CharacterDies);
+    }
+
     /// <summary>
     /// Characters the dies.
     /// </summary>
