@@ -157,4 +157,41 @@ public class CameraTests : GameTest
         new GameObject("Camera").AddComponent<Camera>().transform.parent = rig.transform;
         return rig;
     }
+
+    [Fact]
+    public void TheRotationalRigTurnsLeftAndPitchesDown()
+    {
+        RotationalCamera rotational = null;
+        EngineHost.Build(() =>
+        {
+            rotational = Rig<RotationalCamera>();
+            rotational.childCamera = rotational.GetComponentInChildren<Camera>();
+            rotational.rotateSpeedRatio = rotational.pitchSpeedRatio = 1f;
+        });
+        EngineHost.SetMousePosition(new Vector3(400f, 300f, 0f));
+        EngineHost.Step(0.02f);
+
+        Hold(KeyCode.A, 1f);
+        Assert.InRange(rotational.transform.localEulerAngles.y, 270f, 359f);
+        Hold(KeyCode.S, 1f);
+        Assert.InRange(rotational.transform.localEulerAngles.x, 45f, 70f);
+    }
+
+    [Fact]
+    public void ThePlaneRigPitchesDownOnSAndTurnsLeftOnA()
+    {
+        PlaneCameraComponent plane = null;
+        EngineHost.Build(() =>
+        {
+            plane = Rig<PlaneCameraComponent>();
+            plane.childCamera = plane.GetComponentInChildren<Camera>();
+            plane.rotateSpeedRatio = plane.pitchSpeedRatio = 1f;
+        });
+        EngineHost.Step(0.02f);
+
+        Hold(KeyCode.S, 1f);
+        Assert.InRange(plane.transform.localEulerAngles.x, 41f, 70f);
+        Hold(KeyCode.A, 1f);
+        Assert.InRange(plane.transform.localEulerAngles.y, 270f, 359f);
+    }
 }

@@ -298,4 +298,24 @@ public class CharacterTests : GameTest
         Assert.True(root == null);
         Assert.NotNull(GameObject.Find(name + "Remains(Clone)"));
     }
+
+    [Fact]
+    public void AWorkerTiredAndWoundedIsStillSentOnWhenRested()
+    {
+        CreaturesKit.Level(CreaturesKit.Worker());
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(8, 8));
+        var goTo = new GameObject("Hospital").AddComponent<OnCharacterStatusGoToComponent>();
+        goTo.targets = new CharacterPredicatesCollection { predicates = new CharacterPredicate[0] };
+        goTo.onExhausted = goTo.onWounded = true;
+        goTo.timeOfStatusToActivate = 0.5f;
+        goTo.transform.position = CreaturesKit.At(3, 8);
+        EngineHost.Step(0.02f);
+
+        worker.CharacterModel.Health -= 10f;
+        worker.CharacterModel.Stamina = 0f;
+        worker.CharacterModel.Stamina = worker.CharacterModel.MaxStamina;
+        EngineHost.Run(1f);
+
+        Assert.IsType<GoToBehavior>(worker.AgentAI.Behavior);
+    }
 }

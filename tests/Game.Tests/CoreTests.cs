@@ -51,4 +51,15 @@ public class CoreTests : GameTest
         root.ResumeGame();
         Assert.Equal(2f, Time.timeScale);
     }
+
+    [Fact]
+    public void PausingTwiceStillResumesAtTheEarlierSpeed()
+    {
+        var root = Loaded();
+        Time.timeScale = 2f;
+        root.PauseGame();
+        root.PauseGame();
+        root.ResumeGame();
+        Assert.Equal(2f, Time.timeScale);
+    }
 }

@@ -144,4 +144,31 @@ public class CutsceneTests : GameTest
         Assert.True(kept.IsRunning);
         Assert.Null(GameObject.Find("Cancelled"));
     }
+
+    [Fact]
+    public void PlacingTheChosenStructureOnItsCellResumesACutsceneWithoutAnIndicator()
+    {
+        var hut = StructuresKit.Hut();
+        CutsceneControllerComponent cutscene = null;
+        var root = EventsKit.Load(() =>
+        {
+            StructuresKit.PlacingButton(hut);
+            Kit.Sounds(SoundName.ConstructionPlace);
+            cutscene = Cutscene("Tutorial", 10f);
+            var place = Action<PlacingSpecificStructureOnSpecificPlaceOnlyCutsceneActionComponent>(cutscene, "Place");
+            place.x = 7;
+            place.z = 8;
+            place.structure = hut;
+            place.orientationIsImportnt = false;
+        });
+        EngineHost.Step(0.02f);
+        cutscene.DoAction("Place");
+        Assert.True(cutscene.IsPaused);
+
+        root.GUIModelsManager.GetModel("Hut").GetBinding<IActionBinding>().DoAction();
+        StructuresKit.Click(new Cell(7, 8));
+
+        Assert.False(cutscene.IsPaused);
+        Assert.NotNull(root.GridSystem.GetStructureAt(new Cell(7, 8)));
+    }
 }

@@ -166,6 +166,29 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
+    public void AnExplodingPlantWithoutAReleaseClipWaitsItsPauseThenBursts()
+    {
+        Economy();
+        var fruitPrefab = EconomyKit.Collectible(CollectibleType.BioFruit, 10);
+        EngineHost.Build(() =>
+        {
+            var plant = new GameObject("Plant").AddComponent<FruitPlantComponent>();
+            plant.transform.position = EconomyKit.At(2, 2);
+            plant.growth = Kit.Clip("growth", 1f);
+            plant.gameObject.AddComponent<Animation>().AddClip(plant.growth, "growth");
+            plant.initialAgeRatio = 1f;
+            plant.fruit = fruitPrefab;
+            plant.releaseMode = ReleaseMode.Explosion;
+            plant.newFruitGrowMinPause = plant.newFruitGrowMaxPause = 1f;
+        });
+
+        EngineHost.Run(0.5f);
+        Assert.Empty(Object.FindObjectsOfType<CollectibleObjectComponent>());
+        EngineHost.Run(1f);
+        Assert.Equal(2, Object.FindObjectsOfType<CollectibleObjectComponent>().Length);
+    }
+
+    [Fact]
     public void APlantRipensItsFruitAndTheDroppedFruitDecays()
     {
         Economy();
@@ -314,5 +337,22 @@ public class EconomyTests : GameTest
         Assert.Equal(0f, accumulator.CurrentEnergy);
         EngineHost.Run(1.5f);
         Assert.False(root.ResourcesManager.PSIManager.IsMissingElectricity);
+    }
+
+    [Fact]
+    public void AGenerationSpotOffTheGridStillTakesAWorkerCaller()
+    {
+        Economy();
+        EngineHost.Build(() => EconomyKit.Technology(TechnologyName.CreateMims, 10, 0, 0f, 2f));
+        var prefab = EconomyKit.Tower();
+        prefab.GetComponent<PSITowerStructureGeneratorComponent>().psiGenerationSpots =
+            new[] { EconomyKit.Child("Spot", prefab, new Vector3(0f, 0f, -100f)) };
+        var tower = EconomyKit.Place<PSITower>(prefab, 8, 8);
+        EngineHost.Step(0.02f);
+
+        Order(tower, "ManaMimsIncrease");
+        EngineHost.Run(0.5f);
+
+        Assert.Equal(1, tower.CurrentMaxPSICharacters.Value);
     }
 }

@@ -85,6 +85,29 @@ public class ForcesTests : GameTest
     }
 
     [Fact]
+    public void AFireWithFlamesPutOutByRainBurnsNobodyWhoComesLater()
+    {
+        var spot = new Vector3(5.5f, 0f, -3.5f);
+        Level(() =>
+        {
+            var flames = Area("Fire", spot + Vector3.up * 0.5f, new Vector3(2f, 1f, 2f));
+            new GameObject("Flames").AddComponent<ParticleSystem>().transform.parent = flames.transform;
+            var fire = flames.gameObject.AddComponent<FireComponent>();
+            fire.damagePerSecond = 5f;
+            fire.fireTrigger = flames;
+            var rain = new GameObject("Rain").AddComponent<RainSpellComponent>();
+            rain.transform.position = spot;
+            rain.targetLayer = 1;
+        });
+        EngineHost.Run(1f);
+
+        var worker = Kit.Spawn(CharacterType.MimsWorker, spot);
+        float full = worker.CharacterModel.Health;
+        EngineHost.Run(2f);
+        Assert.Equal(full, worker.CharacterModel.Health);
+    }
+
+    [Fact]
     public void FieldsTurnWithTheirObjectOpposingSamplesCancelAndSpawnedMoversFollowThem()
     {
         Rigidbody still = null, running = null;

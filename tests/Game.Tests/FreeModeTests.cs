@@ -77,4 +77,28 @@ public class FreeModeTests : GameTest
         Assert.Equal(2, root.ObjectsManager.CharactersManager.GetCharacters(c => c.CharacterType == CharacterType.Sheep).Count);
         Assert.Contains("Waves 1 from 1.", Object.FindObjectOfType<VictoryConditionComponent>().Text.Value);
     }
+
+    [Fact]
+    public void AWaveStepLongerThanItsDurationDropsOnlyItsRemainingCharacters()
+    {
+        var sheep = new WavesOfCharactersControllerComponent.CharacterInWaveData { characterType = CharacterType.Sheep, difficulty = 1f };
+        var wave = new WavesOfCharactersControllerComponent.CharactersWave(new[] { sheep }, 2f, 2f);
+
+        Assert.Equal(2, wave.UpdateWave(5f).Length);
+        Assert.True(wave.WaveEnded);
+    }
+
+    [Fact]
+    public void AWaveWithNoMatchingCharactersStillCountsAsDropped()
+    {
+        EventsKit.FreeMode();
+        Object.FindObjectOfType<FreeGameModeDataCreatorComponent>().wavesSettings.animalsInWaves[0].characterType = CharacterType.Bear;
+        EventsKit.StartFreeMode();
+        Kit.Click(EventsKit.TowerPoint);
+        var waves = Object.FindObjectOfType<WavesOfCharactersControllerComponent>();
+
+        EngineHost.Run(1.5f);
+
+        Assert.Equal(1, waves.WavesDropped);
+    }
 }

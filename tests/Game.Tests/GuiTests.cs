@@ -289,4 +289,69 @@ public class GuiTests : GameTest
         Assert.Equal(0.75f, slider.Value.Value, 2);
         Assert.Equal(1f, slider.slider.position.x, 2);
     }
+
+    [Fact]
+    public void AFollowUpDialogShownFromTheReceiverGetsItsOwnAnswer()
+    {
+        GuiKit.Load(GuiKit.MenuLevel);
+        var manager = GameRoot.Instance.DialogBoxManager;
+        var dialog = Object.FindObjectOfType<DialogBoxManagerComponent>().dialogBox;
+        var answers = new System.Collections.Generic.List<DialogBoxButtons>();
+
+        manager.Show("Sure?", DialogBoxButtons.Yes | DialogBoxButtons.No, b => manager.Show("Really?", DialogBoxButtons.Yes | DialogBoxButtons.No, answers.Add));
+        Kit.Click(dialog.yesButton);
+        Assert.Equal("Really?", dialog.textMesh.text);
+        Kit.Click(dialog.noButton);
+
+        Assert.Equal(new[] { DialogBoxButtons.No }, answers);
+    }
+
+    private static Renderer DecoratedButton<T>(GUIModel model, System.Action<T> set) where T : MonoBehaviour
+    {
+        Renderer renderer = null;
+        GuiKit.Load(() =>
+        {
+            ExampleLevel.Build();
+            var go = new GameObject("Button");
+            renderer = go.AddComponent<MeshRenderer>();
+            go.AddComponent<ControlComponent>();
+            go.AddComponent<SimpleGUIModelProviderComponent>().GUIModel = model;
+            set(go.AddComponent<T>());
+        });
+        EngineHost.Step(0.02f);
+        return renderer;
+    }
+
+    [Fact]
+    public void AProgressingButtonWritesProgressOnItsOwnMaterialOnly()
+    {
+        var off = new Material((Shader)null) { name = "Off" };
+        var progress = new SimpleProgress { ProgressValue = -1f };
+        var model = new GUIModel();
+        model.Bindings.Add(new OnOffBinding());
+        model.Bindings.Add(new ProgressBasedProgressBinding(progress));
+        var renderer = DecoratedButton<OnOffProgressingEnabledDisabledHoveredDecoratorComponent>(model, d =>
+        {
+            d.onEnabledMaterials.on = new Material((Shader)null) { name = "On" };
+            d.onEnabledMaterials.off = off;
+        });
+
+        progress.ProgressValue = 0.5f;
+
+        Assert.False(off.HasProperty("_Progress"));
+        Assert.True(renderer.sharedMaterial.HasProperty("_Progress"));
+    }
+
+    [Fact]
+    public void AnOrdersMenuButtonWithNoProgressShowsItsEnabledMaterial()
+    {
+        var enabled = new Material((Shader)null) { name = "Enabled" };
+        var renderer = DecoratedButton<ProgressingDisabledHoveredEnabledDecoratorComponent>(new ProxyGUIModel(), d =>
+        {
+            d.onEnabledMaterial = d.onHoverMaterial = d.onDisabledMaterial = enabled;
+            d.onProgressingMaterial = new Material((Shader)null) { name = "Progressing" };
+        });
+
+        Assert.Same(enabled, renderer.sharedMaterial);
+    }
 }

@@ -263,4 +263,24 @@ public class LevelTests : GameTest
         return root.StructuresCollection.GetStructuresCollection().Select(s => s.PrebuildData.Name + s.Cell + s.StructureOrientation)
             .Concat(root.ObjectsManager.CharactersManager.GetCharacters(c => true).Select(c => c.CharacterType + " " + c.Position)).OrderBy(x => x).ToArray();
     }
+
+    [Fact]
+    public void AResetAfterAMarkerIsDestroyedLeavesItAlone()
+    {
+        LevelSelectionObjectStateControllerComponent marker = null;
+        OnClickResetLevelsStatusesComponent reset = null;
+        Register(MenuKit.MainMenu, MenuKit.Menu(() =>
+        {
+            marker = Marker("level1", null, new Vector3(-3f, 2f, 0f));
+            reset = MenuKit.Button<OnClickResetLevelsStatusesComponent>("Reset", new Vector3(0f, -1f, 0f));
+        }));
+        EngineHost.LoadLevel(MenuKit.MainMenu);
+        EngineHost.Step(0.02f);
+        Object.Destroy(marker.gameObject);
+        EngineHost.Step(0.02f);
+
+        Kit.Click(reset);
+        // GameTest.Dispose fails the test if the destroyed marker's handler threw.
+        Kit.Click(Object.FindObjectOfType<DialogBoxComponent>().yesButton);
+    }
 }

@@ -131,4 +131,26 @@ public class SpellTests : GameTest
         EngineHost.Run(3f);
         Assert.True(fantom.CharacterModel.IsDead);
     }
+
+    [Fact]
+    public void AWorkerDisabledWhileATeleportChargesIsLetGoByIt()
+    {
+        var worker = LevelWithSpell(TechnologyName.Replenish, SpellsGUIModels.Replenish, SpellGUIModelComponent.SpellRangeType.Ranged, ReplenishPrefab(), new[] { 0.5f, 0.5f });
+        var teleport = EngineHost.CreatePrefab("TeleportSpell").AddComponent<TeleportSpellComponent>();
+        teleport.range = 2f;
+        teleport.targetLayer = 1 << Kit.CharactersLayer;
+        teleport.targets = new CharacterPredicatesCollection { predicates = new CharacterPredicate[0] };
+        teleport.teleportOutVisualPrefab = EngineHost.CreatePrefab("TeleportOut");
+        teleport.delayTimeBeforeEffect = 1f;
+        var constraints = worker.AgentRoot.rigidbody.constraints;
+        UnityEngine.Object.Instantiate(teleport.gameObject, worker.Position, Quaternion.identity);
+        EngineHost.Step(0.02f);
+        Assert.Equal(RigidbodyConstraints.FreezeAll, worker.AgentRoot.rigidbody.constraints);
+
+        worker.Enabled = false;
+        EngineHost.Run(1.5f);
+        worker.Enabled = true;
+
+        Assert.Equal(constraints, worker.AgentRoot.rigidbody.constraints);
+    }
 }

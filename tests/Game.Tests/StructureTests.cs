@@ -165,6 +165,37 @@ public class StructureTests : GameTest
     }
 
     [Fact]
+    public void AWorkerCalledAwayWhileTurningToBuildFreesItsSpot()
+    {
+        var yardPrefab = StructuresKit.Yard(StructuresKit.Hut(), 2f);
+        var spotPrefab = new GameObject("Spot").transform;
+        spotPrefab.parent = yardPrefab.transform;
+        spotPrefab.localPosition = new Vector3(-1f, 0f, 0f);
+        yardPrefab.GetComponent<ConstructionYardStructureGeneratorComponent>().constructionSpots = new[] { spotPrefab };
+        var root = LoadedWith(() =>
+        {
+            Kit.Characters(Kit.Character(CharacterType.MimsWorker, AIType.Worker));
+            StructuresKit.Place(yardPrefab, Free);
+        });
+        var start = new Vector3(-4f, 0f, -4f);
+        var worker = Kit.Spawn(CharacterType.MimsWorker, start);
+        var yard = (IConstructionYard)root.GridSystem.GetStructureAt(Free);
+        var spot = GameObject.Find("Spot").transform;
+        // The spot faces back the way the worker comes, so it must turn on arrival.
+        spot.rotation = Quaternion.LookRotation(Vector3.Scale(new Vector3(1f, 0f, 1f), start - spot.position));
+        var cell = root.TerrainGrid.GetCellAtPointUnsafe(spot.position);
+        for (int i = 0; i < 500 && !yard.IsCellEngaged(cell); i++)
+        {
+            EngineHost.Step(0.02f);
+        }
+        Assert.True(yard.IsCellEngaged(cell));
+
+        worker.AgentAI.Behavior = null;
+
+        Assert.False(yard.IsCellEngaged(cell));
+    }
+
+    [Fact]
     public void ADemolishedYardFreesItsCellsAndTakesItsGhost()
     {
         var yardPrefab = StructuresKit.Yard(StructuresKit.Hut(), 2f);

@@ -150,4 +150,14 @@ public class UpgradeTests : GameTest
         Assert.Equal(20, root.ResourcesManager.PSIManager.MaxAmmount.Value);
         Assert.DoesNotContain(tower.OrdersMenuModelProvider.OrdersMenuModel.Items, i => i.GUIModelName == OrdersMenuGUIModels.OrdersMenuUpgade.ToString());
     }
+
+    [Fact]
+    public void AnUnpoweredTechLabShowsItsElectricityWarning()
+    {
+        LevelWithTechLab();
+        EngineHost.Run(1f);
+
+        var warning = UnityEngine.Object.FindObjectsOfType<ShowHideComponent>().Single(c => c.name == "ElectricityNotification(Clone)");
+        Assert.True(warning.IsFullyShown);
+    }
 }
