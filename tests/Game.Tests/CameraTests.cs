@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J21 camera: the RaycastCameraComponent rig driven by the keys Config maps, the mouse and its bounds;
+/// Camera: the RaycastCameraComponent rig driven by the keys Config maps, the mouse and its bounds;
 /// the other rigs.
 /// </summary>
 public class CameraTests : GameTest

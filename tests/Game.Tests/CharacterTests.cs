@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J6 spawn characters, J7 character AI, J8 combat, death and the special creatures.
+/// Spawn characters, character AI, combat, death and the special creatures.
 /// </summary>
 public class CharacterTests : GameTest
 {

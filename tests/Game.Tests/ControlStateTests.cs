@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J22 control states: selecting, ordering a character, the in-game menu and its windows, the main
+/// Control states: selecting, ordering a character, the in-game menu and its windows, the main
 /// menu and cutscene states.
 /// </summary>
 public class ControlStateTests : GameTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J1 boot, J2 scene services, J3 tick, pause and resume.
+/// Boot, scene services, tick, pause and resume.
 /// </summary>
 public class CoreTests : GameTest
 {

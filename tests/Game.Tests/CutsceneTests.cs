@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J18: cutscenes. The timeline clip's animation events (the engine's part) are the test's DoAction calls.
+/// Cutscenes. The timeline clip's animation events (the engine's part) are the test's DoAction calls.
 /// </summary>
 public class CutsceneTests : GameTest
 {

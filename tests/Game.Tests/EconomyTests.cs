@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J11 collect resources, J12 energy, J13 costs and prerequisites.
+/// Collect resources, energy, costs and prerequisites.
 /// </summary>
 public class EconomyTests : GameTest
 {

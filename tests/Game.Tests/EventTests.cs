@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J16: smell, game events and their spawners.
+/// Smell, game events and their spawners.
 /// </summary>
 public class EventTests : GameTest
 {

@@ -5,7 +5,7 @@ using Xunit;
 using static ScriptingKit;
 
 /// <summary>
-/// J32 forces, environment and disasters: wind, vector fields and forces, and the hazards that act
+/// Forces, environment and disasters: wind, vector fields and forces, and the hazards that act
 /// on what is in their reach.
 /// </summary>
 public class ForcesTests : GameTest

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J19: the free game mode, from the menu's start button to the first tower.
+/// The free game mode, from the menu's start button to the first tower.
 /// </summary>
 public class FreeModeTests : GameTest
 {

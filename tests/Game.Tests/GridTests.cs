@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J4: the grids built from the ground and the queries the game asks them.
+/// The grids built from the ground and the queries the game asks them.
 /// </summary>
 public class GridTests : GameTest
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J23 the GUI: models and their bindings, the orders menu, tooltips, dialog box, windows,
+/// The GUI: models and their bindings, the orders menu, tooltips, dialog box, windows,
 /// notifications, time-scale buttons, select-next models; the loader's progress text and sliders.
 /// </summary>
 public class GuiTests : GameTest

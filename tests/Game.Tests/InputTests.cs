@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J20 input: world clicks, GUI clicks, cancel and shortcuts through Input.
+/// Input: world clicks, GUI clicks, cancel and shortcuts through Input.
 /// </summary>
 public class InputTests : GameTest
 {

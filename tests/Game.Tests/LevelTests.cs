@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J27 levels through the loader, level statuses and the menu's markers; J28 level data; J29 credits.
+/// Levels through the loader, level statuses and the menu's markers; level data; credits.
 /// </summary>
 public class LevelTests : GameTest
 {

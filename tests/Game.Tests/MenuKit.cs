@@ -61,7 +61,7 @@ public static class MenuKit
     }
 
     /// <summary>
-    /// The main menu (jobs.md A3): cursors, the main menu state and a dialog box, then the content.
+    /// The main menu: cursors, the main menu state and a dialog box, then the content.
     /// </summary>
     public static Action Menu(Action content)
     {
@@ -112,7 +112,7 @@ public static class MenuKit
     }
 
     /// <summary>
-    /// The options panel (jobs.md A3) with its value controls, every clickable part a GUI control.
+    /// The options panel with its value controls, every clickable part a GUI control.
     /// </summary>
     public static OptionsControllerComponent Options()
     {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J25 options at boot and in the options menu; J26 texts.
+/// Options at boot and in the options menu; texts.
 /// </summary>
 public class OptionsTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J5: paths through the game's PathFinder and a character walking one on the player's order.
+/// Paths through the game's PathFinder and a character walking one on the player's order.
 /// </summary>
 public class PathTests : GameTest
 {

@@ -4,7 +4,7 @@ using Xunit;
 using static ScriptingKit;
 
 /// <summary>
-/// J31 level scripting: triggers and activations, spawners, changers, destroyers, links and the
+/// Level scripting: triggers and activations, spawners, changers, destroyers, links and the
 /// Set* components, each driven by the engine in a level.
 /// </summary>
 public class ScriptingTests : GameTest

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J24 sound: registration, playing, volume, pause, GUI, ambient and scripted sounds.
+/// Sound: registration, playing, volume, pause, GUI, ambient and scripted sounds.
 /// </summary>
 public class SoundTests : GameTest
 {

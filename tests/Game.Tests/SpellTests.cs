@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J15 spells: the spell button, the click in a command range, the cast, its costs and cooldown, and the effects.
+/// Spells: the spell button, the click in a command range, the cast, its costs and cooldown, and the effects.
 /// </summary>
 public class SpellTests : GameTest
 {

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J30 Steam: the achievement and the cross-promotion trailer in the main menu.
+/// Steam: the achievement and the cross-promotion trailer in the main menu.
 /// </summary>
 public class SteamTests : GameTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J9 placing structures (player and level), J10 building them with a worker and demolishing them, and a
+/// Placing structures (player and level), building them with a worker and demolishing them, and a
 /// defence tower firing.
 /// </summary>
 public class StructureTests : GameTest

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J14 upgrades researched in a building and structure levels raised.
+/// Upgrades researched in a building and structure levels raised.
 /// </summary>
 public class UpgradeTests : GameTest
 {

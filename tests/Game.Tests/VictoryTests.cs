@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J17: victory and defeat.
+/// Victory and defeat.
 /// </summary>
 public class VictoryTests : GameTest
 {
