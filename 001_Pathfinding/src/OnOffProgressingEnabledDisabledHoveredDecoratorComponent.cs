@@ -110,12 +110,9 @@ public class OnOffProgressingEnabledDisabledHoveredDecoratorComponent : MonoBeha
 
             renderer.sharedMaterial = material;
 
-            if (ProgressBinding != null)
-            {
-                // Reading renderer.material gives this renderer its own copy, so the shared asset
-                // is untouched.
-                renderer.material.SetFloat(progressPropertyName, ProgressBinding.Progress);
-            }
+            // Reading renderer.material gives this renderer its own copy, so the shared asset is
+            // untouched.
+            renderer.material.SetFloat(progressPropertyName, progress);
 
             return;
         }

@@ -103,12 +103,9 @@ public class ProgressingDisabledHoveredEnabledDecoratorComponent : MonoBehaviour
         {
             renderer.sharedMaterial = onProgressingMaterial;
 
-            if (ProgressBinding != null)
-            {
-                // Reading renderer.material gives this renderer its own copy, so the shared asset
-                // is untouched.
-                renderer.material.SetFloat(progressPropertyName, ProgressBinding.Progress);
-            }
+            // Reading renderer.material gives this renderer its own copy, so the shared asset is
+            // untouched.
+            renderer.material.SetFloat(progressPropertyName, progress);
 
             return;
         }

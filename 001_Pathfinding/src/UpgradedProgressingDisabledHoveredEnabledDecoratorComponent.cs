@@ -130,8 +130,7 @@ public class UpgradedProgressingDisabledHoveredEnabledDecoratorComponent : MonoB
 
             // Reading renderer.material gives this renderer its own copy, so the shared asset is
             // untouched.
-            if(ProgressBinding != null)
-                renderer.material.SetFloat(progressPropertyName, ProgressBinding.Progress);
+            renderer.material.SetFloat(progressPropertyName, progress);
         }
 
         else if (!enabled)
