@@ -44,6 +44,20 @@ public class EconomyTests : GameTest
         });
     }
 
+    /// <summary>
+    /// A grown plant at cell (2, 2) that bears the given fruit.
+    /// </summary>
+    private static FruitPlantComponent Plant(GameObject fruit)
+    {
+        var plant = new GameObject("Plant").AddComponent<FruitPlantComponent>();
+        plant.transform.position = EconomyKit.At(2, 2);
+        plant.growth = Kit.Clip("growth", 1f);
+        plant.gameObject.AddComponent<Animation>().AddClip(plant.growth, "growth");
+        plant.initialAgeRatio = 1f;
+        plant.fruit = fruit;
+        return plant;
+    }
+
     [Fact]
     public void AWorkerThrowsAFruitIntoTheExtractorForBiomass()
     {
@@ -172,12 +186,7 @@ public class EconomyTests : GameTest
         var fruitPrefab = EconomyKit.Collectible(CollectibleType.BioFruit, 10);
         EngineHost.Build(() =>
         {
-            var plant = new GameObject("Plant").AddComponent<FruitPlantComponent>();
-            plant.transform.position = EconomyKit.At(2, 2);
-            plant.growth = Kit.Clip("growth", 1f);
-            plant.gameObject.AddComponent<Animation>().AddClip(plant.growth, "growth");
-            plant.initialAgeRatio = 1f;
-            plant.fruit = fruitPrefab;
+            var plant = Plant(fruitPrefab);
             plant.releaseMode = ReleaseMode.Explosion;
             plant.newFruitGrowMinPause = plant.newFruitGrowMaxPause = 1f;
         });
@@ -196,12 +205,7 @@ public class EconomyTests : GameTest
         fruitPrefab.GetComponent<CollectibleObjectComponent>().lifespan = 2f;
         EngineHost.Build(() =>
         {
-            var plant = new GameObject("Plant").AddComponent<FruitPlantComponent>();
-            plant.transform.position = EconomyKit.At(2, 2);
-            plant.growth = Kit.Clip("growth", 1f);
-            plant.gameObject.AddComponent<Animation>().AddClip(plant.growth, "growth");
-            plant.initialAgeRatio = 1f;
-            plant.fruit = fruitPrefab;
+            var plant = Plant(fruitPrefab);
             plant.fruitGrowTime = 2f;
             plant.newFruitGrowMaxPause = 0f;
             EconomyKit.Child("socket1", plant.gameObject, new Vector3(0f, 1f, 0f));
