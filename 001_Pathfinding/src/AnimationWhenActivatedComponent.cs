@@ -51,7 +51,7 @@ public class AnimationWhenActivatedComponent : BaseWhenActivatedComponent
     {
         base.OnIsActive(isActive);
 
-        // Play if is really active - components always changes it's status to disactive at begining because of the base implementation
+        // Play if is really active - the base reports false too, when the object is deactivated
         if (isActive)
         {
             this.targetAnimation.Play(this.animationClip.name);

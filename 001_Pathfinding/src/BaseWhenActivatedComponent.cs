@@ -103,15 +103,11 @@ public class BaseWhenActivatedComponent : MonoBehaviour
     /// </summary>
     void Start()
     {
-        // The flag is set first because the disable below raises OnDisable, which must then record
-        // false.
+        // The flag is set first so that later enable and disable calls are recorded.
         this.StartCalled = true;
 
         // Initialize activation
         this.IsActive.Value = this.gameObject.activeSelf;
-
-        // Update Method never called
-        this.enabled = false;
 
         this.OnStart();
     }

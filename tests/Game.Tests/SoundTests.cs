@@ -214,6 +214,13 @@ public class SoundTests : GameTest
         EngineHost.Run(0.3f);
         Assert.Single(MenuKit.Playing(SoundName.Event2));
         Assert.Single(MenuKit.Playing(SoundName.hint_2));
+
+        activated.SetActive(false);
+        EngineHost.Run(1f);
+        Assert.Empty(MenuKit.Playing(SoundName.hint_2));
+        activated.SetActive(true);
+        EngineHost.Step(0.02f);
+        Assert.Single(MenuKit.Playing(SoundName.hint_2));
     }
 
     [Fact]
