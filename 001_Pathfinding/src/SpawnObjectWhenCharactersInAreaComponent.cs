@@ -14,8 +14,7 @@ public class SpawnObjectWhenCharactersInAreaComponent : MonoBehaviour
     #region Instance fields
 
     /// <summary>
-    /// Nothing in this component reads this field. Every character reported by the trigger is
-    /// counted.
+    /// Only characters reported by the trigger that match these predicates are counted.
     /// </summary>
     public CharacterPredicatesCollection targetCharacters;
 
@@ -124,7 +123,8 @@ public class SpawnObjectWhenCharactersInAreaComponent : MonoBehaviour
         // Destroyed characters are never added, because their Destroyed event would not fire again
         // to take them out.
         if (triggerComponent != null && triggerComponent.Character != null
-            && !triggerComponent.Character.IsDestroyed)
+            && !triggerComponent.Character.IsDestroyed
+            && targetCharacters.Result(triggerComponent.Character))
         {
             Characters.Add(triggerComponent.Character);
         }

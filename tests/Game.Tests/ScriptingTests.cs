@@ -88,7 +88,7 @@ public class ScriptingTests : GameTest
     [Fact]
     public void AreasCountTheLivingCharactersInsideAndKilledOnesActivateTheirMemorial()
     {
-        GameObject lamp = null, memorial = null, bell = EngineHost.CreatePrefab("Bell");
+        GameObject lamp = null, memorial = null, bell = EngineHost.CreatePrefab("Bell"), gong = EngineHost.CreatePrefab("Gong");
         Level(() =>
         {
             var area = Area("Area", new Vector3(3f, 0.5f, 0f), new Vector3(3f, 1f, 3f));
@@ -100,6 +100,10 @@ public class ScriptingTests : GameTest
             var bells = area.gameObject.AddComponent<SpawnObjectWhenCharactersInAreaComponent>();
             bells.trigger = area;
             bells.prefabToSpawn = bell;
+            var gongs = area.gameObject.AddComponent<SpawnObjectWhenCharactersInAreaComponent>();
+            gongs.trigger = area;
+            gongs.prefabToSpawn = gong;
+            gongs.targetCharacters.predicates = new[] { new CharacterPredicate { characterTypes = new[] { CharacterType.Bear } } };
         });
         var first = Kit.Spawn(CharacterType.MimsWorker, new Vector3(2.5f, 0f, 0.5f));
         EngineHost.Step(0.02f);
@@ -117,6 +121,7 @@ public class ScriptingTests : GameTest
         EngineHost.Step(0.02f);
         Assert.True(lamp.activeSelf);
         Assert.Equal(2, Count("Bell"));
+        Assert.Equal(0, Count("Gong"));
 
         first.CharacterModel.Health = 0f;
         EngineHost.Run(1.5f);
