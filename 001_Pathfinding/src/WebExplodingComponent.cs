@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One-shot effect that webs every character within radius on its layer mask as soon as it starts,
-/// then destroys itself.
+/// One-shot effect that webs every character within radius on its layer mask, except the ignored
+/// ones, as soon as it starts, then destroys itself.
 /// </summary>
 public class WebExplodingComponent : MonoBehaviour
 {
@@ -34,7 +34,8 @@ public class WebExplodingComponent : MonoBehaviour
 		{
 			// The character is looked up below each collider's transform.
 			var characterComponent = ObjectUtils.FindComponentDown<ICharacterComponent>(characterCollider.transform);
-			if (characterComponent != null && characterComponent.Character != null) {
+			if (characterComponent != null && characterComponent.Character != null
+				&& !this.ignoredCharacters.Result (characterComponent.Character)) {
 				this.WebCharacter (characterComponent.Character);
 			}
 		}

@@ -32,12 +32,11 @@ public class WebSpitComponent : AttackObjectComponent
             Rigidbody hitCharacterRigidbody = hitCharacter.AgentRoot.rigidbody;
 
             initialVelocity += hitCharacterRigidbody.velocity;
-
-            // VelocityChange applies the vector as an instant change of speed, ignoring mass. The
-            // force is only applied when the target is a character; other targets get no launch
-            // velocity here.
-            rigidbody.AddForce(initialVelocity, ForceMode.VelocityChange);
         }
+
+        // VelocityChange applies the vector as an instant change of speed, ignoring mass. A
+        // character target's own velocity is added above; other targets get the plain throw.
+        rigidbody.AddForce(initialVelocity, ForceMode.VelocityChange);
     }
 
     private void Update()

@@ -238,6 +238,56 @@ public class CharacterTests : GameTest
     }
 
     [Fact]
+    public void AWebExplosionWebsTheCharactersAroundItButNotTheIgnoredOnes()
+    {
+        CreaturesKit.Level(CreaturesKit.Worker(), CreaturesKit.Bear());
+        var web = EngineHost.CreatePrefab("Web");
+        web.AddComponent<WebComponent>();
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(8, 8));
+        Kit.Spawn(CharacterType.Bear, CreaturesKit.At(9, 8));
+        EngineHost.Step(0.02f);
+        EngineHost.Build(() =>
+        {
+            var explosion = new GameObject("WebExplosion").AddComponent<WebExplodingComponent>();
+            explosion.transform.position = (CreaturesKit.At(8, 8) + CreaturesKit.At(9, 8)) / 2f;
+            explosion.webPrefab = web;
+            explosion.layerMask = 1 << Kit.CharactersLayer;
+            explosion.ignoredCharacters.predicates = new[] { new CharacterPredicate { characterTypes = new[] { CharacterType.Bear } } };
+        });
+        EngineHost.Step(0.02f);
+
+        var webs = Object.FindObjectsOfType<WebComponent>();
+        Assert.NotEmpty(webs);
+        Assert.All(webs, w => Assert.True(Vector3.Distance(w.transform.position, worker.Position) < 0.1f));
+    }
+
+    [Fact]
+    public void AWebSpitThrownAtATargetThatIsNoCharacterFliesToItAndBurstsThere()
+    {
+        CreaturesKit.Level(CreaturesKit.Worker());
+        var spit = EngineHost.CreatePrefab("Spit");
+        spit.AddComponent<SphereCollider>().radius = 0.1f;
+        spit.AddComponent<Rigidbody>();
+        spit.AddComponent<WebSpitComponent>().spitExplosionPrefab = EngineHost.CreatePrefab("Burst");
+        var spitter = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(4, 8));
+        IAttackTarget target = null;
+        EngineHost.Build(() =>
+        {
+            var crate = new GameObject("Crate");
+            crate.transform.position = CreaturesKit.At(8, 8) + Vector3.up * 0.5f;
+            crate.AddComponent<BoxCollider>();
+            target = crate.AddComponent<SimpleAttackTargetComponent>();
+        });
+        EngineHost.Step(0.02f);
+
+        AttackObjectComponent.InstantiateAttackObject(spit, spitter, target, 1, CreaturesKit.At(5, 8) + Vector3.up, Quaternion.identity);
+        EngineHost.Run(1f);
+
+        var burst = GameObject.Find("Burst(Clone)");
+        Assert.True(Vector3.Distance(burst.transform.position, target.Position.Vector3) < 1f, "burst at " + burst.transform.position);
+    }
+
+    [Fact]
     public void AnEvilPlantsFastSeedsLandOnTheGroundAndDoNotSinkIntoIt()
     {
         var plantPrefab = CreaturesKit.EvilPlant();
