@@ -57,7 +57,7 @@ public class MovementUtils
     
 
     /// <summary>
-    /// Probes directions alternating around the start angle (0, +step, -2*step, +3*step...) and
+    /// Probes directions alternating around the start angle (0, -step, +step, -2*step, +2*step...) and
     /// returns the first whose centre line and both side lines of the given thickness are walkable
     /// for probedDistance. For angleStep 45 it tries 8 directions.
     /// </summary>
@@ -91,7 +91,7 @@ public class MovementUtils
                 // Even indices turn one way and odd the other, so the sweep spreads outward from
                 // the preferred angle.
                 int directionSign = (i % 2 == 0) ? 1 : -1;
-                angle = forwardAxisBasedAngle + angleStep * i * directionSign;
+                angle = forwardAxisBasedAngle + angleStep * ((i + 1) / 2) * directionSign;
                 Vector3 directionVector = Quaternion.AngleAxis(angle, Vector3.up) * Vector3.forward * probedDistance;
 
                 bool allPathsValid = true;

@@ -84,6 +84,17 @@ public class PathTests : GameTest
     }
 
     [Fact]
+    public void AFreeDirectionIsSoughtOneStepEachWayBeforeTurningFurther()
+    {
+        Loaded();
+        var belowTheRocksCorner = new Vector3(5.7f, 0f, 0.2f);
+
+        float angle = MovementUtils.FindProperDirectionAngle(belowTheRocksCorner, 0f, 45f, 3f, 0f, uint.MaxValue);
+
+        Assert.Equal(0f, Mathf.DeltaAngle(angle, 45f), 3);
+    }
+
+    [Fact]
     public void AWorkerClickedAndOrderedWalksToTheCell()
     {
         var root = Loaded();

@@ -318,7 +318,7 @@ public class StructureTests : GameTest
         Assert.Equal(1, tower.Level);
         root.ResourcesManager.BioMassStorageManager.AddStorageSpace(10);
         root.ResourcesManager.BioMassStorageManager.Add(6);
-        var bear = Kit.Spawn(CharacterType.Bear, EconomyKit.At(8, 12));
+        var bear = Kit.Spawn(CharacterType.Bear, EconomyKit.At(8, 9));
         bear.AgentAI.IsAutonomous.Value = false;
 
         EngineHost.Run(8f);
