@@ -12,6 +12,7 @@ public class ProxyGUIModelControlVisibilityComponent : MonoBehaviour
 	    ProxyGuiModel = gameObject.SafeGetComponent<ProxyGUIModelComponent>().ProxyGUIModel;
 
 	    ProxyGuiModel.IsBindedChanged += ProxyGUIModel_IsBindedChanged;
+	    ProxyGuiModel.GetBinding<IVisibleBinding>().VisibleChanged += ProxyGUIModel_IsBindedChanged;
 	    ProxyGUIModel_IsBindedChanged(ProxyGuiModel, EventArgs.Empty);
 	}
 

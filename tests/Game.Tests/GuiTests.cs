@@ -89,6 +89,36 @@ public class GuiTests : GameTest
     }
 
     [Fact]
+    public void AProxyControlFollowsTheVisibilityOfTheModelItIsBoundTo()
+    {
+        ProxyGUIModelComponent proxy = null;
+        GuiKit.Load(() =>
+        {
+            GuiKit.MenuLevel();
+            proxy = new GameObject("Proxy").AddComponent<ProxyGUIModelComponent>();
+            proxy.registerName = "Proxy";
+            proxy.gameObject.AddComponent<ControlComponent>();
+            proxy.gameObject.AddComponent<ProxyGUIModelControlVisibilityComponent>();
+        });
+        var control = proxy.GetComponent<ControlComponent>();
+        var visible = new VisibleBinding { Visible = true };
+        var shown = new GUIModel();
+        shown.Bindings.Add(visible);
+        var hidden = new GUIModel();
+        hidden.Bindings.Add(new VisibleBinding());
+        Assert.False(control.Visible);
+
+        proxy.ProxyGUIModel.CurrentGUIModel = shown;
+        Assert.True(control.Visible);
+        visible.Visible = false;
+        Assert.False(control.Visible);
+        visible.Visible = true;
+        Assert.True(control.Visible);
+        proxy.ProxyGUIModel.CurrentGUIModel = hidden;
+        Assert.False(control.Visible);
+    }
+
+    [Fact]
     public void ATooltipShowsAfterTheHoverTimeAndGoesOnExit()
     {
         GuiKit.Load(() =>
