@@ -235,8 +235,13 @@ public class DezintegratorComponent : BaseDestroyableMonoBehaviour {
 			return;
 		}
 		Renderer render = element.obj.GetComponent<Renderer>();
-		Material mat = render.sharedMaterial;
-		// Writes to sharedMaterial, so every renderer using the same material changes too.
+		// Like Start, an element without a renderer is not faded.
+		if(render == null) {
+			return;
+		}
+		// The renderer's own copy; from here on its sharedMaterial is that copy too, so other
+		// renderers and the asset are left as they were.
+		Material mat = render.material;
 		if(mat.shader != disintegrationShader) {
 			mat.shader = disintegrationShader;
 		}

@@ -599,6 +599,45 @@ public class ScriptingTests : GameTest
         Assert.Equal(new Vector3(5f, 0f, 5f), Found("Grave").position);
     }
 
+    [Fact]
+    public void ASwitchedOnDezintegratorFadesItsStackOnTheElementsOwnMaterials()
+    {
+        var dissolve = new Shader();
+        var shared = new Material(new Shader()) { color = Color.red };
+        var plainShader = shared.shader;
+        GameObject bare = null, faded = null, other = null;
+        Level(() =>
+        {
+            bare = new GameObject("Bare");
+            faded = new GameObject("Faded");
+            faded.AddComponent<MeshRenderer>().sharedMaterial = shared;
+            other = new GameObject("Other");
+            other.AddComponent<MeshRenderer>().sharedMaterial = shared;
+            var dezintegrator = new GameObject("Dezintegrator").AddComponent<DezintegratorComponent>();
+            dezintegrator.dezintgrationStack = new[]
+            {
+                new DezintegratorComponent.DesintegrationElement { obj = bare }, new DezintegratorComponent.DesintegrationElement { obj = faded }
+            };
+            dezintegrator.timeToDezintegrateStack = 2f;
+            dezintegrator.energyAccumulationAnimationModel = dezintegrator.gameObject.AddComponent<Animation>();
+            dezintegrator.energyAccumulationAnimationClip = Kit.Clip("charge", 1f);
+            dezintegrator.disintegrationShader = dissolve;
+            dezintegrator.disintegrationEffectMaterialPrefab = new Material(dissolve);
+            var on = new GameObject("On").AddComponent<SetDezintegratorIsWorkingComponent>();
+            on.dezintegratorToSet = dezintegrator;
+            on.isWorking = true;
+        });
+        EngineHost.Run(1.5f);
+
+        Assert.True(bare == null);
+        var own = faded.GetComponent<MeshRenderer>().sharedMaterial;
+        Assert.Same(dissolve, own.shader);
+        Assert.InRange(own.color.a, 0.1f, 0.9f);
+        Assert.Same(plainShader, shared.shader);
+        Assert.Equal(Color.red, shared.color);
+        Assert.Same(shared, other.GetComponent<MeshRenderer>().sharedMaterial);
+    }
+
     private static PerformActionOnColliderListenerComponent Lever(string name, Vector3 position)
     {
         var lever = new GameObject(name) { layer = Kit.CharactersLayer };
