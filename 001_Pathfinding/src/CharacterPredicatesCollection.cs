@@ -26,9 +26,8 @@ public class CharacterPredicatesCollection
 
     public bool Result(ICharacter current, ICharacter other)
     {
-        // This overload always returns true when empty and ignores resultTrueWhenNoPredicates.
         if (predicates.Length == 0)
-            return true;
+            return resultTrueWhenNoPredicates;
 
         foreach (var predicate in predicates)
         {

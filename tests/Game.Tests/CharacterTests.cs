@@ -238,6 +238,26 @@ public class CharacterTests : GameTest
     }
 
     [Fact]
+    public void AProjectileWhoseTargetsMatchNobodyPassesThroughAWorker()
+    {
+        CreaturesKit.Level(CreaturesKit.Worker());
+        var shot = EngineHost.CreatePrefab("Shot");
+        shot.AddComponent<SphereCollider>().radius = 0.1f;
+        shot.AddComponent<Rigidbody>().useGravity = false;
+        shot.AddComponent<ProjectileObjectComponent>().targetCharacters.resultTrueWhenNoPredicates = false;
+        var shooter = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(2, 2));
+        var worker = Kit.Spawn(CharacterType.MimsWorker, CreaturesKit.At(8, 8));
+        worker.AgentAI.IsAutonomous.Value = false;
+        EngineHost.Step(0.02f);
+
+        var flying = (GameObject)Object.Instantiate(shot, CreaturesKit.At(8, 6) + Vector3.up * 0.5f, Quaternion.identity);
+        flying.GetComponent<ProjectileObjectComponent>().Initialize(shooter);
+        EngineHost.Run(1.5f);
+
+        Assert.Equal(100f, worker.CharacterModel.Health);
+    }
+
+    [Fact]
     public void AWebExplosionWebsTheCharactersAroundItButNotTheIgnoredOnes()
     {
         CreaturesKit.Level(CreaturesKit.Worker(), CreaturesKit.Bear());
