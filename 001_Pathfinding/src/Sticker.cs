@@ -90,11 +90,10 @@ public class Sticker : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        // The rebuild uses the previous origin, and only after that is the stored origin moved to
-        // the new position.
+        // The mesh is rebuilt around the new position, which then becomes the stored origin.
         if (generatedMeshOrigin != Transform.position)
         {
-            decalMesh.RebuildMesh(generatedMeshOrigin);
+            decalMesh.RebuildMesh(Transform.position);
             generatedMeshOrigin = Transform.position;
         }
 

@@ -112,4 +112,24 @@ public class GridTests : GameTest
         Assert.True(MovementUtils.GetRandomCell(everyTag, 10, out random));
         Assert.True(root.MovementGrid.IsWalkable(random));
     }
+
+    [Fact]
+    public void AStickerMovedOntoTheRockDrapesItsMeshOverTheRock()
+    {
+        Loaded();
+        Sticker sticker = null;
+        EngineHost.Build(() =>
+        {
+            sticker = new GameObject("Sticker").AddComponent<MeshRenderer>().gameObject.AddComponent<Sticker>();
+            sticker.targetLayers = 1 << ExampleLevel.TerrainLayer;
+            sticker.transform.position = new Vector3(-4f, 5f, -4f);
+        });
+        EngineHost.Step(0.02f);
+
+        sticker.transform.position = new Vector3(4f, 5f, 4f);
+        EngineHost.Step(0.02f);
+
+        var decal = (DecalMesh)typeof(Sticker).GetField("decalMesh", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sticker);
+        Assert.All(decal.GetMesh().vertices, v => Assert.Equal(-2f + sticker.floatDistance, v.y, 3));
+    }
 }
