@@ -88,12 +88,13 @@ public class QualitySettingsManager : IQualitySettingsManager
         // Resolution and full-screen mode are applied in a single call.
         Screen.SetResolution(data.Resolution.width, data.Resolution.height, data.FullScreen);
 
+        // Passing true applies expensive changes as well; the quality level is set first, since it
+        // brings in its own V-Sync and anti-aliasing, which the values below then replace.
+        QualitySettings.SetQualityLevel(data.QualityLevel, true);
         QualitySettings.vSyncCount = data.VSync ? 1 : 0;
         // The anti-aliasing value is passed to Unity unchanged, so it must be a value Unity
         // accepts.
         QualitySettings.antiAliasing = data.AntiAliasing;
-        // Passing true applies expensive changes as well; the quality level is set last.
-        QualitySettings.SetQualityLevel(data.QualityLevel, true);
     }
 
     /// <summary>

@@ -34,8 +34,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             SetResolution(1024, 768, false);
-            QualitySettings.vSyncCount = QualitySettings.antiAliasing = 0;
-            QualitySettings.SetQualityLevel(5);
+            QualitySettings.Reset();
         }
     }
 
@@ -60,14 +59,36 @@ namespace UnityEngine
     public static class QualitySettings
     {
         private static int level = 5;
+        private static readonly int[] vSyncCounts = new int[6];
+        private static readonly int[] antiAliasings = new int[6];
 
         public static string[] names
         {
             get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; }
         }
 
-        public static int vSyncCount { get; set; }
-        public static int antiAliasing { get; set; }
+        /// <summary>
+        /// Each quality level keeps its own V-Sync and anti-aliasing: these are the current level's, and
+        /// setting another level brings in that level's values.
+        /// </summary>
+        public static int vSyncCount
+        {
+            get { return vSyncCounts[level]; }
+            set { vSyncCounts[level] = value; }
+        }
+
+        public static int antiAliasing
+        {
+            get { return antiAliasings[level]; }
+            set { antiAliasings[level] = value; }
+        }
+
+        internal static void Reset()
+        {
+            System.Array.Clear(vSyncCounts);
+            System.Array.Clear(antiAliasings);
+            level = 5;
+        }
 
         public static int GetQualityLevel()
         {
