@@ -17,13 +17,12 @@ public class WeakReference<T> : WeakReference where T : class
     /// <summary>
     /// Target weak referenced.
     /// </summary>
-    public IMutualExclusion Target
+    public T Target
     {
-        // The cast is to IMutualExclusion, not T; a target of another type throws here, and a
-        // collected one gives null.
+        // A collected target gives null.
         get
         {
-            return (IMutualExclusion)base.Target;
+            return (T)base.Target;
         }
     }
 }
