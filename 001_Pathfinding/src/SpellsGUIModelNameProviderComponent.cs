@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// ModelUndefinded is a valid name here, since its text is not empty.
+/// undefined is a valid name here, since its text is not empty.
 /// </summary>
 public class SpellsGUIModelNameProviderComponent : GUIModelNameProviderComponent
 {
